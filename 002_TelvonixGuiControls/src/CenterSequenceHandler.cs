@@ -1,0 +1,7 @@
+namespace Telvonix.Gui.Controls {
+
+	/// <summary>
+	/// Receives a sequence position to centre on.
+	/// </summary>
+	public delegate void CenterSequenceHandler(int position);
+}

@@ -1,0 +1,28 @@
+using System.IO;
+using System.Text;
+
+namespace Telvonix.SequenceFramework.Sequence
+{
+	/// <summary>
+	/// Summary description for PDEXBinaryReader.
+	/// </summary>
+	public class PDEXBinaryReader : BinaryReader
+	{
+		public PDEXBinaryReader(Stream output) : base(output)
+		{
+		}
+
+		public PDEXBinaryReader(Stream output, Encoding encoding) : base(output, encoding)
+		{
+		}
+
+		public override string ReadString()
+		{
+			// Mirrors PDEXBinaryWriter.Write(string): it reads an Int16 count, then that many
+			// characters in the reader's encoding.
+			int num = ReadInt16();
+			char[] charArray = base.ReadChars(num);
+			return new string(charArray);
+		}
+	}
+}
