@@ -93,8 +93,8 @@ namespace Telvonix.Gui.Controls
             int fontsize = (int)Math.Floor(scale * 2 * Font.SizeInPoints);
 
             HEADER = "\\rtf1\\ansi\\ansicpg1252\\deff0\\deflang1053";
-            FONTTABLE = "{\\fonttbl{\\f0\\fmodern\\fcharset0\\fprq1 " + Font.Name + ";" +
-                "\\f1\\fmodern\\fcharset0\\fprq1\\bold " + Font.Name + ";}}";
+            FONTTABLE = "{\\fonttbl{\\f0\\fmodern\\fcharset0\\fprq1 " + Font.Name + ";}" +
+                "{\\f1\\fmodern\\fcharset0\\fprq1\\bold " + Font.Name + ";}}";
             INITIALPROPERTIES = "\\viewkind4\\uc1\\pard\\f0\\fs" + fontsize + " ";
             
             REGIONS = new String[4];
@@ -393,8 +393,8 @@ namespace Telvonix.Gui.Controls
         /// </summary>
         /// <param name="pos">The position of the current referenced in the formatted
         /// sequence.</param>
-        /// <param name="notation">Wether the position is SequenceOutputNotation.Full or
-        /// SequenceOutputNotation.Parsed</param>
+        /// <param name="notation">Wether the position is SequenceOutputNotation.PreferredAllele or
+        /// SequenceOutputNotation.AsTyped</param>
         public int MapPosition(int pos, SequenceOutputNotation notation)
         {
             int res = 0;
@@ -406,13 +406,13 @@ namespace Telvonix.Gui.Controls
 
             switch (notation)
             {
-                case SequenceOutputNotation.Parsed:
+                case SequenceOutputNotation.AsTyped:
                     // Before the first polymorphism, the parsed and full positions are the same.
                     if (pos < firstPolyIdx)
                         return pos;
                     else if (template != null)
                         res = template.PositionMapper(pos - offSet,
-                            SequenceOutputNotation.Parsed, SequenceOutputNotation.Full);
+                            SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
                     break;
                 default:
                     res = pos - offSet;
@@ -434,10 +434,10 @@ namespace Telvonix.Gui.Controls
                 // cursors move past the edit.
                 foreach (TextEdit te in editedRegions)
                 {
-                    newTemplate.SubsequenceAtPosition(te.EditStart, SequenceOutputNotation.Parsed,
-                        IncludeAdjacent.Before, out seqPos);
-                    newTemplate.SubsequenceAtPosition(te.EditEnd, SequenceOutputNotation.Parsed,
-                        IncludeAdjacent.After, out subseqIdx);
+                    newTemplate.SubsequenceAtPosition(te.EditStart, SequenceOutputNotation.AsTyped,
+                        IncludeAdjacent.Right, out seqPos);
+                    newTemplate.SubsequenceAtPosition(te.EditEnd, SequenceOutputNotation.AsTyped,
+                        IncludeAdjacent.Left, out subseqIdx);
 
                     int startPos;
                     int endPos;
@@ -512,10 +512,10 @@ namespace Telvonix.Gui.Controls
                     case '7':
                     case '8':
                     case '9':
-                        includePolymorphismFlag = IncludeAdjacent.After;
+                        includePolymorphismFlag = IncludeAdjacent.Left;
                         break;
                     default:
-                        includePolymorphismFlag = IncludeAdjacent.Neither;
+                        includePolymorphismFlag = IncludeAdjacent.No;
                         break;
                 }
                 switch (bases[bases.Length - 1])
@@ -524,37 +524,37 @@ namespace Telvonix.Gui.Controls
                     case ',':
                     case '/':
                     case '[':
-                        includeNormalFlag = IncludeAdjacent.Before;
+                        includeNormalFlag = IncludeAdjacent.Right;
                         break;
                     default:
-                        includeNormalFlag = IncludeAdjacent.Neither;
+                        includeNormalFlag = IncludeAdjacent.No;
                         break;
                 }
             }
             else
             {
-                includePolymorphismFlag = IncludeAdjacent.Neither;
-                includeNormalFlag = IncludeAdjacent.Neither;
+                includePolymorphismFlag = IncludeAdjacent.No;
+                includeNormalFlag = IncludeAdjacent.No;
 
                 // The edit inserted nothing, so the characters next to it in the sequence decide
                 // the flags instead.
                 if (endInRepr < seq.Representation.Length &&
                     seq.Representation[endInRepr] == '/')
                 {
-                    includePolymorphismFlag = IncludeAdjacent.After;
+                    includePolymorphismFlag = IncludeAdjacent.Left;
                 }
                 else if (startInRepr > 0 &&
                     seq.Representation[startInRepr - 1] == '/')
                 {
-                    includeNormalFlag = IncludeAdjacent.Before;
+                    includeNormalFlag = IncludeAdjacent.Right;
                 }
             }
 
             // This is true when no subsequence lies at the start position; the caller then moves
             // startPos on by one.
-            startBetweenBlocks = (seq.SubsequenceAtPosition(startInRepr, SequenceOutputNotation.Parsed,
+            startBetweenBlocks = (seq.SubsequenceAtPosition(startInRepr, SequenceOutputNotation.AsTyped,
                 includePolymorphismFlag, out startPos) == null);
-            seq.SubsequenceAtPosition(endInRepr, SequenceOutputNotation.Parsed,
+            seq.SubsequenceAtPosition(endInRepr, SequenceOutputNotation.AsTyped,
                 includeNormalFlag, out endPos);
         }
 
@@ -867,7 +867,7 @@ namespace Telvonix.Gui.Controls
                 string paintSeq;
                 switch (this.notation)
                 {
-                    case SequenceOutputNotation.Full:
+                    case SequenceOutputNotation.PreferredAllele:
                         paintSeq = buffer;
                         if (template != null)
                             if (template.Length > 0)
@@ -918,7 +918,7 @@ namespace Telvonix.Gui.Controls
             int RETURNINTERVAL = GetMaxLength();
             switch (this.notation)
             {
-                case SequenceOutputNotation.Full:
+                case SequenceOutputNotation.PreferredAllele:
                     // In Full notation each display line holds RETURNINTERVAL bases in blocks of
                     // SPACING, so every completed line adds RETURNINTERVAL / SPACING separator
                     // characters (the block spaces plus the line break), and within the current
@@ -956,7 +956,7 @@ namespace Telvonix.Gui.Controls
             int RETURNINTERVAL = GetMaxLength();
             switch (this.notation)
             {
-                case SequenceOutputNotation.Full:
+                case SequenceOutputNotation.PreferredAllele:
                     bufferPos = pos - (int)Math.Floor((double)(pos / (WM_SETREDRAW)));
                     break;
                 default:
@@ -995,7 +995,7 @@ namespace Telvonix.Gui.Controls
                 int pos = buf.Length;                
                 if (this.editedRegions.Count > 0)
                     pos = this.editedRegions[0].EditStart;
-                FindRegions(pos, SequenceOutputNotation.Parsed);
+                FindRegions(pos, SequenceOutputNotation.AsTyped);
                 
                 
                 // The comparison is strict, so a buffer that is an exact multiple of interval
@@ -1005,7 +1005,7 @@ namespace Telvonix.Gui.Controls
                 {
                     string curr = buf.Substring(i, interval);
                     SetRtfTags(ref curr, ref rtfStartIdx, i);
-                    int lineAnnt = this.MapPosition(i, SequenceOutputNotation.Parsed) + 
+                    int lineAnnt = this.MapPosition(i, SequenceOutputNotation.AsTyped) + 
                          sequenceOffset + 1;
                     // Lines that start at or after the first edit (pos) show "-" instead of a
                     // mapped sequence position.
@@ -1018,7 +1018,7 @@ namespace Telvonix.Gui.Controls
                 // An empty buffer gets no line annotation, so no number is drawn for a blank box.
                 if (buf != "")
                 {
-                    int lineAnnt = this.MapPosition(i, SequenceOutputNotation.Parsed) + sequenceOffset + 1;
+                    int lineAnnt = this.MapPosition(i, SequenceOutputNotation.AsTyped) + sequenceOffset + 1;
                     string strLineAnnt = (i + 1 < pos) ? lineAnnt.ToString() : "-";
                     lineAnnotations.Add(strLineAnnt);
                 }
@@ -1057,7 +1057,7 @@ namespace Telvonix.Gui.Controls
             if (buf != null)
             {                
                 string retDisplay = "";
-                FindRegions(buf.Length, SequenceOutputNotation.Full);
+                FindRegions(buf.Length, SequenceOutputNotation.PreferredAllele);
                 int i = 0;
                 if (buf != "")
                 {
@@ -1143,7 +1143,7 @@ namespace Telvonix.Gui.Controls
                 {
                     switch (notation)
                     {
-                        case SequenceOutputNotation.Full:
+                        case SequenceOutputNotation.PreferredAllele:
                             // Full notation uses positions in the full sequence, while other
                             // notations use positions in the typed representation. A polymorphism
                             // gets bold tags only if it ends at or before stopPos and is not
@@ -1181,25 +1181,25 @@ namespace Telvonix.Gui.Controls
             }
 
             if (forwardPCRPrimerRegion != null && forwardPCRPrimerRegion.Length > 0 &&
-                this.notation == SequenceOutputNotation.Full)
+                this.notation == SequenceOutputNotation.PreferredAllele)
             {
                 RTFTags.Add(new RTFTag(forwardPCRPrimerRegion.Start, "\\cf" + FWDCOLORIDX + " ", RTFTag.TagType.Start));
                 RTFTags.Add(new RTFTag(forwardPCRPrimerRegion.End, "\\cf0 ", RTFTag.TagType.End));
             }
 
-            if (targetRegion != null && targetRegion.Length > 0 && this.notation == SequenceOutputNotation.Full)
+            if (targetRegion != null && targetRegion.Length > 0 && this.notation == SequenceOutputNotation.PreferredAllele)
             {
                 RTFTags.Add(new RTFTag(targetRegion.Start, "\\highlight" + TARGETCOLORIDX + " ", RTFTag.TagType.Start));
                 RTFTags.Add(new RTFTag(targetRegion.End, "\\highlight0 ", RTFTag.TagType.End));
             }
             if (reversePCRPrimerRegion != null && reversePCRPrimerRegion.Length > 0 &&
-                this.notation == SequenceOutputNotation.Full)
+                this.notation == SequenceOutputNotation.PreferredAllele)
             {
                 RTFTags.Add(new RTFTag(reversePCRPrimerRegion.Start, "\\cf" + REVCOLORIDX + " ", RTFTag.TagType.Start));
                 RTFTags.Add(new RTFTag(reversePCRPrimerRegion.End, "\\cf0 ", RTFTag.TagType.End));
             }
             // The error region is only highlighted in Parsed notation.
-            if (errorRegion != null && errorRegion.Length > 0 && this.notation == SequenceOutputNotation.Parsed)
+            if (errorRegion != null && errorRegion.Length > 0 && this.notation == SequenceOutputNotation.AsTyped)
             {
                 AddBoldTags(errorRegion.Start, errorRegion.End);
                 RTFTags.Add(new RTFTag(errorRegion.Start, "\\cf" + ERRORCOLORIDX + " ", RTFTag.TagType.Start));

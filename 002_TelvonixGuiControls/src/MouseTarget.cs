@@ -23,6 +23,7 @@ namespace Telvonix.Gui.Controls {
 		ReversePCRAreaRight,
 		TargetArea,
 		GraphArea,
-		ShowHideArea
+		ShowHideArea,
+		None = 0
 	}
 }

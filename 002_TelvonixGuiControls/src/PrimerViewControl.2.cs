@@ -3,15 +3,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Telvonix.SequenceFramework.Sequence;
-using Telvonix.SequenceFramework.Util;
 using Telvonix.Gui;
 using System.Collections;
 using System.Xml.Serialization;
-using Telvonix.Gui.Views;
-using Telvonix.Gui.Controls.Items;
 using System.Globalization;
-using Telvonix.SequenceFramework.Util.PCR;
-using Telvonix.SequenceFramework.Util.Assay;
 
 namespace Telvonix.Gui.Controls {
 	public partial class PrimerViewControl : System.Windows.Forms.UserControl {
@@ -143,9 +138,9 @@ namespace Telvonix.Gui.Controls {
                         {
                             // Column k is looked up at position k + 1, and the neighbour on its
                             // right at k + 2. curTemplSSeq is looked up at k.
-                            Subsequence curSubseq = Template.SubsequenceAtPosition(k + 1, SequenceOutputNotation.RR);
-                            Subsequence curTemplSSeq = Template.SubsequenceAtPosition(k, SequenceOutputNotation.RR);
-                            Subsequence nextSubseq = Template.SubsequenceAtPosition(k + 2, SequenceOutputNotation.RR);
+                            Subsequence curSubseq = Template.SubsequenceAtPosition(k + 1, SequenceOutputNotation.PreferredAllele);
+                            Subsequence curTemplSSeq = Template.SubsequenceAtPosition(k, SequenceOutputNotation.PreferredAllele);
+                            Subsequence nextSubseq = Template.SubsequenceAtPosition(k + 2, SequenceOutputNotation.PreferredAllele);
                             // A base is shown as selected if it lies in the selection range. With
                             // an empty selection, the single column under the last mouse-down X is
                             // highlighted instead, so a click shows its column before any drag.
@@ -207,7 +202,7 @@ namespace Telvonix.Gui.Controls {
                                         // When the next column is also a variant, the fill is one
                                         // pixel wider so adjacent variant columns join without a
                                         // gap.
-                                        if (nextSubseq != null && nextSubseq.Type != SubsequenceType.None)
+                                        if (nextSubseq != null && nextSubseq.Type != SubsequenceType.Conserved)
                                         {
                                             g.FillRectangle(polyBgBrush, x + 1, currentY, stringWidth,
                                                 imageHeight);
@@ -398,8 +393,8 @@ namespace Telvonix.Gui.Controls {
                                                 g.DrawString(")", Font, polyBrush, endBracketX, TEMPLATE_LOCATION.Y - 15);
                                                 break;
                                             }
-                                        // Microsatellites get a hit area but no marker text.
-                                        case SubsequenceType.Microsatellite:
+                                        // Unknown sequences get a hit area but no marker text.
+                                        case SubsequenceType.Unknown:
                                             {
                                                 polymorhicPositions.Add(new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, curType * stringWidth, curPoly));
                                                 break;
@@ -684,7 +679,7 @@ namespace Telvonix.Gui.Controls {
                         // the reverse primer below. The fallback without an image is three nested
                         // ellipses one column wide.
                         if ((SequencingPrimer != null && SequencingPrimer.Reverse)
-                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.Backward))
+                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ReversePCRPrimer))
                         {
                             if (biotinImage != null)
                             {
@@ -1052,6 +1047,7 @@ namespace Telvonix.Gui.Controls {
                     //// Reverse primer graphics
                     if (showReversePrimer && ReversePCRPrimer != null && ReversePCRPrimer.Length != 0)
                     {
+                        string bonds = "";
                         float nameTop = REVERSE_PRIMER_LOCATION.Y + textOffset;
                         PointF[] pName = new PointF[5];
                         Pen pBorder = Pens.White;
@@ -1088,7 +1084,7 @@ namespace Telvonix.Gui.Controls {
                                             pna.AddPolygon(pName);
                                             g.FillPath(misprimingBrush, pna);
                                         }
-                                        string bonds = psiteAnnealing.Bonds.ToString();
+                                        bonds = psiteAnnealing.Bonds.ToString();
                                         for (int q = 0; q < bonds.Length; q++)
                                         {
                                             if (bonds[q] != ' ')
@@ -1104,7 +1100,7 @@ namespace Telvonix.Gui.Controls {
                             }
                         }
                         if ((SequencingPrimer != null && !SequencingPrimer.Reverse)
-                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.Forward))
+                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ForwardPCRPrimer))
                         {
                             if (biotinImage != null)
                             {
@@ -1150,7 +1146,7 @@ namespace Telvonix.Gui.Controls {
                         g.DrawLine(gray, pName[1].X, pName[1].Y - 1, pName[2].X, pName[2].Y - 1);
                         g.DrawLine(gray, pName[2].X, pName[2].Y - 1, pName[3].X - 1, pName[2].Y - 1);
                         g.DrawLine(gray, pName[3].X - 1, pName[2].Y - 1, pName[3].X - 1, pName[0].Y + 1);
-                        string bonds = "";
+                        bonds = "";
                         int primerPosition =
                             Template.AlleleSpecificPosition(ReversePCRPrimer.PrimingPosition);
                         if (ReversePCRPrimer.PrimingSites != null

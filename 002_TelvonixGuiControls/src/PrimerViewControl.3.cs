@@ -657,28 +657,28 @@ namespace Telvonix.Gui.Controls
                 {
                     case MouseTarget.ForwardPCRPrimer:
                         this.ForwardPCRPrimer = null;
-                        if (this.aj != null)
-                            aj(this, EventArgs.Empty);
+                        if (this.ForwardPrimerChanged != null)
+                            ForwardPrimerChanged(this, EventArgs.Empty);
                         break;
                     case MouseTarget.ReversePCRPrimer:
                         this.ReversePCRPrimer = null;
-                        if (this.ak != null)
-                            ak(this, EventArgs.Empty);
+                        if (this.ReversePrimerChanged != null)
+                            ReversePrimerChanged(this, EventArgs.Empty);
                         break;
                     case MouseTarget.SequencingPrimer:
                         this.SequencingPrimer = null;
-                        if (this.al != null)
-                            al(this, EventArgs.Empty);
+                        if (this.SequencingPrimerChanged != null)
+                            SequencingPrimerChanged(this, EventArgs.Empty);
                         break;
                     case MouseTarget.ForwardPCRArea:
                         this.ForwardPCRPrimerRegion = null;
-                        if (this.aq != null)
-                            aq(this, EventArgs.Empty);
+                        if (this.ForwardPCRPrimerRegionChanged != null)
+                            ForwardPCRPrimerRegionChanged(this, EventArgs.Empty);
                         break;
                     case MouseTarget.ReversePCRArea:
                         this.ReversePCRPrimerRegion = null;
-                        if (this.ar != null)
-                            ar(this, EventArgs.Empty);
+                        if (this.ReversePCRPrimerRegionChanged != null)
+                            ReversePCRPrimerRegionChanged(this, EventArgs.Empty);
                         break;
                 }
                 return true;
@@ -858,7 +858,7 @@ namespace Telvonix.Gui.Controls
                     }
                     else if (mouseDownLocation.X < stringWidth * 6)
                     {
-                        mouseTarget = focusedControl = MouseTarget.TargetRegion;
+                        mouseTarget = focusedControl = MouseTarget.ShowHideArea;
                     }
                     else
                     {
@@ -882,7 +882,7 @@ namespace Telvonix.Gui.Controls
                 {
                     // Right-clicks are ignored entirely when no handler is attached. Without one,
                     // even focus does not change.
-                    if (this.an == null) return;
+                    if (this.RightMouseButtonUp == null) return;
 
                     if (ForwardPCRPrimerRegion != null
                         && mouseDownLocation.X >= FORWARD_PCR_AREA_LOCATION.X
@@ -895,7 +895,7 @@ namespace Telvonix.Gui.Controls
                         // The control repaints before the handler runs, so the newly focused item
                         // is already drawn highlighted while the handler executes.
                         this.Refresh();
-                        an(MouseTarget.ForwardPCRArea, null);
+                        RightMouseButtonUp(MouseTarget.ForwardPCRArea, null);
 
                     }
                     else if (ReversePCRPrimerRegion != null
@@ -907,7 +907,7 @@ namespace Telvonix.Gui.Controls
                         mouseTarget = MouseTarget.ReversePCRArea;
                         focusedControl = MouseTarget.ReversePCRArea;
                         this.Refresh();
-                        an(MouseTarget.ReversePCRArea, null);
+                        RightMouseButtonUp(MouseTarget.ReversePCRArea, null);
 
                     }
 
@@ -920,7 +920,7 @@ namespace Telvonix.Gui.Controls
                         mouseTarget = MouseTarget.SequencingPrimer;
                         focusedControl = MouseTarget.SequencingPrimer;
                         this.Refresh();
-                        an(MouseTarget.SequencingPrimer, SequencingPrimer);
+                        RightMouseButtonUp(MouseTarget.SequencingPrimer, SequencingPrimer);
                     }
                     else if (ForwardPCRPrimer != null
                         && mouseDownLocation.X >= FORWARD_PRIMER_LOCATION.X
@@ -931,7 +931,7 @@ namespace Telvonix.Gui.Controls
                         mouseTarget = MouseTarget.ForwardPCRPrimer;
                         focusedControl = MouseTarget.ForwardPCRPrimer;
                         this.Refresh();
-                        an(MouseTarget.ForwardPCRPrimer, ForwardPCRPrimer);
+                        RightMouseButtonUp(MouseTarget.ForwardPCRPrimer, ForwardPCRPrimer);
                     }
 
                     else if (ReversePCRPrimer != null
@@ -943,13 +943,13 @@ namespace Telvonix.Gui.Controls
                         mouseTarget = MouseTarget.ReversePCRPrimer;
                         focusedControl = MouseTarget.ReversePCRPrimer;
                         this.Refresh();
-                        an(MouseTarget.ReversePCRPrimer, ReversePCRPrimer);
+                        RightMouseButtonUp(MouseTarget.ReversePCRPrimer, ReversePCRPrimer);
                     }
                     else
                     {
                         // Right-clicks outside every primer and region are passed on as a sequence
                         // click with no object attached.
-                        an(MouseTarget.Sequence, null);
+                        RightMouseButtonUp(MouseTarget.Sequence, null);
                     }
                     return;
                 }

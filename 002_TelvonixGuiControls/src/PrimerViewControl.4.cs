@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Collections;
 using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Sequence;
+using Region = Telvonix.SequenceFramework.Analysis.Region;
 
 namespace Telvonix.Gui.Controls
 {
@@ -173,7 +174,7 @@ namespace Telvonix.Gui.Controls
 							// For the reverse primer the icon moves a further 20 pixels right
 							// unless the primer type is Biotin. The hit width here is the real
 							// width of warningImage.
-							if( biotinylatedPrimer != PrimerType.Biotin )
+							if( biotinylatedPrimer != PrimerType.None )
 							{
 								singleAlleleOffset += 20;
 							}

@@ -5,10 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.SequenceFramework.Gui;
-using Telvonix.SequenceFramework.Gui.Controls;
 using Telvonix.SequenceFramework.Sequence;
-using Telvonix.SequenceFramework.Utils;
 
 namespace Telvonix.Gui.Controls
 {
@@ -22,11 +19,11 @@ namespace Telvonix.Gui.Controls
 
         public void SelectAll()
         {
-            // Selection and the ai callback happen only when the template has content.
+            // Selection and the SelectionChanged callback happen only when the template has content.
             if (template.Representation.Length > 0)
             {
                 Select(0, TemplateSequence.Length);
-                if (ai != null) ai(this, EventArgs.Empty);
+                if (SelectionChanged != null) SelectionChanged(this, EventArgs.Empty);
             }
         }
 
@@ -61,7 +58,7 @@ namespace Telvonix.Gui.Controls
             polymorphismColor = (SolidBrush)Brushes.BlanchedAlmond;
             sequenceOffset = 0;
             freeEnergyGraphColor = Pens.Red;
-            meltingTemperatureMethod = MeltingTemperatureMethod.Miller;
+            meltingTemperatureMethod = MeltingTemperatureMethod.NearestNeighbor;
             
             sequenceColor = (SolidBrush)Brushes.Gray;
             ampliconColor = (SolidBrush)Brushes.SteelBlue;
@@ -122,13 +119,13 @@ namespace Telvonix.Gui.Controls
 	                    mouseDownLocation.X == args.X &&
 	                    mouseDownLocation.Y == args.Y - AutoScrollPosition.Y)
 	                {
-	                    if (ap != null)
-	                        ap(MouseTarget.ForwardPCRPrimer, EventArgs.Empty);
+	                    if (PrimerClick != null)
+	                        PrimerClick(MouseTarget.ForwardPCRPrimer, EventArgs.Empty);
 	                }
 	                else
 	                {
-	                    if (aj != null)
-	                        aj(this, EventArgs.Empty);
+	                    if (ForwardPrimerChanged != null)
+	                        ForwardPrimerChanged(this, EventArgs.Empty);
 	                }
 	                editedPrimer = false;
 	            }
@@ -139,13 +136,13 @@ namespace Telvonix.Gui.Controls
 	                    mouseDownLocation.X == args.X &&
 	                    mouseDownLocation.Y == args.Y - AutoScrollPosition.Y)
 	                {
-	                    if (ap != null)
-	                        ap(MouseTarget.ReversePCRPrimer, EventArgs.Empty);
+	                    if (PrimerClick != null)
+	                        PrimerClick(MouseTarget.ReversePCRPrimer, EventArgs.Empty);
 	                }
 	                else
 	                {
-	                    if (ak != null)
-	                    	ak(this, EventArgs.Empty);
+	                    if (ReversePrimerChanged != null)
+	                    	ReversePrimerChanged(this, EventArgs.Empty);
 	                }
 	                editedPrimer = false;
 	            }
@@ -156,13 +153,13 @@ namespace Telvonix.Gui.Controls
 	                    mouseDownLocation.X == args.X &&
 	                    mouseDownLocation.Y == args.Y - AutoScrollPosition.Y)
 	                {
-	                    if (ap != null)
-	                        ap(MouseTarget.SequencingPrimer, EventArgs.Empty);
+	                    if (PrimerClick != null)
+	                        PrimerClick(MouseTarget.SequencingPrimer, EventArgs.Empty);
 	                }
 	                else
 	                {
-	                    if (al != null)
-	                    	al(this, EventArgs.Empty);
+	                    if (SequencingPrimerChanged != null)
+	                    	SequencingPrimerChanged(this, EventArgs.Empty);
 	                }
 	                editedPrimer = false;
 	            }
@@ -175,7 +172,7 @@ namespace Telvonix.Gui.Controls
 	                if ((originalRegion.Start != ForwardPCRPrimerRegion.Start || 
 	                    originalRegion.Length != ForwardPCRPrimerRegion.Length))
 	                {
-	                    if (aq != null) aq(this, EventArgs.Empty);
+	                    if (ForwardPCRPrimerRegionChanged != null) ForwardPCRPrimerRegionChanged(this, EventArgs.Empty);
 	                }
 	            }
 	            else if (mouseTarget == MouseTarget.ReversePCRArea ||
@@ -185,7 +182,7 @@ namespace Telvonix.Gui.Controls
 	                if ((originalRegion.Start != ReversePCRPrimerRegion.Start || 
 	                    originalRegion.Length != ReversePCRPrimerRegion.Length))
 	                {
-	                    if (ar != null) ar(this, EventArgs.Empty);
+	                    if (ReversePCRPrimerRegionChanged != null) ReversePCRPrimerRegionChanged(this, EventArgs.Empty);
 	                }
 	            }
 	            else if (args.Button == MouseButtons.Left &&
@@ -227,21 +224,21 @@ namespace Telvonix.Gui.Controls
                         foreach (PolymorphicPosition p in polymorhicPositions)
                         {
                             // The polymorphism callback fires only when the press X lies within
-                            // p's span and the release is at the same point. ai below is raised on
+                            // p's span and the release is at the same point. SelectionChanged below is raised on
                             // every left release over the sequence.
                             if (mouseDownLocation.X >= p.X &&
                                 mouseDownLocation.X <= p.X + p.Width &&
                                 mouseDownLocation.X == args.X)
                             {
                                 if (mouseDownLocation.Y == args.Y - AutoScrollPosition.Y &&
-                                    ao != null)
+                                    PolymorphismClick != null)
                                 {
-                                    ao(p.Polymorphism, EventArgs.Empty);
+                                    PolymorphismClick(p.Polymorphism, EventArgs.Empty);
                                 }
                             }
                         }
                     }
-                    if (ai != null) ai(this, EventArgs.Empty);
+                    if (SelectionChanged != null) SelectionChanged(this, EventArgs.Empty);
 	                Refresh();
 	            }
 
@@ -259,10 +256,10 @@ namespace Telvonix.Gui.Controls
             try
             {
                 this.Focus();
-                // Refresh paints synchronously, so the am callback runs after the new scroll
+                // Refresh paints synchronously, so the VisibleRegionChanged callback runs after the new scroll
                 // position is drawn.
                 this.Refresh();
-                if (am != null) this.am(this, args);
+                if (VisibleRegionChanged != null) this.VisibleRegionChanged(this, args);
             }
             catch { }
         }
@@ -306,11 +303,11 @@ namespace Telvonix.Gui.Controls
         private bool isAcceptedPriming(int start, int end)
         {
             int startIndex;
-            template.SubsequenceAtPosition(start, SequenceOutputNotation.PositionCoords,
-                    IncludeAdjacent.ToProximalEnd, out startIndex);
+            template.SubsequenceAtPosition(start, SequenceOutputNotation.PreferredAllele,
+                    IncludeAdjacent.Right, out startIndex);
             int endIndex;
-            template.SubsequenceAtPosition(end, SequenceOutputNotation.PositionCoords,
-                    IncludeAdjacent.ToProximalEnd, out endIndex);
+            template.SubsequenceAtPosition(end, SequenceOutputNotation.PreferredAllele,
+                    IncludeAdjacent.Right, out endIndex);
             // Placement is rejected when any subsequence from startIndex - 1 through endIndex - 1
             // is a polymorphism other than an SNP. SNPs alone do not reject it.
             for (int i = startIndex - 1; i < endIndex; i++)
@@ -535,7 +532,7 @@ namespace Telvonix.Gui.Controls
         {
             int ret = 0;
             // A non-empty target region wins. Otherwise the first subsequence that is not
-            // InsertionCleavage is used; reverse gives its end and forward its start. Returns 0 if
+            // Conserved is used; reverse gives its end and forward its start. Returns 0 if
             // neither exists.
             if (TargetRegion != null && TargetRegion.Length > 0)
             {
@@ -545,7 +542,7 @@ namespace Telvonix.Gui.Controls
             {
                 foreach (Subsequence subSequence in Template.Subsequences)
                 {
-                    if (subSequence.Type != SubsequenceType.InsertionCleavage)
+                    if (subSequence.Type != SubsequenceType.Conserved)
                     {
                         ret = reverse ? subSequence.Position + subSequence.Length : subSequence.Position;
                         break;

@@ -9,9 +9,6 @@ using System.Windows.Forms;
 using Telvonix.Utilities;
 using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Sequence;
-using Telvonix.Gui.Dialogs;
-using Telvonix.Gui.Resources;
-using Telvonix.Gui.UndoRedo;
 namespace Telvonix.Gui.Controls
 {
 	public partial class PrimerViewControl : System.Windows.Forms.UserControl
@@ -24,7 +21,7 @@ namespace Telvonix.Gui.Controls
 		Telvonix.SequenceFramework.Sequence.Template template = null;
 		private bool editedPrimer = false;
 		private bool locked = false;
-		MeltingTemperatureMethod meltingTemperatureMethod = MeltingTemperatureMethod.ORIGINAL;
+		MeltingTemperatureMethod meltingTemperatureMethod = MeltingTemperatureMethod.NearestNeighbor;
 		MouseTarget focusedControl = MouseTarget.ForwardPCRPrimer;
 
 		Image warningImage = global::PrimerViewAssembly.Properties.Resources.redX16;
@@ -160,7 +157,7 @@ namespace Telvonix.Gui.Controls
 
 		ArrayList warnings = null;
 		Dictionary<int, int> convertedCpGBases = null;
-		MouseTarget mouseTarget = MouseTarget.Nothing;
+		MouseTarget mouseTarget = MouseTarget.None;
 		float mouseDownOffsetX = 0;
 
 		SolidBrush highlightBackgroundColor = new SolidBrush(UserPreferences.Instance.HighlightedBackgroundColor);
@@ -203,13 +200,10 @@ namespace Telvonix.Gui.Controls
 		public event System.EventHandler SequencingPrimerChanged;
 		public event System.EventHandler VisibleRegionChanged;
 
-		public delegate void RightMouseButtonUpOnPrimer(Primer clickedOnPrimer, int characterIndex);
 		public event RightMouseButtonUpOnPrimer RightMouseButtonUp;
 
-		public delegate void PolymorphismClickDelegate(Polymorphism polymorphism);
 		public event PolymorphismClickDelegate PolymorphismClick;
 
-		public delegate void PrimerClickDelegate(Primer primer);
 		public event PrimerClickDelegate PrimerClick;
 
 		public event EventHandler ForwardPCRPrimerRegionChanged;

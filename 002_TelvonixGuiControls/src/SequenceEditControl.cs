@@ -207,7 +207,7 @@ namespace Telvonix.Gui.Controls
             this.tbSequence.Location = new System.Drawing.Point(0, 0);
             this.tbSequence.MaxLength = 10000;
             this.tbSequence.Name = "tbSequence";
-            this.tbSequence.Notation = Telvonix.SequenceFramework.Sequence.SequenceOutputNotation.Standard;
+            this.tbSequence.Notation = Telvonix.SequenceFramework.Sequence.SequenceOutputNotation.AsTyped;
             this.tbSequence.ReversePCRPrimerRegion = new Telvonix.SequenceFramework.Analysis.Region() { Length = 0, Start = 0 };
             this.tbSequence.ScrollBars = System.Windows.Forms.RichTextBoxScrollBars.Vertical;
             this.tbSequence.SequenceOffset = 0;

@@ -180,10 +180,10 @@ namespace Telvonix.Gui.Controls
 										case SubsequenceType.SNP:
 											str = ((SNP) subseq).ToIUPAC();
 											break;
-										case SubsequenceType.Deletion:
+										case SubsequenceType.InDel:
 											str = "[]";
 											break;
-										case SubsequenceType.StufferRemoval:
+										case SubsequenceType.Repeat:
 											str = "()";
 											break;
 										case SubsequenceType.Unknown:

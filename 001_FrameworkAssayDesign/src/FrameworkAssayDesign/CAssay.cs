@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using Telvonix.SequenceFramework;
 using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Interfaces;
-using Telvonix.SequenceFramework.Output;
 using Telvonix.SequenceFramework.Sequence;
 using Telvonix.SequenceFramework.Exceptions;
 
@@ -385,9 +384,9 @@ namespace FrameworkAssayDesign
 			if (Empty() == true)
 				return;
 
-			if(ApplicationType != AssayType.SNuPE)
+			if(ApplicationType != AssayType.SQA)
 			{
-				// Outside SNuPE, an empty target region is allowed only if at least one
+				// Outside SQA, an empty target region is allowed only if at least one
 				// polymorphism that is not an unknown sequence exists. SetTargetRegion later
 				// derives the target from that polymorphism.
 				if(Sequence.TargetRegion.Length <= 0)
@@ -410,9 +409,9 @@ namespace FrameworkAssayDesign
 			}
 			else
 			{
-				// In SNuPE mode an unknown sequence can stand in for the target, and
+				// In SQA mode an unknown sequence can stand in for the target, and
 				// SetTargetRegion picks the first one.
-				if(Sequence.TargetRegion.Length <= 0 && Sequence.UnknownSequences.Count == 0)	// Check if target region or polymorphism is set in SNuPE mode.
+				if(Sequence.TargetRegion.Length <= 0 && Sequence.UnknownSequences.Count == 0)	// Check if target region or polymorphism is set in SQA mode.
 					throw new PyroException("Before running the analysis, target area or unknown sequence has to be defined.");
 			}
 
@@ -504,17 +503,17 @@ namespace FrameworkAssayDesign
 					Template templateSource = this.Sequence.TemplateSequence;
 
 					// The target is mapped from converted space to source space.
-					// IncludeAdjacent.None at the start and Both at the end widen the region to
+					// IncludeAdjacent.No at the start and Right at the end widen the region to
 					// whole alleles at its end.
 					if (this.Sequence.TargetRegion != null)
 					{
 						// Get region in source-space
-						targetSource.Start = templateSource.AlleleSpecificPositionMapper(Sequence.TargetRegion.Start, SequenceOutputNotation.Converted, SequenceOutputNotation.Source, IncludeAdjacent.None);
-						targetSource.Length = templateSource.AlleleSpecificPositionMapper(Sequence.TargetRegion.End, SequenceOutputNotation.Converted, SequenceOutputNotation.Source, IncludeAdjacent.Both) - targetSource.Start;
+						targetSource.Start = templateSource.AlleleSpecificPositionMapper(Sequence.TargetRegion.Start, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.Expanded, IncludeAdjacent.No);
+						targetSource.Length = templateSource.AlleleSpecificPositionMapper(Sequence.TargetRegion.End, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.Expanded, IncludeAdjacent.Right) - targetSource.Start;
 					}
 					// Get region in template-space
-					int tmplStart = this.Sequence.TemplateSequence.PositionMapper(targetSource.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Template);
-					int tmplEnd = this.Sequence.TemplateSequence.PositionMapper(targetSource.End, SequenceOutputNotation.Source, SequenceOutputNotation.Template);
+					int tmplStart = this.Sequence.TemplateSequence.PositionMapper(targetSource.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.AsTyped);
+					int tmplEnd = this.Sequence.TemplateSequence.PositionMapper(targetSource.End, SequenceOutputNotation.Expanded, SequenceOutputNotation.AsTyped);
 
 					Template templ = new Template(templateSource.Representation.Substring(tmplStart, tmplEnd - tmplStart), targetSource.Start);
 
@@ -770,7 +769,7 @@ namespace FrameworkAssayDesign
 				Region targetSource = new Region();
 				if (Sequence.TargetRegion == null || Sequence.TargetRegion.IsEmpty)
 				{
-					if (ApplicationType == AssayType.CpG)
+					if (ApplicationType == AssayType.CPG)
 						throw new PyroException(
 							"Please specify target region in the Converted Sequence or the Graphic View."
 						);
@@ -779,8 +778,8 @@ namespace FrameworkAssayDesign
 							"Please specify target region."
 						);
 				}
-				targetSource.Start = tmpl.AlleleSpecificPositionMapper(Sequence.TargetRegion.Start, SequenceOutputNotation.Converted, SequenceOutputNotation.Source, IncludeAdjacent.None);
-				targetSource.Length = tmpl.AlleleSpecificPositionMapper(Sequence.TargetRegion.End, SequenceOutputNotation.Converted, SequenceOutputNotation.Source, IncludeAdjacent.Both) - targetSource.Start;
+				targetSource.Start = tmpl.AlleleSpecificPositionMapper(Sequence.TargetRegion.Start, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.Expanded, IncludeAdjacent.No);
+				targetSource.Length = tmpl.AlleleSpecificPositionMapper(Sequence.TargetRegion.End, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.Expanded, IncludeAdjacent.Right) - targetSource.Start;
 
 				
 				// Target bounderies in source-space
@@ -890,11 +889,11 @@ namespace FrameworkAssayDesign
 				// biotinylation, the design settings decide.
 				switch (BiotinylatedPrimer)
 				{
-					case PrimerType.Reverse:
+					case PrimerType.ReversePCRPrimer:
 						generateSeqPrimerOnPos = false;
 						generateSeqPrimerOnNeg = true;
 						break;
-					case PrimerType.Forward:
+					case PrimerType.ForwardPCRPrimer:
 						generateSeqPrimerOnPos = true;
 						generateSeqPrimerOnNeg = false;
 						break;
@@ -922,8 +921,8 @@ namespace FrameworkAssayDesign
 				//
 				else
 				{
-					int targetTemplateStart = Sequence.TemplateSequence.PositionMapper(targetSource.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Template);
-					int targetTemplateEnd = Sequence.TemplateSequence.PositionMapper(targetSource.End, SequenceOutputNotation.Source, SequenceOutputNotation.Template);
+					int targetTemplateStart = Sequence.TemplateSequence.PositionMapper(targetSource.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.AsTyped);
+					int targetTemplateEnd = Sequence.TemplateSequence.PositionMapper(targetSource.End, SequenceOutputNotation.Expanded, SequenceOutputNotation.AsTyped);
 				
 					// The target template is cut from the template in template coordinates and
 					// keeps its template start as its offset.
@@ -1245,9 +1244,9 @@ namespace FrameworkAssayDesign
 			writer.WriteBase64(buf, 0, buf.GetLength(0));
 			writer.WriteEndElement();///Results
 
-			// The entry node is built only for a final set outside SNuPE mode, using the
+			// The entry node is built only for a final set outside SQA mode, using the
 			// EntryImport stylesheet from the application folder.
-			if (this.results.FinalPrimerSet != null && this.ApplicationType != AssayType.SNuPE)
+			if (this.results.FinalPrimerSet != null && this.ApplicationType != AssayType.SQA)
 			{
 				// Entry
 				XmlDocument doc = this.CreateEntryNode();
@@ -1501,9 +1500,9 @@ namespace FrameworkAssayDesign
 			string res = null;
 			if (Path != null)
 			{
-				// Only backslashes are treated as separators, and only a trailing ".xml" (any
+				// Backslashes and slashes are treated as separators, and only a trailing ".xml" (any
 				// case) is removed. For example, "C:\a\b.v2.xml" gives "b.v2".
-				string[] s1 = Path.Split(new char[] { '\\' });
+				string[] s1 = Path.Split(new char[] { '\\', '/' });
 				string s2 = s1[s1.Length - 1];
 				string[] s3 = s2.Split(new char[] { '.' });
 				if (s3.Length > 1 && s3[s3.Length - 1].ToLower() == "xml")
@@ -2047,7 +2046,7 @@ namespace FrameworkAssayDesign
 			// by GeneratePrimerSets.
 			if (Sequence.TargetRegion == null || Sequence.TargetRegion.IsEmpty)
 			{
-				if (ApplicationType == AssayType.SNuPE)
+				if (ApplicationType == AssayType.SQA)
 				{
 					SetTargetRegion(
 						new Predicate<CPolymorphism>(
@@ -2058,7 +2057,7 @@ namespace FrameworkAssayDesign
 						)
 					);
 				}
-				else if (ApplicationType == AssayType.CpG)
+				else if (ApplicationType == AssayType.CPG)
 				{
 					;//already checked, do nothing..
 				}
@@ -2081,7 +2080,7 @@ namespace FrameworkAssayDesign
 			int start = 0;
 			int length = 0;
 
-			if (s.Type == SubsequenceType.Nucleotide)
+			if (s.Type == SubsequenceType.SNP)
 			{
 				// Nucleotide polymorphisms get three extra bases on each side. For a 1-base
 				// polymorphism at position 10, the region starts at 7 with length 7. Near the
@@ -2152,7 +2151,7 @@ namespace FrameworkAssayDesign
 
 				// Choosing a sequencing primer sets biotinylation to match its strand, which also
 				// controls strand generation in GeneratePrimerSets.
-				BiotinylatedPrimer = seqPrimer.Reverse ? PrimerType.Reverse : PrimerType.Forward;
+				BiotinylatedPrimer = seqPrimer.Reverse ? PrimerType.ReversePCRPrimer : PrimerType.ForwardPCRPrimer;
 
 				// With both PCR primers active, the full set is analyzed and AnalyzePrimerSet sets
 				// the active fields through SetActivePrimerSet. The single-primer branch assigns
@@ -2307,7 +2306,7 @@ namespace FrameworkAssayDesign
 				this.activeSequencingPrimer = this.activePrimerSet.SequencingPrimer;
 				// The sequencing primer of a non-null set must not be null, because its strand
 				// sets the biotinylation.
-				BiotinylatedPrimer = this.activeSequencingPrimer.Reverse ? PrimerType.Reverse : PrimerType.Forward;
+				BiotinylatedPrimer = this.activeSequencingPrimer.Reverse ? PrimerType.ReversePCRPrimer : PrimerType.ForwardPCRPrimer;
 			}
 			else
 			{
@@ -2746,7 +2745,7 @@ namespace FrameworkAssayDesign
 			set 
 			{
 				// Only the None, Forward and Reverse values are accepted.
-				if (value != PrimerType.Forward && value != PrimerType.Reverse && value != PrimerType.None)
+				if (value != PrimerType.ForwardPCRPrimer && value != PrimerType.ReversePCRPrimer && value != PrimerType.None)
 					throw new PyroException("Only forward or reverse PCR Primers can be biotinylated");
 				if (this.BiotinylatedPrimer != value)
 				{
@@ -2837,7 +2836,7 @@ namespace FrameworkAssayDesign
 					return null;
 
 				List<int> ret = new List<int>();
-				if (this.ApplicationType == AssayType.CpG && this.cpgCurrentSequence != CpGSequence.Original)
+				if (this.ApplicationType == AssayType.CPG && this.cpgCurrentSequence != CpGSequence.Original)
 				{
 					// For the lower converted strand, the original is reverse complemented before
 					// comparison. A position counts when the current base is T where the original
@@ -3537,39 +3536,39 @@ namespace FrameworkAssayDesign
 		private void MapForwardPCRPrimerRegion(Template t, Region forwardPCRPrimerRegion)
 		{
 			// The old end is kept before Start changes, so the length can be recomputed from the
-			// mapped end. With IncludeAdjacent.Both, whole alleles are included at both ends.
+			// mapped end. With IncludeAdjacent.Right, whole alleles are included at both ends.
 			int backupLength = forwardPCRPrimerRegion.End;
 
-			int start = t.AlleleSpecificPositionMapper(forwardPCRPrimerRegion.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both);
+			int start = t.AlleleSpecificPositionMapper(forwardPCRPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			forwardPCRPrimerRegion.Start = start;
-			forwardPCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both) - start;
+			forwardPCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapReversePCRPrimerRegion(Template t, Region reversePCRPrimerRegion)
 		{
 			int backupLength = reversePCRPrimerRegion.End;
 
-			int start = t.AlleleSpecificPositionMapper(reversePCRPrimerRegion.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both);
+			int start = t.AlleleSpecificPositionMapper(reversePCRPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			reversePCRPrimerRegion.Start = start;
-			reversePCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both) - start;
+			reversePCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapForwardSequencingPrimerRegion(Template t, Region forwardSequencingPrimerRegion)
 		{
 			int backupLength = forwardSequencingPrimerRegion.End;
 
-			int start = t.AlleleSpecificPositionMapper(forwardSequencingPrimerRegion.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both);
+			int start = t.AlleleSpecificPositionMapper(forwardSequencingPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			forwardSequencingPrimerRegion.Start = start;
-			forwardSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both) - start;
+			forwardSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapReverseSequencingPrimerRegion(Template t, Region reverseSequencingPrimerRegion)
 		{
 			int backupLength = reverseSequencingPrimerRegion.End;
 
-			int start = t.AlleleSpecificPositionMapper(reverseSequencingPrimerRegion.Start, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both);
+			int start = t.AlleleSpecificPositionMapper(reverseSequencingPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			reverseSequencingPrimerRegion.Start = start;
-			reverseSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Source, SequenceOutputNotation.Converted, IncludeAdjacent.Both) - start;
+			reverseSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		class NameSet

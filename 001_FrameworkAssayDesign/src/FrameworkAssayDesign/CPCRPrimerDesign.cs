@@ -4,6 +4,7 @@ using System.Xml;
 using System.Globalization;
 using Telvonix.SequenceFramework;
 using System.Windows.Forms;
+using Sequence = Telvonix.SequenceFramework.Sequence;
 
 namespace FrameworkAssayDesign
 {
@@ -155,30 +156,34 @@ namespace FrameworkAssayDesign
 
         /// <summary>
         /// The is the calculation algorithm for the primer melting temperature.
-        /// SantaLucia, Mathews or Overall average
+        /// Nearest neighbour, nearest neighbour with mismatches (SantaLucia), GC content or the 2+4 rule
         /// </summary>
         public string TmAlgorithm
         {
             set
             {
-                // Any string that matches none of the three names falls back to Ave. A null value
+                // Any string that matches none of the four names falls back to NearestNeighbor. A null value
                 // throws on the first Equals.
-                Sequence.MeltingTemperatureMethod newTmAlgo = Sequence.MeltingTemperatureMethod.Ave;
-                if( value.Equals( Sequence.MeltingTemperatureMethod.Ave.ToString() ) )
+                Sequence.MeltingTemperatureMethod newTmAlgo = Sequence.MeltingTemperatureMethod.NearestNeighbor;
+                if( value.Equals( Sequence.MeltingTemperatureMethod.NearestNeighbor.ToString() ) )
                 {
-                    newTmAlgo = Sequence.MeltingTemperatureMethod.Ave;
+                    newTmAlgo = Sequence.MeltingTemperatureMethod.NearestNeighbor;
                 }
-                else if( value.Equals( Sequence.MeltingTemperatureMethod.SantaLucia.ToString() ) )
+                else if( value.Equals( Sequence.MeltingTemperatureMethod.NearestNeighbor_MisMatch.ToString() ) )
                 {
-                    newTmAlgo = Sequence.MeltingTemperatureMethod.SantaLucia;
+                    newTmAlgo = Sequence.MeltingTemperatureMethod.NearestNeighbor_MisMatch;
                 }
-                else if( value.Equals( Sequence.MeltingTemperatureMethod.Mathews.ToString() ) )
+                else if( value.Equals( Sequence.MeltingTemperatureMethod.GCContent.ToString() ) )
                 {
-                    newTmAlgo = Sequence.MeltingTemperatureMethod.Mathews;
+                    newTmAlgo = Sequence.MeltingTemperatureMethod.GCContent;
+                }
+                else if( value.Equals( Sequence.MeltingTemperatureMethod.ATx2_GCx4.ToString() ) )
+                {
+                    newTmAlgo = Sequence.MeltingTemperatureMethod.ATx2_GCx4;
                 }
 
                 // Stores the enum name rather than the raw input, so the XML always holds one of
-                // the three recognised names.
+                // the four names MeltingTemperatureAnalysis reads.
                 primerCandidateGenerator
                     .SelectSingleNode( "MeltingTemperatureAnalysis/MethodParameters/Algorithm/Selected" )
                     .InnerText = newTmAlgo.ToString();

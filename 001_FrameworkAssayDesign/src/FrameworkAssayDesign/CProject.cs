@@ -60,7 +60,7 @@ namespace FrameworkAssayDesign
 
         public CAssay AddNewAssay()
         {
-            return this.AddNewAssay(AssayType.DNAMETHYLATION);
+            return this.AddNewAssay(AssayType.CPG);
         }
 
         public CAssay AddNewAssay(AssayType type)
@@ -176,7 +176,7 @@ namespace FrameworkAssayDesign
         }
 
         /// <summary>
-        /// Takes the last backslash-separated segment up to its first dot, so "C:\data\run.v2.xml"
+        /// Takes the last backslash- or slash-separated segment up to its first dot, so "C:\data\run.v2.xml"
         /// gives "run".
         /// </summary>
         private string PathToName()
@@ -184,7 +184,7 @@ namespace FrameworkAssayDesign
             string name;
             if (this.path != null)
             {
-                string[] temp = this.path.Split(new char[] { '\\' });
+                string[] temp = this.path.Split(new char[] { '\\', '/' });
                 string[] temp2 = temp[temp.Length - 1].Split(new char[] { '.' });
                 name = temp2[0];
             }

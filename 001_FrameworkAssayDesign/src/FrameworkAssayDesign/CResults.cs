@@ -4,7 +4,6 @@ using System.Xml;
 using System.Globalization;
 using System.IO;
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.SequenceFramework.Dna;
 using Telvonix.SequenceFramework.Exceptions;
 using Telvonix.SequenceFramework.Sequence;
 using Telvonix.SequenceFramework.Interfaces;

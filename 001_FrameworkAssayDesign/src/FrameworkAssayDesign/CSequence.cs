@@ -114,7 +114,7 @@ namespace FrameworkAssayDesign
                 try
                 {
                     template.InsertSubsequence(edit.Representation, edit.Start,
-                        edit.Length, SequenceOutputNotation.IUPAC);
+                        edit.Length, SequenceOutputNotation.AsTyped);
                 }
                 catch (Exception exc)
                 {
@@ -165,7 +165,7 @@ namespace FrameworkAssayDesign
                 throw new PyroException("Could not parse polymorphism", exc);
             }
 
-            List<Subsequence> subSequences = template.InsertSubsequence(poly, position, 0, SequenceOutputNotation.X);
+            List<Subsequence> subSequences = template.InsertSubsequence(poly, position, 0, SequenceOutputNotation.PreferredAllele);
             foreach (Subsequence subSequence in subSequences)
             {
                 // Only the first inserted subsequence whose text equals the input gets the name;
@@ -192,7 +192,7 @@ namespace FrameworkAssayDesign
         {
             // Removal works on the representation position and length, while the regions are
             // shifted by the preferred allele length on the preferred sequence.
-            template.InsertSubsequence(String.Empty, poly.PosInRepresentation, poly.Representation.Length, SequenceOutputNotation.IUPAC);
+            template.InsertSubsequence(String.Empty, poly.PosInRepresentation, poly.Representation.Length, SequenceOutputNotation.AsTyped);
             AdjustRegions(poly.Position, poly.PreferredAllele.Length, String.Empty);
             SetPolymorphisms();
             if (SequenceChanged != null)

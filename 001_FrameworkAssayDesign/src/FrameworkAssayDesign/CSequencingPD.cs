@@ -5,7 +5,6 @@ namespace FrameworkAssayDesign
 	using System.Xml.Schema;
 	using System.Xml.XPath;
 	using Telvonix.SequenceFramework.Exceptions;
-	using Telvonix.SequenceFramework.Processes.SequenceAnalysis;
 	using System.Globalization;
 
 	/// <summary>

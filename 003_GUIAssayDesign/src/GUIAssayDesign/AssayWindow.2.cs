@@ -7,17 +7,9 @@ using System.Reflection;
 
 using Telvonix.SequenceFramework;
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.SequenceFramework.IO;
 using Telvonix.SequenceFramework.Sequence;
 using Telvonix.SequenceFramework.Exceptions;
-using Telvonix.Design;
-using Telvonix.PrimerAnalysis.Util;
-using Telvonix.PrimerAnalysis;
-using GenomicFramework;
-using PyroMarkAssayDesign.Properties;
-using PyroMarkAssayDesign.UI;
 using System.ComponentModel;
-using PrimerView;
 
 using Sellezo.PyroSmart.Exceptions;
 
@@ -189,16 +181,11 @@ namespace GUIAssayDesign
                         // Apply new assay type and if necessary update sequence and cpg mode
                         assay.ApplicationType = atype;
 
-                        // SNP-2A positions are not shown for Aperio.
-                        bool isNotAperio = atype != AssayType.Aperio;
-                        label4.Visible = isNotAperio;
-                        lblS2A.Visible = isNotAperio;
-
-                        if (atype == AssayType.CpG)
+                        if (atype == AssayType.CPG)
                         {
                             EnterCpGMode(true);
                         }
-                        else if (oldType == AssayType.CpG)
+                        else if (oldType == AssayType.CPG)
                         {
                             ExitCpGMode();
                         }      
@@ -206,15 +193,10 @@ namespace GUIAssayDesign
                         RefreshAssayBackground();
                         SingletonEventManager.Instance.MainWindowInstance.DefaultAssayType = assay.ApplicationType;
 			
-                        // Re-parsing is forced only when switching into or out of Aperio or CpG.
+                        // Re-parsing is forced only when switching into or out of CpG.
                         // Changes between other types keep the current parse.
-                        if (oldType == AssayType.Aperio && atype != AssayType.Aperio
-                            || oldType != AssayType.Aperio && atype == AssayType.Aperio) 
-                        {
-                            SetParseMode(true);
-                        } 
-                        else if (oldType == AssayType.CpG && atype != AssayType.CpG 
-                            || oldType != AssayType.CpG && atype == AssayType.CpG) 
+                        if (oldType == AssayType.CPG && atype != AssayType.CPG 
+                            || oldType != AssayType.CPG && atype == AssayType.CPG) 
                         {
                             SetParseMode(true);
                         } 
@@ -246,12 +228,7 @@ namespace GUIAssayDesign
         private void SetAssayType() 
         {
 
-            // SNP-2A positions are not shown for Aperio.
-            bool isAperio = assay.ApplicationType != AssayType.Aperio;
-            label4.Visible = isAperio;
-            lblS2A.Visible = isAperio;
-
-            if (assay.ApplicationType == AssayType.CpG)
+            if (assay.ApplicationType == AssayType.CPG)
             {
                 // CpG mode is entered with false here, while a user's type change passes true.
                 EnterCpGMode(false);
@@ -278,7 +255,7 @@ namespace GUIAssayDesign
                 //no sequence
                 SetEditMode();
 
-                if(assay.ApplicationType == AssayType.CpG)
+                if(assay.ApplicationType == AssayType.CPG)
                 {
                    ActivateOriginalTextEditTab();
                 }
@@ -644,7 +621,7 @@ namespace GUIAssayDesign
                 mnuRevertChangesSeparator.Visible = true;
                 mnuCut.Visible = true;
                 mnuCopy.Visible = true;
-                bool isCpGAssay = (assay.ApplicationType == AssayType.CpG);
+                bool isCpGAssay = (assay.ApplicationType == AssayType.CPG);
                 mnuCopyEnteredSequence.Visible = ! isCpGAssay ;
                 mnuCopyConvertedSequence.Visible = isCpGAssay;
                 mnuPaste.Visible = true;
@@ -824,7 +801,7 @@ namespace GUIAssayDesign
 
             Region region = CurrentStrandSelection;
             //Cut is only possible in Edit tab, not in cpg text tab.
-            return region.Length > 0 && (assay.ApplicationType != AssayType.CpG || tcSequence.SelectedTab != tpTextEdit);
+            return region.Length > 0 && (assay.ApplicationType != AssayType.CPG || tcSequence.SelectedTab != tpTextEdit);
         }
 
         private bool ShouldEnablePaste()
@@ -835,7 +812,7 @@ namespace GUIAssayDesign
             }
 
             //Paste is only possible in Edit tab, not in cpg text tab.
-            return assay.ApplicationType != AssayType.CpG || tcSequence.SelectedTab != tpTextEdit;
+            return assay.ApplicationType != AssayType.CPG || tcSequence.SelectedTab != tpTextEdit;
         }
 
         private bool ShouldEnableRevert()
@@ -872,7 +849,7 @@ namespace GUIAssayDesign
             pcrPrimer = false;
             pcrSequencingPrimer = false;
 
-            PrimerType primerType = PrimerType.NonSpecific;
+            PrimerType primerType = PrimerType.None;
 
             if (assay.Analyzing)
             {
@@ -893,26 +870,26 @@ namespace GUIAssayDesign
                 // in the forward or reverse PCR region.
                 if(IsUpstream(selEnd)) 
                 {
-                    primerType = PrimerType.PCRForwardPrimer;
+                    primerType = PrimerType.ForwardPCRPrimer;
                 }
                 else if(IsDownstream(selStart)) 
                 {
-                    primerType = PrimerType.PCRReversePrimer;
+                    primerType = PrimerType.ReversePCRPrimer;
                 }
                 else if (assay.Sequence.TargetRegion.IsEmpty) 
                 {
                     if(selStart >= assay.Sequence.ForwardPCRPrimerRegion.Start && selEnd <= assay.Sequence.ForwardPCRPrimerRegion.End) 
                     {
-                        primerType = PrimerType.PCRForwardPrimer;
+                        primerType = PrimerType.ForwardPCRPrimer;
                     } 
                     else if (selStart >= assay.Sequence.ReversePCRPrimerRegion.Start && selEnd <= assay.Sequence.ReversePCRPrimerRegion.End) 
                     {
-                        primerType = PrimerType.PCRReversePrimer;
+                        primerType = PrimerType.ReversePCRPrimer;
                     }
                 }
                 switch (primerType) 
                 {
-                    case PrimerType.PCRForwardPrimer:
+                    case PrimerType.ForwardPCRPrimer:
                         pcrPrimer = true;
                         // When no PCR primers are active, the selection may also become the
                         // sequencing primer. If no sequencing primer exists either, both biotin
@@ -929,12 +906,12 @@ namespace GUIAssayDesign
                         // The sequencing primer must be on the strand opposite the biotinylated
                         // primer. So with the reverse primer biotinylated, a forward selection may
                         // be the non-biotin primer or the sequencing primer.
-                        if (assay.BiotinylatedPrimer == PrimerType.PCRReversePrimer)
+                        if (assay.BiotinylatedPrimer == PrimerType.ReversePCRPrimer)
                         {
                             pcrNoBiotinPrimer = true;
                             pcrSequencingPrimer = true;
                         }
-                        else if (assay.BiotinylatedPrimer == PrimerType.PCRForwardPrimer)
+                        else if (assay.BiotinylatedPrimer == PrimerType.ForwardPCRPrimer)
                         {
                             pcrBiotinPrimer = true;
                         }
@@ -955,7 +932,7 @@ namespace GUIAssayDesign
                             pcrPrimer = false;
                         }
                         break;
-                    case PrimerType.PCRReversePrimer:
+                    case PrimerType.ReversePCRPrimer:
                         pcrPrimer = true;
                         if(assay.ActiveFwdPCRPrimer == null && assay.ActiveRevPCRPrimer == null)
                         {
@@ -967,12 +944,12 @@ namespace GUIAssayDesign
 
                             }
                         }
-                        if (assay.BiotinylatedPrimer == PrimerType.PCRForwardPrimer)
+                        if (assay.BiotinylatedPrimer == PrimerType.ForwardPCRPrimer)
                         {
                             pcrNoBiotinPrimer = true;
                             pcrSequencingPrimer = true;
                         }
-                        else if (assay.BiotinylatedPrimer == PrimerType.PCRReversePrimer)
+                        else if (assay.BiotinylatedPrimer == PrimerType.ReversePCRPrimer)
                         {
                             pcrBiotinPrimer = true;
                         }

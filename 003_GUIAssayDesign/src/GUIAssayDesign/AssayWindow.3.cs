@@ -58,7 +58,7 @@ namespace GUIAssayDesign {
                     // to positions in the parsed template.
                     SetParseMode(false);
                     SetRegions(SequenceRegion.ForwardPCRRegion);
-                    primerView.PrimerRegionState = PrimerRegionState.MissActivePrimerRegion;
+                    primerView.PrimerRegionState = PrimerRegionState.ForcedVisible;
                     // Setting a PCR region also turns on PCR region display.
                     assay.PCRRegionsChecked = true;
                     assay.RemoveAnalysisResultFromActivePrimers(false);
@@ -82,7 +82,7 @@ namespace GUIAssayDesign {
                 if (ClearAnalysisResults("Assay results will be lost if region is changed  \nDo you want to proceed?", false, false)) {
                     SetParseMode(false);
                     SetRegions(SequenceRegion.ReversePCRRegion);
-                    primerView.PrimerRegionState = PrimerRegionState.MissActivePrimerRegion;
+                    primerView.PrimerRegionState = PrimerRegionState.ForcedVisible;
                     assay.PCRRegionsChecked = true;
                     assay.RemoveAnalysisResultFromActivePrimers(false);
                     assay.ReAnalyzeActivePrimerSet();
@@ -117,15 +117,15 @@ namespace GUIAssayDesign {
         private void mnDelete_Click(object sender, System.EventArgs e) {
             try {
                 switch (activeMouseTarget) {
-                    case MouseTarget.FwdPrimer: {
+                    case MouseTarget.ForwardPCRPrimer: {
                         assay.SetActiveFwdPCRPrimer(null);
                         break;
                     }
-                    case MouseTarget.RevPrimer: {
+                    case MouseTarget.ReversePCRPrimer: {
                         assay.SetActiveRevPCRPrimer(null);
                         break;
                     }
-                    case MouseTarget.SeqPrimer: {
+                    case MouseTarget.SequencingPrimer: {
                         assay.SetActiveSequencingPrimer(null);
                         break;
                     }
@@ -166,8 +166,8 @@ namespace GUIAssayDesign {
             // Selections are kept in Preferred notation while the text shown here is in Missmatch
             // notation, so both ends are mapped separately; the copied length is the mapped end
             // minus the mapped start, which may differ from the original length.
-            int s = t.PositionMapper(start, SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch);
-            int e = t.PositionMapper(start + length,SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch);
+            int s = t.PositionMapper(start, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
+            int e = t.PositionMapper(start + length,SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
 
             return orig.Substring(s, e - s);
         }
@@ -176,7 +176,7 @@ namespace GUIAssayDesign {
             string sq = "";
             // For CpG assays with original text present, the copy is taken from the
             // original-sequence editor; otherwise it comes from the current strand.
-            if (assay.ApplicationType == AssayType.CpG && seqEdOriginalSequence.SequenceEdit.Text != "") {
+            if (assay.ApplicationType == AssayType.CPG && seqEdOriginalSequence.SequenceEdit.Text != "") {
                 // Main tab is visible so we need to copy from the original sequence
                 if (mode == Mode.Edit) {
                     sq = seqEdOriginalSequence.SequenceEdit.SelectedText;
@@ -291,8 +291,8 @@ namespace GUIAssayDesign {
         {
             try
             {
-                if (ad != null)
-                    ad(this, System.EventArgs.Empty);
+                if (PrimerViewGotFocus != null)
+                    PrimerViewGotFocus(this, System.EventArgs.Empty);
             }
             catch{}
         }
@@ -301,8 +301,8 @@ namespace GUIAssayDesign {
         {
             try
             {
-                if (ae != null)
-                    ae(this, System.EventArgs.Empty);
+                if (PrimerViewLostFocus != null)
+                    PrimerViewLostFocus(this, System.EventArgs.Empty);
             }
             catch{}
         }
@@ -459,7 +459,7 @@ namespace GUIAssayDesign {
             // CpG assays parse the original-sequence editor and return early when already in parse
             // mode; other assay types go through SetSequenceFromTextEdit, which can force a
             // reparse of the stored representation.
-            if (assay.ApplicationType == AssayType.CpG) {
+            if (assay.ApplicationType == AssayType.CPG) {
                 if (mode == Mode.Parse) return true;
 
                 try {
@@ -511,11 +511,11 @@ namespace GUIAssayDesign {
                     if (prevMode == Mode.Parse) {
                         int prevStart = start;
                         int len = end;
-                        start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch);
-                        end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch) - start;
+                        start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
+                        end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
                     }
 
-                    sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.Missmatch;
+                    sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
 
                     // A mapped selection that runs past the text falls back to a caret at its
                     // start, or to a caret at the end of the text when the start itself is out of
@@ -537,13 +537,13 @@ namespace GUIAssayDesign {
                         int prevStart = start;
                         int len = end;
                         if (seqEdOriginalSequence.SequenceEdit.Template != null) {
-                            start = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart, SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch);
-                            end = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart + len, SequenceOutputNotation.Preferred, SequenceOutputNotation.Missmatch) - start;
+                            start = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
+                            end = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
                         }
                     }
 
-                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.Missmatch;
-                    seqEdOriginalCompSequence.SequenceEdit.Notation = SequenceOutputNotation.Missmatch;
+                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
+                    seqEdOriginalCompSequence.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
 
                     if (start + end <= seqEdOriginalSequence.SequenceEdit.Text.Length && start >= 0 && end >= 0) {
                         seqEdOriginalSequence.SequenceEdit.Select(start, end);
@@ -572,11 +572,11 @@ namespace GUIAssayDesign {
                         if (prevMode == Mode.Edit) {
                             int prevStart = start;
                             int len = end;
-                            start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.Missmatch, SequenceOutputNotation.Preferred);
-                            end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.Missmatch, SequenceOutputNotation.Preferred) - start;
+                            start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - start;
                         }
 
-                        sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.Preferred;
+                        sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
 
                         if (start + end <= sequenceEditor.SequenceEdit.Text.Length) {
                             sequenceEditor.SequenceEdit.Select(start, end);
@@ -591,16 +591,16 @@ namespace GUIAssayDesign {
                 }
 
                 if (parsedOriginalSequence != null) {
-                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.Preferred;
+                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
                     seqEdOriginalSequence.SequenceEdit.TransferPolymorphismInfo(parsedOriginalSequence);
                     seqEdOriginalSequence.SetSequence(parsedOriginalSequence);
-                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.Preferred;
+                    seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
                     UpdateOriginalTextEditSelection();
 
                     // The complement editor is reparsed from its own text; a parse error here is
                     // not shown to the user.
                     seqEdOriginalCompSequence.SetSequence(ParseSequence(seqEdOriginalCompSequence.SequenceEdit.Text, out System.Exception error));
-                    seqEdOriginalCompSequence.SequenceEdit.Notation = SequenceOutputNotation.Preferred;
+                    seqEdOriginalCompSequence.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
                 }
             } finally {
                 isSettingSelection--;
@@ -659,9 +659,10 @@ namespace GUIAssayDesign {
                     Navigate(Application.UserAppDataPath + @"\info.html");
 
                     // Pumps the message loop until the browser has loaded a document with a body,
-                    // since the transformed HTML is written into that body; with no body this loop
-                    // never ends.
-                    while (document == null || document.Body == null) {
+                    // since the transformed HTML is written into that body; a browser without an
+                    // engine never loads one, so the wait gives up after three seconds.
+                    DateTime giveUp = DateTime.Now.AddSeconds(3);
+                    while ((document == null || document.Body == null) && DateTime.Now < giveUp) {
                         Application.DoEvents();
                         // minor potential problem here:
                         // document == null || document.Body == null => four possible cases. May not always be true.
@@ -810,14 +811,14 @@ namespace GUIAssayDesign {
                     // The text is loaded in edit mode and then parsed, so that switching to parse
                     // mode builds the template from the new text.
                     SetEditMode();
-                    if (assay.ApplicationType == AssayType.CpG) {
+                    if (assay.ApplicationType == AssayType.CPG) {
                         seqEdOriginalSequence.SequenceEdit.SetInitialText(seq);
                         ActivateOriginalTextEditTab();
                     } else {
                         sequenceEditor.SequenceEdit.SetInitialText(seq);
                     }
                     SetParseMode(false);
-                    if (assay.ApplicationType == AssayType.CpG) {
+                    if (assay.ApplicationType == AssayType.CPG) {
                         SetCpGSequence();
                     }
                 }
@@ -861,7 +862,7 @@ namespace GUIAssayDesign {
 
                 // CpG assays always reparse the original sequence and rebuild the CpG sequence.
                 // Then, if the window is still not in parse mode, it parses again.
-                if (assay.ApplicationType == AssayType.CpG) {
+                if (assay.ApplicationType == AssayType.CPG) {
                     if (!SetParseMode(false)) {
                         invalid = "Something went wrong when interpreting the original sequence.";
                     }

@@ -12,6 +12,10 @@ namespace GUIAssayDesign
 {
     public partial class AssayWindow : System.Windows.Forms.Form
     {
+        private EventHandler af;
+        private PrimerViewControl.PolymorphismClickDelegate ag;
+        private EventHandler<CurrentEditorChangedEventArgs> ah;
+
         public event EventHandler VisibleRegionChanged
         {
             add { af += value; }
@@ -290,7 +294,7 @@ namespace GUIAssayDesign
                 string caption;
                 switch ( this.AssayObject.ApplicationType )
                 {
-                    case Telvonix.SequenceFramework.Analysis.AssayType.BisulfiteBlind:
+                    case Telvonix.SequenceFramework.Analysis.AssayType.CPG:
                         caption = "Please switch to Graphic View or Converted Sequence tab to mark a region";
                         break;
                     default:
@@ -405,19 +409,19 @@ namespace GUIAssayDesign
 
 
 		/// <summary>
-		/// Primer pair results are always cleared. The flags add target results and unlocked primer
-		/// candidates. Returns false when the assay declines, for instance when the user cancels.
+		/// Analysis results are always cleared. The flags add the active primer set and the unlocked
+		/// primers. Returns false when the assay declines, for instance when the user cancels.
 		/// </summary>
 		public bool ClearAnalysisResults(string message, bool forceRemovalOfActivePrimerSet, bool clearUnlockedPrimers)
         {
-            CAssay.WhatToClear clear = CAssay.WhatToClear.PrimerPairResults;
+            CAssay.WhatToClear clear = CAssay.WhatToClear.AnalysisResults;
             if (forceRemovalOfActivePrimerSet)
             {
-                clear |= CAssay.WhatToClear.TargetResults;
+                clear |= CAssay.WhatToClear.ActivePrimerSet;
             }
             if (clearUnlockedPrimers)
             {
-                clear |= CAssay.WhatToClear.PrimerCandidates;
+                clear |= CAssay.WhatToClear.UnlockedPrimers;
             }
 
             bool result = assay.ClearAnalysisResults(message, clear);
@@ -490,7 +494,7 @@ namespace GUIAssayDesign
 					// The PCR primer on the opposite strand to the sequencing primer is marked as
 					// the labelled one: reverse for a forward sequencing primer, forward for a
 					// reverse one.
-					assay.BiotinylatedPrimer = PrimerType.ReversePCR;
+					assay.BiotinylatedPrimer = PrimerType.ReversePCRPrimer;
 				}
 				else if (IsDownstream(primerView.SelectionStart))
 				{
@@ -507,7 +511,7 @@ namespace GUIAssayDesign
                         assay.ActiveSeqPrimerLocked = true;
 					}				
 
-					assay.BiotinylatedPrimer = PrimerType.ForwardPCR;
+					assay.BiotinylatedPrimer = PrimerType.ForwardPCRPrimer;
 					
 				}
 				else
@@ -538,31 +542,31 @@ namespace GUIAssayDesign
 				seqPrimerLength = endPosition - seqPrimerStart;
 			}
 			
-			PrimerType primerType = PrimerType.Unknown;
+			PrimerType primerType = PrimerType.None;
 
 			if (IsUpstream(endPosition))
 			{
-				primerType = PrimerType.ForwardPCR;
+				primerType = PrimerType.ForwardPCRPrimer;
 			}
 			else if (IsDownstream(seqPrimerStart))
 			{
-				primerType = PrimerType.ReversePCR;
+				primerType = PrimerType.ReversePCRPrimer;
 			}
 			else if ( assay.Sequence.TargetRegion.IsEmpty )
 			{
 				if ( seqPrimerStart >= assay.Sequence.ForwardPCRPrimerRegion.Start && endPosition <= assay.Sequence.ForwardPCRPrimerRegion.End )
 				{
-					primerType = PrimerType.ForwardPCR;
+					primerType = PrimerType.ForwardPCRPrimer;
 				}
 				else if ( seqPrimerStart >= assay.Sequence.ReversePCRPrimerRegion.Start && endPosition <= assay.Sequence.ReversePCRPrimerRegion.End )
 				{
-					primerType = PrimerType.ReversePCR;
+					primerType = PrimerType.ReversePCRPrimer;
 				}
 			}
 
 			switch (primerType)
 			{
-				case PrimerType.ForwardPCR:
+				case PrimerType.ForwardPCRPrimer:
 
 					try
 					{
@@ -580,11 +584,11 @@ namespace GUIAssayDesign
 						// primer, so the other strand's label is kept.
 						if (biotin)
 						{
-							assay.BiotinylatedPrimer = PrimerType.ForwardPCR;
+							assay.BiotinylatedPrimer = PrimerType.ForwardPCRPrimer;
 						}
-						else if (!biotin && assay.BiotinylatedPrimer == PrimerType.ForwardPCR)
+						else if (!biotin && assay.BiotinylatedPrimer == PrimerType.ForwardPCRPrimer)
 						{
-							assay.BiotinylatedPrimer = PrimerType.Unknown;
+							assay.BiotinylatedPrimer = PrimerType.None;
 						}
 					}
 					catch(Exception e)
@@ -594,7 +598,7 @@ namespace GUIAssayDesign
 
 					break;
 				
-				case PrimerType.ReversePCR:
+				case PrimerType.ReversePCRPrimer:
 					try
 					{
 					    string bases = PrimerCandidateGenerator.ConvertSNPToBase(assay.Sequence.TemplateSequence.ReversePrimerSequence(endPosition, seqPrimerLength, ref pp));
@@ -609,11 +613,11 @@ namespace GUIAssayDesign
 
 						if (biotin)
 						{
-							assay.BiotinylatedPrimer = PrimerType.ReversePCR;
+							assay.BiotinylatedPrimer = PrimerType.ReversePCRPrimer;
 						}
-						else if (!biotin && assay.BiotinylatedPrimer == PrimerType.ReversePCR)
+						else if (!biotin && assay.BiotinylatedPrimer == PrimerType.ReversePCRPrimer)
 						{
-							assay.BiotinylatedPrimer = PrimerType.Unknown;
+							assay.BiotinylatedPrimer = PrimerType.None;
 						}
 					}
 					catch(Exception e)
@@ -640,7 +644,7 @@ namespace GUIAssayDesign
                 sequenceTitle = assay.AssayName;
             }
 
-            string applicationType = (AssayObject.ApplicationType == Telvonix.SequenceFramework.Analysis.AssayType.SNP) ? "SNP" : AssayObject.ApplicationType.ToString();
+            string applicationType = (AssayObject.ApplicationType == Telvonix.SequenceFramework.Analysis.AssayType.Genotyping) ? "SNP" : AssayObject.ApplicationType.ToString();
 
             this.Text = string.Format("{0} ({1})", sequenceTitle, applicationType);
         }
@@ -741,7 +745,7 @@ namespace GUIAssayDesign
         {
             parsedSequence = sequence.Preferred;
             representationSequence = sequence.Representation;
-            if (mode == Mode.parseSequences) // Sets the picture on the Parse Sequences button according to whether or not the sequence has been parsed.
+            if (mode == Mode.Parse) // Sets the picture on the Parse Sequences button according to whether or not the sequence has been parsed.
             {
                 setParseAppearance();
             }
@@ -919,7 +923,7 @@ namespace GUIAssayDesign
 	       	    this.mnuViewPCRRegions.Checked = this.assay.PCRRegionsChecked;
                 if (mnuViewPCRRegions.Checked)
                 {
-                    primerView.PrimerRegionState = PrimerRegionState.Display;
+                    primerView.PrimerRegionState = PrimerRegionState.Visible;
                 }
                 else
                 {

@@ -7,13 +7,10 @@ using System.Globalization;
 
 using System.Xml.Xsl;
 
-using Telvonix.Util;
 using Telvonix.Gui.Controls;
 
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.SequenceFramework.Error;
 using Telvonix.SequenceFramework.Sequence;
-using Telvonix.SequenceFramework.Options;
 using Sequence=Telvonix.SequenceFramework.Sequence.Sequence;
 using Telvonix.SequenceFramework.Exceptions;
 
@@ -180,9 +177,9 @@ namespace GUIAssayDesign
                     if (ps.SequencingPrimer == null)
                     {
                         if (ps.BiotinylatedPrimer == ps.PCRPrimers.ForwardPrimer)
-                            this.primerView.BiotinylatedPrimer = PrimerType.FORWARD_PCR;
+                            this.primerView.BiotinylatedPrimer = PrimerType.ForwardPCRPrimer;
                         else if (ps.BiotinylatedPrimer == ps.PCRPrimers.ReversePrimer)
-                            this.primerView.BiotinylatedPrimer = PrimerType.REVERSE_PCR;
+                            this.primerView.BiotinylatedPrimer = PrimerType.ReversePCRPrimer;
                     }
 
                     try
@@ -229,9 +226,9 @@ namespace GUIAssayDesign
             try
             {
                 // Editing the sequence invalidates everything derived from it, so the user must
-                // confirm clearing results, clinical results, primers and sequence; declining
+                // confirm clearing results, primers and regions; declining
                 // marks the event handled, which cancels the edit.
-                if (assay.ClearAnalysisResults("Regions, primers and assay results will be lost if sequence is edited. \nDo you want to proceed?", CAssay.WhatToClear.AnalysisResults | CAssay.WhatToClear.ClinicalTestResults | CAssay.WhatToClear.Primers | CAssay.WhatToClear.Sequence))
+                if (assay.ClearAnalysisResults("Regions, primers and assay results will be lost if sequence is edited. \nDo you want to proceed?", CAssay.WhatToClear.AnalysisResults | CAssay.WhatToClear.ActivePrimerSet | CAssay.WhatToClear.AllRegions))
                 {
                     SetEditMode();
                 }
@@ -250,7 +247,7 @@ namespace GUIAssayDesign
         {
             // A bisulfite-converted sequence is derived from the original, so any edit is refused
             // here before the clearing dialog is ever shown.
-            if ( assay.ApplicationType ==  AssayType.ALU)
+            if ( assay.ApplicationType ==  AssayType.CPG)
             {
                 MessageBox.Show(this, "Bisulfite-converted sequence can not be edited.", POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 e.Handled = true;
@@ -266,11 +263,11 @@ namespace GUIAssayDesign
 
         private void OnTextBoxReturn(object s, EventArgs e)
         {
-            if (assay.ApplicationType ==  AssayType.ALU)
+            if (assay.ApplicationType ==  AssayType.CPG)
                 return;
 
             FeedBackEventArgs ea = (FeedBackEventArgs)e;            
-            if (mode==Mode.View)
+            if (mode==Mode.Parse)
             {
                 HandleClearOnTextChangeEvenet(ea);
             }
@@ -285,7 +282,7 @@ namespace GUIAssayDesign
             // The previous tooltip is disposed on every mouse move so only the polymorphism or
             // control point under the cursor keeps a tip.
             ttPoly.Dispose();
-            if (e != null && mode == Mode.View && e is MouseIdxEventArgs)
+            if (e != null && mode == Mode.Parse && e is MouseIdxEventArgs)
             {
                 String tip;
                 int pos = ((MouseIdxEventArgs)e).Index;
@@ -307,12 +304,12 @@ namespace GUIAssayDesign
                         this.ttPoly.InitialDelay = EMSIZE;
 
                         //num base of poly wrt. template
-                        t0 = sequenceEditor.SequenceEdit.MapPosition(p.Position, SequenceOutputNotation.Conventional) + 1;
+                        t0 = sequenceEditor.SequenceEdit.MapPosition(p.Position, SequenceOutputNotation.PreferredAllele) + 1;
 
                         // num base  wrt offset
                         t0 += int.Parse(AssayObject.AlignOffset);
 
-                        if (p.Polymorphism.Type == SubsequenceType.SPACER)
+                        if (p.Polymorphism.Type == SubsequenceType.Unknown)
                         {
                             tip = String.Format("{0}: NNN..NN\nPosition: {1}\nLength: {2}", p.Name, t0, p.Polymorphism.Length);
                         }
@@ -361,7 +358,7 @@ namespace GUIAssayDesign
                 SequenceEditControl tbSender = o as SequenceEditControl;
                 // Selection is only restored in view mode, so it does not fight the caret while
                 // the user is typing.
-                if (mode == Mode.View) // don't restore when user makes an edit
+                if (mode == Mode.Parse) // don't restore when user makes an edit
                     AdjustTextEditSelection();
 
                 SetSelection(tbSender.SelectionStart, tbSender.SelectionLength, tbSender);
@@ -388,7 +385,7 @@ namespace GUIAssayDesign
         {
             try
             {
-                if (mode!=Mode.View)
+                if (mode!=Mode.Parse)
                 {
                     SetParseMode(false);
                 }
@@ -404,7 +401,7 @@ namespace GUIAssayDesign
             // original-sequence editor also regenerates the converted CpG sequence from it.
             try
             {
-                if (mode!=Mode.View)
+                if (mode!=Mode.Parse)
                 {
                     SetParseMode(false);
                     SetCpGSequence();
@@ -904,7 +901,7 @@ namespace GUIAssayDesign
 
         private void SetCpGSequenceIndicators(CAssay.CpGSequence type)
         {
-            if (type == CAssay.CpGSequence.Lower)
+            if (type == CAssay.CpGSequence.ConvertedLower)
             {
                 selectLowerChkBox.Checked = true;
                 selectUpperChkBox.Checked = false;

@@ -5,20 +5,12 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 using Telvonix.Gui.Controls;
-using Telvonix.SequenceFramework.Primers;
-using Telvonix.Gui.Util;
 using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Sequence;
 using FrameworkAssayDesign;
 
-using Telvonix.GUI.UserPromptDialogs;
-using Telvonix.Gui.DocumentGenerator;
 
-using Telvonix.PrimerView.Controller;
-using Telvonix.PrimerView.PrimerLayoutModel;
-using Telvonix.PrimerView.DNASequenceModel;
 
-using Telvonix.Panel;
 #pragma warning disable 108
 
 namespace GUIAssayDesign
@@ -152,8 +144,8 @@ namespace GUIAssayDesign
                     // A new Template is built from the current text because in edit mode the text
                     // may differ from the parsed assay sequence.
                     Template tmp = new Template(seqEdOriginalSequence.SequenceEdit.Text);
-                    selStart = tmp.PositionMapper(mainSelectionStart,SequenceOutputNotation.EmbossOutput,SequenceOutputNotation.SeqEdOutput);
-                    selLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength,SequenceOutputNotation.EmbossOutput, SequenceOutputNotation.SeqEdOutput) - selStart;
+                    selStart = tmp.PositionMapper(mainSelectionStart,SequenceOutputNotation.PreferredAllele,SequenceOutputNotation.AsTyped);
+                    selLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength,SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - selStart;
                 }
                 catch
                 {
@@ -171,8 +163,8 @@ namespace GUIAssayDesign
             if (mode == Mode.Edit)
             {
                 //this psedo sequence is in active notation though, we now need it converted to seqEd
-                selStart= assay.Sequence.TemplateSequence.PositionMapper(mainSelectionStart, SequenceOutputNotation.EmbossOutput, SequenceOutputNotation.SeqEdOutput);                
-                selLength = assay.Sequence.TemplateSequence.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.EmbossOutput, SequenceOutputNotation.SeqEdOutput) - selStart;
+                selStart= assay.Sequence.TemplateSequence.PositionMapper(mainSelectionStart, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);                
+                selLength = assay.Sequence.TemplateSequence.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - selStart;
             }
 
             if (selectLowerChkBox.Checked)
@@ -249,11 +241,11 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp = sequenceEditor.SequenceEdit.Template;
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput);
+                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
                             // The end is mapped separately and the length taken as the difference,
                             // because display characters between start and end can make the
                             // lengths differ in the two notations.
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput) - embossStart;
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
                             // The start is overwritten only after the end is mapped, since the end
                             // is computed from the old seqEd start.
                             mainSelectionStart = embossStart;
@@ -306,8 +298,8 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp=new Template(box.Text);
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput);
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput) - embossStart;
+                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
                             mainSelectionStart = embossStart;
                         }
                         catch
@@ -348,8 +340,8 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp = seqEdOriginalCompSequence.SequenceEdit.Template;
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput);
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.SeqEdOutput, SequenceOutputNotation.EmbossOutput) - embossStart;
+                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
                             mainSelectionStart = embossStart;
                         }
                         catch
@@ -585,9 +577,9 @@ namespace GUIAssayDesign
         {
             string seq = seqEdOriginalSequence.SequenceEdit.Template.Representation;
 
-            CAssay.CpGSequence selected = CAssay.CpGSequence.isUpper;
+            CAssay.CpGSequence selected = CAssay.CpGSequence.ConvertedUpper;
             if (selectLowerChkBox.Checked)
-                selected = CAssay.CpGSequence.isLower;
+                selected = CAssay.CpGSequence.ConvertedLower;
 
             //If a new sequence has been entered... check for bisulfite conversion
             if ((assay.Sequence.Representation == "") ||
@@ -641,12 +633,12 @@ namespace GUIAssayDesign
                     // The upper strand is transformed as is; the lower strand is reverse
                     // complemented first, and the stored strand choice follows the one used.
                     firstPri = CSequence.CpGTransform(assay.CpGOriginalSequence.IUPACRepresentation);
-                    assay.CpGCurrentSequence = CAssay.CpGSequence.isUpper;
+                    assay.CpGCurrentSequence = CAssay.CpGSequence.ConvertedUpper;
                 }
                 else
                 {
                     firstPri = CSequence.CpGTransform(Sequence.GetReverseComplementarySequence(assay.CpGOriginalSequence.IUPACRepresentation));
-                    assay.CpGCurrentSequence = CAssay.CpGSequence.isLower;
+                    assay.CpGCurrentSequence = CAssay.CpGSequence.ConvertedLower;
                 }
 
                 //We don't want changes in one tab to be reflected in the other tab
@@ -656,7 +648,7 @@ namespace GUIAssayDesign
                     assay.Sequence.SetSequence(firstPri);
                     // The flag tells the copy to mirror polymorphism positions when the lower
                     // strand was transformed.
-                    assay.Sequence.CopyPolymorphisms(assay.CpGOriginalSequence, assay.CpGCurrentSequence == CAssay.CpGSequence.isLower);
+                    assay.Sequence.CopyPolymorphisms(assay.CpGOriginalSequence, assay.CpGCurrentSequence == CAssay.CpGSequence.ConvertedLower);
                     HiglightBisulfiteControlsInConvertedEditor();
                 }
                 finally
@@ -674,10 +666,10 @@ namespace GUIAssayDesign
             representationOriginalSequence = "";
 
             // Only the upper strand is allowed for an already converted sequence.
-            assay.CpGCurrentSequence = CAssay.CpGSequence.isUpper;
-            SetCpGSequenceIndicators(CAssay.CpGSequence.isUpper);
+            assay.CpGCurrentSequence = CAssay.CpGSequence.ConvertedUpper;
+            SetCpGSequenceIndicators(CAssay.CpGSequence.ConvertedUpper);
 
-            sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.EmbossOutput;
+            sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
             // The entered text is read before the original editors are cleared in the next lines.
             assay.Sequence.SetSequence(seqEdOriginalSequence.SequenceEdit.Template.Representation);
             seqEdOriginalSequence.SetSequence(new Template());
@@ -693,7 +685,7 @@ namespace GUIAssayDesign
 
             if (ClearAnalysisResults("Primers and assay results will be lost if upper sequence is chosen. \nDo you want to proceed?", true, true))
             {
-                SetCpGSequenceIndicators(CAssay.CpGSequence.isUpper);
+                SetCpGSequenceIndicators(CAssay.CpGSequence.ConvertedUpper);
             }
         }
 
@@ -734,7 +726,7 @@ namespace GUIAssayDesign
 
             if (ClearAnalysisResults("Primers and assay results will be lost if lower sequence is chosen. \nDo you want to proceed?", true, true))
             {
-                SetCpGSequenceIndicators(CAssay.CpGSequence.isLower);
+                SetCpGSequenceIndicators(CAssay.CpGSequence.ConvertedLower);
             }
 
         }

@@ -496,7 +496,7 @@ namespace GUIAssayDesign {
             // 
             this.primerView.AutoScroll = true;
             this.primerView.BiotinImage = ((System.Drawing.Image)(resources.GetObject("primerView.BiotinImage")));
-            this.primerView.BiotinylatedPrimer = Telvonix.SequenceFramework.Sequence.PrimerType.BioPrimer;
+            this.primerView.BiotinylatedPrimer = Telvonix.SequenceFramework.Sequence.PrimerType.None;
             this.primerView.ContextMenu = this.cmAssayMenu;
             this.primerView.Dock = System.Windows.Forms.DockStyle.Top;
             this.primerView.Font = new System.Drawing.Font(BASEFONT, 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
@@ -509,10 +509,10 @@ namespace GUIAssayDesign {
             this.primerView.Location = new System.Drawing.Point(0, 0);
             this.primerView.MeltingTemperatureAnalysis = null;
             this.primerView.MeltingTemperatureGraph = false;
-            this.primerView.MeltingTemperatureMethod = Telvonix.SequenceFramework.Sequence.MeltingTemperatureMethod.BreslauerEtAl;
+            this.primerView.MeltingTemperatureMethod = Telvonix.SequenceFramework.Sequence.MeltingTemperatureMethod.NearestNeighbor;
             this.primerView.MeltingTemperaturePrimerLength = 20;
             this.primerView.Name = "primerView";
-            this.primerView.PrimerRegionState = Telvonix.Gui.Controls.PrimerRegionState.Normal;
+            this.primerView.PrimerRegionState = Telvonix.Gui.Controls.PrimerRegionState.Visible;
             this.primerView.RegionOfInterestLength = 0;
             this.primerView.RegionOfInterestStart = 0;
             this.primerView.ReversePCRPrimer = null;

@@ -12,7 +12,6 @@ using Telvonix.SequenceFramework.Sequence;
 using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Exceptions;
 using Telvonix.Gui.Controls;
-using Telvonix.Gui.Graph;
 using Telvonix.SequenceFramework;
 
 namespace GUIAssayDesign
@@ -299,9 +298,9 @@ namespace GUIAssayDesign
                 // the bar by one.
                 prgAnalysis.Maximum = assaylist.Count;}));
 
-            AssayHandler designCompleteDelegate = (AssayHandler) Telvonix.SequenceFramework.InvokeProxy.
+            AssayHandler designCompleteDelegate = (AssayHandler) InvokeProxy.
                 Proxy(this, new AssayHandler(OnDesignComplete));
-            AssayHandler designFailedDelegate = (AssayHandler)Telvonix.SequenceFramework.InvokeProxy.
+            AssayHandler designFailedDelegate = (AssayHandler)InvokeProxy.
                 Proxy(this, new AssayHandler(OnDesignFailed));
             try
             {
@@ -475,7 +474,7 @@ namespace GUIAssayDesign
                 report += "    " + revDesignation + " primer:" + forwardTab + assay.Results.FinalPrimerSet.PCRPrimers.ReversePrimer.ToString() + "\r\n";
                 report += "    Sequencing primer:" + readseqTab + assay.Results.FinalPrimerSet.SequencingPrimer.ToString() + "\r\n";
 
-                if (assay.ApplicationType == AssayType.SNP || assay.ApplicationType == AssayType.SEQUENCING)
+                if (assay.ApplicationType == AssayType.Genotyping || assay.ApplicationType == AssayType.SQA)
                     report += "    Sequence to analyze:\t" + assay.Results.FinalPrimerSet.SequencingPrimer.S2A.Representation + "\r\n";
                 else
                     report += "    Target region:\t" + assay.Results.FinalPrimerSet.SequencingPrimer.S2A.Representation + "\r\n";                

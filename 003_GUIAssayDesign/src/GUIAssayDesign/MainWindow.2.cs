@@ -5,29 +5,13 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
-using Telvonix.Graphic;
 using System.Drawing.Printing;
-using Telvonix.Graphic.ScrollableGraph.Tool;
 
-using Telvonix.FrameworkAssayDesign;
 using Telvonix.Gui.Controls;
-using Telvonix.Utilities;
 using Telvonix.SequenceFramework;
-using Telvonix.FrameworkAssayDesign.PyroBatchAssayDesign.DocumentForBatch;
-using Telvonix.FrameworkAssayDesign.PyroABIParser;
 using Telvonix.SequenceFramework.Sequence;
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.Gui.Wizards;
-using Telvonix.SequenceFile.Gui;
-using Telvonix.Gui.Dialogs.Alignment;
-using DataLib.Output.Html;
-using DataLib.Output;
 
-using ApplicationDataLib;
-using Telvonix.Gui.Dialogs.Search;
-using Telvonix.FrameworkAssayDesign.StaticAssayDesign;
-using Telvonix.FrameworkAssayDesign.DynamicAssayDesign;
-using Telvonix.Gui.Dialogs.AssayResults;
 
 
 namespace GUIAssayDesign

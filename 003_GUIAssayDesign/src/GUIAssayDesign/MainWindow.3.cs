@@ -10,14 +10,9 @@ namespace GUIAssayDesign
 
     using Telvonix.SequenceFramework.Exceptions;
     using Telvonix.SequenceFramework.Sequence;
-    using Telvonix.SequenceFramework.Oligo;
     using Telvonix.SequenceFramework.Analysis;
-    using Telvonix.Math;
-    using Telvonix.Exceptions;
-    using Telvonix.Utils;
 
     using FrameworkAssayDesign;
-    using PrimerView;
 
     using Telvonix.Gui;
     using Sellezo.PyroSmart.Exceptions;
@@ -71,7 +66,7 @@ namespace GUIAssayDesign
         {
             try
             {
-                NewAssay(AssayType.Genotype);
+                NewAssay(AssayType.Genotyping);
             } 
             catch { }
         }
@@ -80,7 +75,7 @@ namespace GUIAssayDesign
         {
             try
             {
-                NewAssay(AssayType.Aqurate);
+                NewAssay(AssayType.AQ);
             }
             catch { }
         }
@@ -89,7 +84,7 @@ namespace GUIAssayDesign
         {
             try
             {
-                NewAssay(AssayType.StandardQuantitation);
+                NewAssay(AssayType.SQA);
             }
             catch { }
         }
@@ -98,7 +93,7 @@ namespace GUIAssayDesign
         {
             try
             {
-                NewAssay(AssayType.CpG);
+                NewAssay(AssayType.CPG);
             }
             catch { }
         }
@@ -109,13 +104,13 @@ namespace GUIAssayDesign
             // opens; any type not listed falls through to CpG.
             switch (DefaultAssayType)
             {
-                case AssayType.Aqurate:
+                case AssayType.AQ:
                     menuItemNewAQ.DefaultItem = true;
                     break;
-                case AssayType.Genotype:
+                case AssayType.Genotyping:
                     menuItemNewGenotyping.DefaultItem = true;
                     break;
-                case AssayType.StandardQuantitation:
+                case AssayType.SQA:
                     menuItemNewSQA.DefaultItem = true;
                     break;
                 default:
@@ -164,35 +159,35 @@ namespace GUIAssayDesign
         #region Import sequence
         private void menuItemImportGenotyping_Click(object sender, EventArgs e)
         {
-            ImportSequence(AssayType.Genotype);
+            ImportSequence(AssayType.Genotyping);
         }
 
         private void menuItemImportAQ_Click(object sender, EventArgs e)
         {
-            ImportSequence(AssayType.Aqurate);
+            ImportSequence(AssayType.AQ);
         }
 
         private void menuItemImportSQA_Click(object sender, EventArgs e)
         {
-            ImportSequence(AssayType.StandardQuantitation);
+            ImportSequence(AssayType.SQA);
         }
 
         private void menuItemImportCpG_Click(object sender, EventArgs e)
         {
-            ImportSequence(AssayType.CpG);
+            ImportSequence(AssayType.CPG);
         }
 
         private void mnImportSequence_Popup(object sender, EventArgs e)
         {
             switch (DefaultAssayType)
             {
-                case AssayType.Aqurate:
+                case AssayType.AQ:
                     menuItemImportAQ.DefaultItem = true;
                     break;
-                case AssayType.Genotype:
+                case AssayType.Genotyping:
                     menuItemImportGenotyping.DefaultItem = true;
                     break;
-                case AssayType.StandardQuantitation:
+                case AssayType.SQA:
                     menuItemImportSQA.DefaultItem = true;
                     break;
                 default:
@@ -234,7 +229,7 @@ namespace GUIAssayDesign
                     }
                     catch (Exception ex)
                     {
-                        DialogResult dr = MessageBox.Show("Failed to open " + selectedFiles[i] + ": " + ex.Message + "\nContinue ?", this.POPUPCAPTION,
+                        DialogResult dr = MessageBox.Show("Failed to open " + selectedFiles[i] + ": " + ex.Message + "\nContinue ?", MainWindow.POPUPCAPTION,
                             MessageBoxButtons.YesNo, MessageBoxIcon.Error);
                         if (dr == DialogResult.No)
                         {
@@ -366,7 +361,7 @@ namespace GUIAssayDesign
                     }
                     else
                     {
-                        MessageBox.Show("Project \"" + selectedFile + "\" already open!", this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBox.Show("Project \"" + selectedFile + "\" already open!", MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
                 }
             }
@@ -520,7 +515,7 @@ namespace GUIAssayDesign
 
                     if (!assayUnique)
                     {
-                        MessageBox.Show("Assay with that name already exist", this.POPUPCAPTION, MessageBoxButtons.OK,
+                        MessageBox.Show("Assay with that name already exist", MainWindow.POPUPCAPTION, MessageBoxButtons.OK,
                             MessageBoxIcon.Asterisk);
                     }
                 }
@@ -626,7 +621,7 @@ namespace GUIAssayDesign
 					}
 					else
 					{ 
-						MessageBox.Show("Project with that name already exist", this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+						MessageBox.Show("Project with that name already exist", MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
 				}
 			} while (!projUnique);
@@ -666,7 +661,7 @@ namespace GUIAssayDesign
                     if (projectObj.ProjectEdited)
                     {
                         // Ask user about saveing
-                        if (MessageBox.Show(message, this.POPUPCAPTION, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+                        if (MessageBox.Show(message, MainWindow.POPUPCAPTION, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                         {
                             SaveProject(projectWin);
                         }
@@ -932,7 +927,7 @@ namespace GUIAssayDesign
             }
             catch (PyroException except)
             {
-                MessageBox.Show(this, except.Message, this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, except.Message, MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -947,7 +942,7 @@ namespace GUIAssayDesign
             }
             catch (PyroException except)
             {
-                MessageBox.Show(this, except.Message, this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, except.Message, MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -962,7 +957,7 @@ namespace GUIAssayDesign
             }
             catch (PyroException except)
             {
-                MessageBox.Show(this, except.Message, this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, except.Message, MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -1089,9 +1084,9 @@ namespace GUIAssayDesign
             {
                 this.CompleteForwardPCRPrimerTextBox.Enabled = true;
                 this.CompleteReversePCRPrimerTextBox.Enabled = true;
-                // The sequence primer box is disabled when the reverse sequencing primer carries
-                // the biotin, since that type is chosen through the selection dialog.
-                if (activeAssay.BiotinylatedPrimer == PrimerType.SequencePrimerRev)
+                // The sequence primer box is disabled while no PCR primer carries the biotin,
+                // since that type is chosen through the selection dialog.
+                if (activeAssay.BiotinylatedPrimer == PrimerType.None)
                 {
                     this.CompleteSequencePrimerTextBox.Enabled = false;
                 }       
@@ -1139,7 +1134,7 @@ namespace GUIAssayDesign
 						PrimerSet newPset = (PrimerSet) activeAssay.Results.CombinationResults[result];
 						plPCRandSeqPrimersList.EnsureVisible(newPset);
 						MessageBox.Show("The new primer set already exists in result list as #" + newPset.Id,
-							this.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+							MainWindow.POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
                     else
                     {
@@ -1199,13 +1194,13 @@ namespace GUIAssayDesign
 						switch (result)
 						{
 							case DialogResult.Ignore:
-								activeAssay.BiotinylatedPrimer = PrimerType.SequencePrimerRev;
+								activeAssay.BiotinylatedPrimer = PrimerType.None;
 								break;
 							case DialogResult.No:
-								activeAssay.BiotinylatedPrimer = PrimerType.SequencePrimerWithBiotinFwd;
+								activeAssay.BiotinylatedPrimer = PrimerType.ForwardPCRPrimer;
 								break;
 							case DialogResult.OK:
-								activeAssay.BiotinylatedPrimer = PrimerType.SequencePrimerWithBiotinRev;
+								activeAssay.BiotinylatedPrimer = PrimerType.ReversePCRPrimer;
 								break;
 							case DialogResult.Yes:
 								break;

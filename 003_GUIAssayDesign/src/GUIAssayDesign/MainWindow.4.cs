@@ -7,11 +7,8 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using FrameworkAssayDesign;
 using Telvonix.SequenceFramework.Analysis;
-using Telvonix.Primer3_2_3.Primer3;
 using Telvonix.Gui.Controls;
-using Telvonix.SequenceFramework.Miscellaneous;
 using Telvonix.SequenceFramework.Sequence;
-using Telvonix.SequenceFramework.Sequence.SnpReference;
 using System.ComponentModel;
 namespace GUIAssayDesign
 {
@@ -441,19 +438,19 @@ namespace GUIAssayDesign
 			get { return MdiChildren; }
 		}
 
-		private SortOrder ConvertSortOrder(string sortOrder)
+		private Telvonix.SequenceFramework.Analysis.SortOrder ConvertSortOrder(string sortOrder)
 		{
-			// Any text not listed here, including null, sorts by Penalty.
+			// Any text not listed here, including null, sorts by the primer set score.
 			if(sortOrder == "PCR Score")
-				return SortOrder.TotalPCRScore;
+				return Telvonix.SequenceFramework.Analysis.SortOrder.PCRPairScore;
 			else if (sortOrder == "Seq Score")
-				return SortOrder.TotalSeqScore;
+				return Telvonix.SequenceFramework.Analysis.SortOrder.SequencingPrimerScore;
 			else if(sortOrder == "Seq Position")
-				return SortOrder.SeqPosition;
+				return Telvonix.SequenceFramework.Analysis.SortOrder.SequencingPrimerPosition;
 			else if(sortOrder == "Id")
-				return SortOrder.Id;
+				return Telvonix.SequenceFramework.Analysis.SortOrder.PrimerSetId;
 			else
-				return SortOrder.Penalty;
+				return Telvonix.SequenceFramework.Analysis.SortOrder.PrimerSetScore;
 		}
 
 		/// <summary>
@@ -527,7 +524,7 @@ namespace GUIAssayDesign
 				}
 				catch
 				{
-					return AssayType.SNP;
+					return AssayType.Genotyping;
 				}
 			}
 			set
@@ -706,8 +703,8 @@ namespace GUIAssayDesign
 						SequencingPrimer primer = new SequencingPrimer(tbCompleteSequencePrimer.Text);
 						primer.Template = activeAssay.Sequence.TemplateSequence;
 						// The sequencing primer runs in reverse only when the biotinylated primer
-						// type is Sequencing.
-						primer.Reverse = activeAssay.BiotinylatedPrimer == PrimerType.Sequencing;
+						// is the forward PCR primer.
+						primer.Reverse = activeAssay.BiotinylatedPrimer == PrimerType.ForwardPCRPrimer;
 						if (manualSeqPrimer == false && activeAssay.ActiveSequencingPrimer != null)
 						{
 							primer.PrimingPosition = activeAssay.ActiveSequencingPrimer.PrimingPosition;

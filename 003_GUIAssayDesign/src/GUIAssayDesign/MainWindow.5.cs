@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Telvonix.Utilities;
 
 namespace GUIAssayDesign
 {
@@ -512,7 +511,7 @@ namespace GUIAssayDesign
 
             if (activeAssay != null && activeAssayWindow != null)
             {
-                if (activeAssayWindow.ActiveSequenceEditor == AssayWindow.SequenceEditor.CpGOriginalSequence)
+                if (activeAssayWindow.ActiveSequenceEditor == AssayWindow.SequenceEditorType.Original)
                 {
                     currentPolymorphisms = new ArrayList(activeAssay.CpGOriginalSequence.GetPolymorphisms());
                 }
@@ -664,7 +663,7 @@ namespace GUIAssayDesign
             {
                 // In a CpG methylation assay, a "Y" SNP is labelled as a CpG site.
                 case "SNP":
-                    if (activeAssay.ApplicationType == Telvonix.SequenceFramework.Analysis.AssayType.CpGMethylation && polymorphism.Representation == "Y")
+                    if (activeAssay.ApplicationType == Telvonix.SequenceFramework.Analysis.AssayType.CPG && polymorphism.Representation == "Y")
                     {
                         tbType.Text = "CpG Site";
                     }
@@ -812,24 +811,24 @@ namespace GUIAssayDesign
         }
 
         /// <summary>
-        /// The direction comes from the active primer set's sequencing primer if there is one,
-        /// otherwise from BiotinylatedPrimer, and is None without an assay. Reverse, Forward and
-        /// None each use their own combination of arrow images.
+        /// The biotinylated PCR primer comes from the active primer set's sequencing primer if there
+        /// is one (the forward one for a reverse sequencing primer), otherwise from BiotinylatedPrimer,
+        /// and is None without an assay. Forward, reverse and None each use their own arrow images.
         /// </summary>
         private void UpdatePrimerDirectionIcons()
         {
             Telvonix.SequenceFramework.Sequence.PrimerType actualDirection = activeAssay == null ?
                 Telvonix.SequenceFramework.Sequence.PrimerType.None :
-                activeAssay.ActivePrimerSet != null ? (activeAssay.ActivePrimerSet.SequencingPrimer.Reverse ? Telvonix.SequenceFramework.Sequence.PrimerType.Reverse : Telvonix.SequenceFramework.Sequence.PrimerType.Forward) :
+                activeAssay.ActivePrimerSet != null ? (activeAssay.ActivePrimerSet.SequencingPrimer.Reverse ? Telvonix.SequenceFramework.Sequence.PrimerType.ForwardPCRPrimer : Telvonix.SequenceFramework.Sequence.PrimerType.ReversePCRPrimer) :
                 activeAssay.BiotinylatedPrimer;
             switch (actualDirection)
             {
-                case Telvonix.SequenceFramework.Sequence.PrimerType.Reverse:
+                case Telvonix.SequenceFramework.Sequence.PrimerType.ForwardPCRPrimer:
                     this.pbCompleteForwardPCRPrimer.Image = imlLargePCRArrows.Images[2];
                     this.pbCompleteReversePCRPrimer.Image = imlLargePCRArrows.Images[1];
                     this.pbCompleteSequencePrimer.Image = imlLargeSequenceArrows.Images[0];
                     break;
-                case Telvonix.SequenceFramework.Sequence.PrimerType.Forward:
+                case Telvonix.SequenceFramework.Sequence.PrimerType.ReversePCRPrimer:
                     this.pbCompleteForwardPCRPrimer.Image = imlLargePCRArrows.Images[0];
                     this.pbCompleteReversePCRPrimer.Image = imlLargePCRArrows.Images[3];
                     this.pbCompleteSequencePrimer.Image = imlLargeSequenceArrows.Images[1];

@@ -347,7 +347,7 @@ namespace Telvonix.SequenceFramework.Analysis
                             int offensePos;
                             PrimerSequenceValidator.ReasonT reason = seqValidator.Validate(primerSequence, out offensePos);
 
-                            if (reason == PrimerSequenceValidator.ReasonT.Ok)
+                            if (reason == PrimerSequenceValidator.ReasonT.Success)
                             {
                                 primer.SetSequence(ConvertSNPToBase(primerSequence));
                                 primer.Template = template;
@@ -412,7 +412,7 @@ namespace Telvonix.SequenceFramework.Analysis
                             int offensePos;
                             PrimerSequenceValidator.ReasonT reason = seqValidator.Validate(primerSequence, out offensePos);
 
-                            if (reason == PrimerSequenceValidator.ReasonT.Ok)
+                            if (reason == PrimerSequenceValidator.ReasonT.Success)
                             {
                                 Primer primer = (Primer)Activator.CreateInstance(primerType);
                                 primer.SetSequence(ConvertSNPToBase(primerSequence));
