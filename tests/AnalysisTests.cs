@@ -82,15 +82,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PrimerOverSNPIsPenalizedForTheMismatchedAllele()
+		public void PrimerMismatchingTheTemplateIsPenalizedByDistanceFromThreePrimeEnd()
 		{
 			ComplementarityAnalysis ca = new ComplementarityAnalysis(Step("ComplementarityAnalysis", ComplementarityParameters), null, null, AssayType.Genotyping);
 			Template template = new Template("GATTACAGGCTAGCTTGACRTCAGGATCCATGCAAGT");
 			Template plain = new Template("GATTACAGGCTAGCTTGACATCAGGATCCATGCAAGT");
 
 			// A forward primer over the SNP at index 19 (R = A/G), its 3' end 5 bases past it. The
-			// generator writes the SNP as C, which pairs with neither allele.
-			Assert.True(ca.Analyze(ForwardPrimer(template, 6, 19), template).Penalty > 0);
+			// generator writes the SNP as C, which pairs with neither allele: 100 - 10 * 5.
+			Assert.Equal(50, ca.Analyze(ForwardPrimer(template, 6, 19), template).Penalty);
 			PCRPrimer matched = ForwardPrimer(plain, 6, 19);
 			Assert.Equal(0, ca.Analyze(matched, plain).Penalty);
 		}
@@ -136,14 +136,17 @@ namespace Tests
 			PrimerCandidateGenerator generator = new PrimerCandidateGenerator(design, design.SelectSingleNode("GeneralSettings"), warnings.DocumentElement, AssayType.Genotyping, 0);
 			generator.analysisController = controller;
 
-			PrimerCollection primers = generator.GeneratePCRPrimers(template, true, false, new Region(20, 15), new Region(60, 15),
+			PrimerCollection primers = generator.GeneratePCRPrimers(template, true, false, new Region(10, 30), new Region(60, 15),
 				new PrimerSequenceValidator(false, 0, 2, 0.5));
 
 			Assert.NotEmpty(primers);
+			// The full PCR primer analysis adds mispriming and complementarity to the scores.
+			controller.AnalyzePCRPrimers(primers, template, true, 0);
 			foreach (PCRPrimer p in primers)
 			{
-				AnalysisStepResult end = (AnalysisStepResult)p.AnalysisResult["PrimerEndStabilityAnalysis"];
-				Assert.NotNull(end);
+				Assert.NotNull(p.AnalysisResult["PrimerEndStabilityAnalysis"]);
+				Assert.NotNull(p.AnalysisResult["ComplementarityAnalysis"]);
+				Assert.NotNull(p.AnalysisResult["MisprimingAnalysis"]);
 				Assert.InRange(p.Score, 0, 100);
 			}
 		}

@@ -21,7 +21,7 @@ namespace Tests
 		// A made-up template with one SNP at position 150.
 		const string Left = "GCTAAAGACAATTACATAACATACACGTCAGCACGAAACTTGTTGGCCCAGTGTGAATCGCTTAAGGGTTAAGTAAGTGTGATGCATACGCCTTTACTTGCTGTGTCCACCCCATCGGACTGGCATTTTTATTACACTCAGAAACAGAAC";
 		const string Right = "TCGGGTAATTTTGACAGGTCACGCAGAGGCGCGCCCTCCTGAAGTGCGTGGACACTCGCTATGAATCTCTGATTTACCCACTCTGCCAAACTCCAGCGCGGTCAGTTCCATCACCCTAAGTAACCGAATAATGCGTTCGCTCTATTGACT";
-		const string SnpTemplate = Left + "[A/G]" + Right;
+		const string SnpTemplate = Left + "A/G" + Right;
 
 		static string TempFile(string name)
 		{
@@ -82,9 +82,10 @@ namespace Tests
 		public void SavedAssayReopensWithItsSequenceRegionsSettingsAndResults()
 		{
 			CAssay assay = DesignedAssay(new CProject());
+			// The assay window sorts the list after each design.
+			assay.SortPrimerSetResults((Telvonix.SequenceFramework.Analysis.SortOrder)assay.SortOrder, assay.Filter);
 			assay.SequencingPrimerDesign.MaxDistance = 7;
 			assay.Sequence.ForwardPCRPrimerRegion = new Region(10, 40);
-			assay.SetFinalPrimerSet(assay.ActivePrimerSet);
 			string path = TempFile("Saved.xml");
 			Assert.True(assay.SaveAssayAs(path));
 			Assert.Equal("Saved", assay.AssayName);
@@ -103,10 +104,11 @@ namespace Tests
 			Assert.Equal(assay.ActivePrimerSet.PCRPrimers.ForwardPrimer.Representation, reopened.ActivePrimerSet.PCRPrimers.ForwardPrimer.Representation);
 			Assert.Equal(assay.ActivePrimerSet.PCRPrimers.ReversePrimer.Representation, reopened.ActivePrimerSet.PCRPrimers.ReversePrimer.Representation);
 
-			// The final set is also written as an entry for the instrument (XML/EntryImport.xsl).
+			// The design's best set is the final one, written also as an entry for the instrument
+			// (XML/EntryImport.xsl).
 			XmlDocument file = new XmlDocument();
 			file.Load(path);
-			Assert.Equal(assay.ActivePrimerSet.SequencingPrimer.ToString(), file.SelectSingleNode("pdex/Entry/SequencingPrimer/Sequence").InnerText);
+			Assert.Equal(assay.Results.FinalPrimerSet.SequencingPrimer.ToString(), file.SelectSingleNode("pdex/Entry/SequencingPrimer/Sequence").InnerText);
 		}
 
 		[Fact]
@@ -121,7 +123,7 @@ namespace Tests
 			Assert.Equal("ACGTACGTACGT", assay.ImportEMBL(Reader("ID   X1; SV 1; linear\nDE   made-up\nSQ   Sequence 12 BP;\n     acgtacgtac gt        12\n//\n")));
 			Assert.StartsWith("ID   X1", assay.Notes);
 
-			Assert.Equal("ACGTAC[A/G]GTACGT", assay.ImportGenBank(Reader("LOCUS       X1  13 bp\nDEFINITION  made-up.\nORIGIN\n        1 acgtac[a/g]gt acgt\n//\n")));
+			Assert.Equal("ACGTAC/GGTACGT", assay.ImportGenBank(Reader("LOCUS       X1  12 bp\nDEFINITION  made-up.\nORIGIN\n        1 acgta c/g gt acgt\n//\n")));
 			Assert.StartsWith("LOCUS", assay.Notes);
 		}
 
