@@ -53,12 +53,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RepeatReadFromXmlIsMappedBetweenTypedPreferredAndExpandedText()
+		public void TypedRepeatIsMappedBetweenTypedPreferredAndExpandedText()
 		{
-			Template t = new Template();
-			t.Xml = "<ParsedSequence><Sequence>AC{1}GT</Sequence><Polymorphism id='1' type='Repeat'>" +
-				"<Representation>(TG)2,3</Representation><Allele preferred='true'>TGTG</Allele><Allele preferred='false'>TGTGTG</Allele>" +
-				"</Polymorphism></ParsedSequence>";
+			Template t = new Template("AC(TG)2,3GT");
 
 			Assert.IsType<Repeat>(t.Subsequences[1]);
 			Assert.Equal("AC(TG)2,3GT", t.Representation);

@@ -76,7 +76,7 @@ namespace Telvonix.SequenceFramework.Sequence
         /// index of its last character, so the caller resumes after it. For example, at
         /// "(TG)12,14A" it returns the index of the final '4'.
         /// </summary>
-        public static int CreateRepeat(System.Collections.ArrayList subsequences, string seq, int idx)
+        public static int CreateRepeat(List<Subsequence> subsequences, string seq, int idx)
         {
             int repeatStart = idx;
             // When there is no ')', IndexOf gives -1 and scanning restarts at 0; the check below

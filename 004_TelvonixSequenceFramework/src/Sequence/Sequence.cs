@@ -1412,7 +1412,7 @@ namespace Telvonix.SequenceFramework.Sequence
 
 		/// <summary>
 		/// Splits normalized text (uppercase, no whitespace) into subsequences in input order.
-		/// Ambiguity letters, '.', '/' and '[' start variant subsequences, and every other
+		/// Ambiguity letters, '.', '/', '[' and '(' start variant subsequences, and every other
 		/// character is collected into conserved runs. Each creator is handed the list and the text
 		/// and returns an index to resume from. pos tracks where the next conserved run starts in
 		/// this text.
@@ -1503,6 +1503,15 @@ namespace Telvonix.SequenceFramework.Sequence
 								currentSubseq = new StringBuilder();
 							}
 							i = InDel.CreateInDel(parsedSequence, seq, i);
+							pos = i + 1;
+							break;
+						case '(':
+							if (currentSubseq.Length > 0)
+							{
+								parsedSequence.Add(new ConservedSequence(currentSubseq.ToString(), pos));
+								currentSubseq = new StringBuilder();
+							}
+							i = Repeat.CreateRepeat(parsedSequence, seq, i);
 							pos = i + 1;
 							break;
 						default:
