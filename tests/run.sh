@@ -8,4 +8,4 @@ dotnet build tests/Tests.csproj -nologo -v q -clp:ErrorsOnly
 OUT=tests/bin/Debug/net48
 RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48"
 cp "$RUNNER"/* "$OUT"/
-MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$OUT/xunit.console.exe" "$OUT/Tests.dll" -noappdomain -parallel none "$@"
+MONO_IOMAP=all timeout 2400 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$OUT/xunit.console.exe" "$OUT/Tests.dll" -noappdomain -parallel none "$@"

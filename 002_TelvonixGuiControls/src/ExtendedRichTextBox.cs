@@ -590,7 +590,7 @@ namespace Telvonix.Gui.Controls
                 // SelectedText returns the trimmed selection, so the clipboard receives bases
                 // only.
                 Clipboard.SetDataObject(SelectedText, true);
-                RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectionLength);
+                RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectedText.Length);
 		    
                 if(TextUpdated != null)
                     TextUpdated(this, EventArgs.Empty);
@@ -650,7 +650,7 @@ namespace Telvonix.Gui.Controls
                 int oldSelStart = SelectionStart;
                 int oldSelLen = SelectionLength;
                 int oldDispSelStart = base.SelectionStart;
-                int oldDispSelLen = base.SelectionLength;
+                int oldDispSelLen = base.SelectedText.Length;
 
                 DataFormats.Format unicodeFormat = DataFormats.GetFormat(DataFormats.UnicodeText);
                 if (CanPaste(unicodeFormat))
@@ -1325,8 +1325,10 @@ namespace Telvonix.Gui.Controls
         {
             get
             {
+                // The displayed length is taken from the selected text: Mono's RichTextBox counts
+                // each line break inside a selection twice in base.SelectionLength.
                 if (base.SelectionLength >= 0)
-                    return DisplayedPosToBufferPos(base.SelectionStart + base.SelectionLength) -
+                    return DisplayedPosToBufferPos(base.SelectionStart + base.SelectedText.Length) -
                         DisplayedPosToBufferPos(base.SelectionStart);
                 else
                     return base.SelectionLength;

@@ -675,11 +675,11 @@ namespace Telvonix.Gui.Controls {
                         }
                         // The biotin marker goes on the forward PCR primer when the sequencing
                         // primer is reverse, or when there is no sequencing primer and the
-                        // backward primer is the biotinylated one. In every other case it goes on
+                        // forward PCR primer is the biotinylated one. In every other case it goes on
                         // the reverse primer below. The fallback without an image is three nested
                         // ellipses one column wide.
                         if ((SequencingPrimer != null && SequencingPrimer.Reverse)
-                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ReversePCRPrimer))
+                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ForwardPCRPrimer))
                         {
                             if (biotinImage != null)
                             {
@@ -1100,7 +1100,7 @@ namespace Telvonix.Gui.Controls {
                             }
                         }
                         if ((SequencingPrimer != null && !SequencingPrimer.Reverse)
-                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ForwardPCRPrimer))
+                        || (SequencingPrimer == null && biotinylatedPrimer == PrimerType.ReversePCRPrimer))
                         {
                             if (biotinImage != null)
                             {

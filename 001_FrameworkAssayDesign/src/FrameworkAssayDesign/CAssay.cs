@@ -884,16 +884,16 @@ namespace FrameworkAssayDesign
 				
 				bool generateSeqPrimerOnPos = true;
 				bool generateSeqPrimerOnNeg = true;
-				// A biotinylated reverse PCR primer allows only sequencing primers on the negative
-				// strand, and a biotinylated forward one only on the positive strand. With no
+				// A biotinylated forward PCR primer allows only sequencing primers on the negative
+				// strand, and a biotinylated reverse one only on the positive strand. With no
 				// biotinylation, the design settings decide.
 				switch (BiotinylatedPrimer)
 				{
-					case PrimerType.ReversePCRPrimer:
+					case PrimerType.ForwardPCRPrimer:
 						generateSeqPrimerOnPos = false;
 						generateSeqPrimerOnNeg = true;
 						break;
-					case PrimerType.ForwardPCRPrimer:
+					case PrimerType.ReversePCRPrimer:
 						generateSeqPrimerOnPos = true;
 						generateSeqPrimerOnNeg = false;
 						break;
@@ -2151,7 +2151,7 @@ namespace FrameworkAssayDesign
 
 				// Choosing a sequencing primer sets biotinylation to match its strand, which also
 				// controls strand generation in GeneratePrimerSets.
-				BiotinylatedPrimer = seqPrimer.Reverse ? PrimerType.ReversePCRPrimer : PrimerType.ForwardPCRPrimer;
+				BiotinylatedPrimer = seqPrimer.Reverse ? PrimerType.ForwardPCRPrimer : PrimerType.ReversePCRPrimer;
 
 				// With both PCR primers active, the full set is analyzed and AnalyzePrimerSet sets
 				// the active fields through SetActivePrimerSet. The single-primer branch assigns
@@ -2306,7 +2306,7 @@ namespace FrameworkAssayDesign
 				this.activeSequencingPrimer = this.activePrimerSet.SequencingPrimer;
 				// The sequencing primer of a non-null set must not be null, because its strand
 				// sets the biotinylation.
-				BiotinylatedPrimer = this.activeSequencingPrimer.Reverse ? PrimerType.ReversePCRPrimer : PrimerType.ForwardPCRPrimer;
+				BiotinylatedPrimer = this.activeSequencingPrimer.Reverse ? PrimerType.ForwardPCRPrimer : PrimerType.ReversePCRPrimer;
 			}
 			else
 			{

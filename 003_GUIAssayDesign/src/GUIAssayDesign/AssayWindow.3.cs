@@ -660,8 +660,8 @@ namespace GUIAssayDesign {
 
                     // Pumps the message loop until the browser has loaded a document with a body,
                     // since the transformed HTML is written into that body; a browser without an
-                    // engine never loads one, so the wait gives up after three seconds.
-                    DateTime giveUp = DateTime.Now.AddSeconds(3);
+                    // engine never loads one, so the wait gives up after a second.
+                    DateTime giveUp = DateTime.Now.AddSeconds(1);
                     while ((document == null || document.Body == null) && DateTime.Now < giveUp) {
                         Application.DoEvents();
                         // minor potential problem here:

@@ -388,7 +388,7 @@ namespace GUIAssayDesign
 
                 assay.SortPrimerSetResults((Telvonix.SequenceFramework.Analysis.SortOrder)assay.SortOrder, assay.Filter);
 
-                string xmlname = UniqueXMLName(this.BatchDirectory + @"\" + assay.AssayName);
+                string xmlname = UniqueXMLName(Path.Combine(this.BatchDirectory, assay.AssayName));
 
                 assay.SaveAssayAs(xmlname + ".xml");
                 this.AppendStatus("Assay saved to " + xmlname + ".xml\r\n\r\n");

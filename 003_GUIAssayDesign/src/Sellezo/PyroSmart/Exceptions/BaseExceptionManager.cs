@@ -93,21 +93,12 @@ namespace Sellezo.PyroSmart.Exceptions
 			Bitmap image = new Bitmap(screenDimensions.Right, screenDimensions.Bottom);
 
 			Graphics imgGraphics = null;
-			IntPtr sourceDc = new IntPtr();
-			int screenDc = 0;
 
 			imgGraphics = Graphics.FromImage(image);
-			// A device context for window handle 0 is the whole screen.
-			screenDc = GetDC(0);
-			sourceDc = imgGraphics.GetHdc();
-            
-		    // 0x00CC0020 is SRCCOPY, a straight copy of screen pixels into the bitmap.
-		    BitBlt(sourceDc.ToInt32(), 0, 0, screenDimensions.Right, screenDimensions.Bottom, screenDc, 0, 0, 0x00CC0020);
-	
-			// Both device contexts are released before the image is returned. The caller owns the
-			// returned Bitmap and must dispose it.
-			imgGraphics.ReleaseHdc(sourceDc);
-	    	ReleaseDC(0, screenDc);
+			// A straight copy of the screen pixels into the bitmap, as BitBlt from GetDC(0) with
+			// SRCCOPY did; that needed user32 and 32-bit handles, and crashed the process under Mono.
+			// The caller owns the returned Bitmap and must dispose it.
+			imgGraphics.CopyFromScreen(0, 0, 0, 0, image.Size);
 
 			return image;
 		}

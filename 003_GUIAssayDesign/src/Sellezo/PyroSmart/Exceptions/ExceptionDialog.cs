@@ -31,6 +31,7 @@ namespace Sellezo.PyroSmart.Exceptions
 
 			this.lblMessage.Text = message;
 			this.tbReceipt.Text = receipt;
+			this.ActiveControl = this.cmdContinue;
 
 			switch (icon)
 			{
