@@ -253,7 +253,7 @@ namespace Telvonix.Gui.Controls
                         // oldEnd is the end of the selection in displayed positions, which
                         // SetMarkerRemove needs in order to walk the old text.
                         RemoveText(SelectionStart, SelectionLength,
-                            base.SelectionStart + base.SelectionLength);                        
+                            base.SelectionStart + base.SelectedText.Length);                        
                         if(TextUpdated != null)
                             TextUpdated(this, EventArgs.Empty);
                     }
@@ -295,7 +295,7 @@ namespace Telvonix.Gui.Controls
                                 return true;
                         }
                         RemoveText(SelectionStart, SelectionLength, 
-                            base.SelectionStart + base.SelectionLength);
+                            base.SelectionStart + base.SelectedText.Length);
                         
                         if(TextUpdated != null)
                             TextUpdated(this, EventArgs.Empty);
@@ -368,7 +368,7 @@ namespace Telvonix.Gui.Controls
                         if(evtArgs.Handled)
                             return true;
                     }
-                    h = RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectionLength);
+                    h = RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectedText.Length);
                     h =  InsertText(SelectionStart, (input.ToString().ToUpper())) ? true : h;
                         
                     if(TextUpdated != null)
