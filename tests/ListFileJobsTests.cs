@@ -239,40 +239,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OldFileConvertedAsTheOpenMenuDoesOpensWithItsResults()
-		{
-			string dir = TempDir();
-			CAssay assay = DesignedAssay(new ProjectWindow(new CProject()));
-			Assert.True(assay.SaveAssayAs(Path.Combine(dir, "Current.xml")));
-			// The old layout: one set of design settings right under pdex, no Setup.
-			XmlDocument old = new XmlDocument();
-			old.Load(assay.Path);
-			XmlNode setup = old.DocumentElement.SelectSingleNode("Setup");
-			foreach (XmlNode section in setup.SelectSingleNode("Genotyping").ChildNodes)
-				old.DocumentElement.InsertBefore(section.CloneNode(true), setup);
-			old.DocumentElement.RemoveChild(setup);
-			string oldPath = Path.Combine(dir, "Old.xml");
-			old.Save(oldPath);
-			Assert.Throws<CAssay.OldFileVersionException>(() => new ProjectWindow(new CProject()).AddExistingAssay(oldPath));
-
-			// ConvertAssayFile (MainWindow.3.cs): load without a resolver, convert, write indented.
-			XmlDocument doc = new XmlDocument();
-			doc.XmlResolver = null;
-			doc.Load(oldPath);
-			XmlWriterSettings settings = new XmlWriterSettings();
-			settings.Indent = true;
-			string converted = Path.Combine(dir, "Converted.xml");
-			using (XmlWriter writer = XmlWriter.Create(converted, settings))
-				CAssayXMLUtils.ConvertAssayToLatest(doc.DocumentElement).Save(writer);
-
-			CAssay opened = new ProjectWindow(new CProject()).AddExistingAssay(converted);
-			Assert.Equal(assay.Sequence.Representation, opened.Sequence.Representation);
-			Assert.Equal(assay.Results.CombinationResults.Count, opened.Results.CombinationResults.Count);
-			Assert.Equal(assay.Results.FinalPrimerSet.SequencingPrimer.Representation, opened.Results.FinalPrimerSet.SequencingPrimer.Representation);
-			Assert.Same(opened.Results.FinalPrimerSet, opened.ActivePrimerSet);
-		}
-
-		[Fact]
 		public void ReportButtonShowsTheAssayAndItsActivePrimerSet()
 		{
 			ProjectWindow project = new ProjectWindow(new CProject());

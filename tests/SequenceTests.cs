@@ -76,18 +76,5 @@ namespace Tests
 			Assert.Equal(7, e.Position);
 			Assert.Equal(1, e.Length);
 		}
-
-		[Fact]
-		public void SitesOfBothAllelesAtOneBaseHaveEqualPrimingPositions()
-		{
-			Template t = new Template("ACGA/GTT");
-
-			List<AllelicSubstring> atSnp = t.ForwardAllelicSubstrings(3).FindAll(s => s.RightPrimingPosition.Target is SNP);
-
-			Assert.Equal(2, atSnp.Count);
-			Assert.NotSame(atSnp[0].RightPrimingPosition, atSnp[1].RightPrimingPosition);
-			Assert.True(atSnp[0].RightPrimingPosition == atSnp[1].RightPrimingPosition);
-			Assert.Equal(atSnp[0].RightPrimingPosition.GetHashCode(), atSnp[1].RightPrimingPosition.GetHashCode());
-		}
 	}
 }

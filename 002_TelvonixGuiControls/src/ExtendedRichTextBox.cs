@@ -919,7 +919,7 @@ namespace Telvonix.Gui.Controls
             switch (this.notation)
             {
                 case SequenceOutputNotation.PreferredAllele:
-                    // In Full notation each display line holds RETURNINTERVAL bases in blocks of
+                    // In PreferredAllele notation each display line holds RETURNINTERVAL bases in blocks of
                     // SPACING, so every completed line adds RETURNINTERVAL / SPACING separator
                     // characters (the block spaces plus the line break), and within the current
                     // line one space follows each completed block. Example with RETURNINTERVAL 60:
@@ -1144,7 +1144,7 @@ namespace Telvonix.Gui.Controls
                     switch (notation)
                     {
                         case SequenceOutputNotation.PreferredAllele:
-                            // Full notation uses positions in the full sequence, while other
+                            // PreferredAllele notation uses positions in the full sequence, while other
                             // notations use positions in the typed representation. A polymorphism
                             // gets bold tags only if it ends at or before stopPos and is not
                             // empty.
@@ -1198,7 +1198,7 @@ namespace Telvonix.Gui.Controls
                 RTFTags.Add(new RTFTag(reversePCRPrimerRegion.Start, "\\cf" + REVCOLORIDX + " ", RTFTag.TagType.Start));
                 RTFTags.Add(new RTFTag(reversePCRPrimerRegion.End, "\\cf0 ", RTFTag.TagType.End));
             }
-            // The error region is only highlighted in Parsed notation.
+            // The error region is only highlighted in AsTyped notation.
             if (errorRegion != null && errorRegion.Length > 0 && this.notation == SequenceOutputNotation.AsTyped)
             {
                 AddBoldTags(errorRegion.Start, errorRegion.End);

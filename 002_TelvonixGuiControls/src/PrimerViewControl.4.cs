@@ -172,7 +172,7 @@ namespace Telvonix.Gui.Controls
 						{
 							int singleAlleleOffset = (int)REVERSE_PRIMER_LOCATION.X + (int)REVERSE_PRIMER_SIZE.Width + 4;
 							// For the reverse primer the icon moves a further 20 pixels right
-							// unless the primer type is Biotin. The hit width here is the real
+							// when a primer is biotinylated. The hit width here is the real
 							// width of warningImage.
 							if( biotinylatedPrimer != PrimerType.None )
 							{

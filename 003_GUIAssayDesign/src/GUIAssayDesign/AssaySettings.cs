@@ -825,7 +825,7 @@ namespace GUIAssayDesign
 					// are saved only on true, but the dialog closes either way once validation
 					// passes. This handler is reachable only in assay mode, since OK is hidden
 					// otherwise.
-					if ( assay.ClearAnalysisResults("Assay results will be lost if assay settings are changed.\nDo you want to proceed?", CAssay.WhatToClear.AnalysisResults ) )
+					if ( assay.ClearAnalysisResults("Assay results will be lost if assay settings are changed.\nDo you want to proceed?", CAssay.WhatToClear.AnalysisResults | CAssay.WhatToClear.ActivePrimerSet ) )
 					{
 						SaveSettings( assay );						
 					}

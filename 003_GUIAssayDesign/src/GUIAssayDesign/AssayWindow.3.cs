@@ -163,7 +163,7 @@ namespace GUIAssayDesign {
         }
 
         private string GetSelectedAsTypedStringPart(string orig, int start, int length, Template t) {
-            // Selections are kept in Preferred notation while the text shown here is in Missmatch
+            // Selections are kept in PreferredAllele notation while the text shown here is in AsTyped
             // notation, so both ends are mapped separately; the copied length is the mapped end
             // minus the mapped start, which may differ from the original length.
             int s = t.PositionMapper(start, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
@@ -491,7 +491,7 @@ namespace GUIAssayDesign {
         private void SetEditMode() {
             if (mode == Mode.Parse) {
                 // prevMode is set to Parse before the appearance change, so setEditAppearance maps
-                // the selection from Preferred to Missmatch notation; it is then set to Edit.
+                // the selection from PreferredAllele to AsTyped notation; it is then set to Edit.
                 prevMode = mode;
                 mode = Mode.Edit;
                 setEditAppearance();
@@ -567,7 +567,7 @@ namespace GUIAssayDesign {
                         int end = sequenceEditor.SequenceEdit.SelectionLength;
 
                         // This is the reverse of the edit-mode mapping: positions go from
-                        // Missmatch to Preferred notation, because the editor shows Preferred text
+                        // AsTyped to PreferredAllele notation, because the editor shows PreferredAllele text
                         // while in parse mode.
                         if (prevMode == Mode.Edit) {
                             int prevStart = start;

@@ -356,7 +356,7 @@ namespace GUIAssayDesign
             if (o is SequenceEditControl)
             {
                 SequenceEditControl tbSender = o as SequenceEditControl;
-                // Selection is only restored in view mode, so it does not fight the caret while
+                // Selection is only restored in parse mode, so it does not fight the caret while
                 // the user is typing.
                 if (mode == Mode.Parse) // don't restore when user makes an edit
                     AdjustTextEditSelection();

@@ -516,7 +516,7 @@ namespace GUIAssayDesign
 		{
 			get
 			{
-				// A missing, empty or unparsable option falls back to SNP. Parsing ignores case.
+				// A missing, empty or unparsable option falls back to Genotyping. Parsing ignores case.
 				try
 				{
 					string assayType = ProgramOptions.GetOption("DefaultAssayType", "");
