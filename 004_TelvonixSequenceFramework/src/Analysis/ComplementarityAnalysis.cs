@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Xml;
@@ -45,16 +44,7 @@ namespace Telvonix.SequenceFramework.Analysis
 				ArrayList sites = new ArrayList(primer.PrimingSites);
 				if (sites.Count == 0)
 				{
-					Subsequence target = primer.PrimingPosition.Target;
-					List<AllelicSubstring> aSubStrings = new List<AllelicSubstring>();
-					if (target is Polymorphism)
-					{
-						for (int aIdx = 0; aIdx < ((Polymorphism)target).Alleles.Count; aIdx++)
-							aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, aIdx, primer.Length, primer.Reverse));
-					}
-					else
-						aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, -1, primer.Length, primer.Reverse));
-					foreach (AllelicSubstring aSubString in aSubStrings)
+					foreach (AllelicSubstring aSubString in MisprimingAnalysis.OwnAllelicSubstrings(primer, template))
 					{
 						try
 						{

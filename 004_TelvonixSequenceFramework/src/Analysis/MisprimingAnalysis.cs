@@ -110,18 +110,26 @@ namespace Telvonix.SequenceFramework.Analysis {
       // Rebuilds priming sites from the template only when none exist: one per allele for a
       // polymorphism, a single allele-independent one (index -1) for conserved sequence.
       if (primer.PrimingSites.Count == 0) {
-        Subsequence target = primer.PrimingPosition.Target;
-        List<AllelicSubstring> aSubStrings = new List<AllelicSubstring>();
-        if (target is Polymorphism) {
-          Polymorphism p = (Polymorphism) target;
-          for (int aIdx = 0; aIdx < p.Alleles.Count; aIdx++)
-            aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, aIdx, primer.Length, primer.Reverse));
-        } else if (target is ConservedSequence) {
-          aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, -1, primer.Length, primer.Reverse));
-        }
-        foreach (AllelicSubstring aSubString in aSubStrings)
+        foreach (AllelicSubstring aSubString in OwnAllelicSubstrings(primer, template))
           primer.PrimingSites.Add(new PrimingSite(this, primer, template, aSubString, primer.Reverse));
       }
+    }
+
+    /// <summary>
+    /// The template's substrings at the primer's own priming position: one per allele for a
+    /// polymorphism, a single allele-independent one (index -1) for conserved sequence.
+    /// </summary>
+    internal static List<AllelicSubstring> OwnAllelicSubstrings(Primer primer, Template template) {
+      Subsequence target = primer.PrimingPosition.Target;
+      List<AllelicSubstring> aSubStrings = new List<AllelicSubstring>();
+      if (target is Polymorphism) {
+        Polymorphism p = (Polymorphism) target;
+        for (int aIdx = 0; aIdx < p.Alleles.Count; aIdx++)
+          aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, aIdx, primer.Length, primer.Reverse));
+      } else if (target is ConservedSequence) {
+        aSubStrings.AddRange(template.AllelicSubstrings(primer.PrimingPosition, -1, primer.Length, primer.Reverse));
+      }
+      return aSubStrings;
     }
 
     private List<PrimingSite> CalcAllPrimingSites(Primer primer, Template template, int minEndMatches, int minMatches) {
