@@ -8,6 +8,7 @@ using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Exceptions;
 using Telvonix.SequenceFramework.Sequence;
 using Xunit;
+using static Tests.Shared;
 
 namespace Tests
 {
@@ -19,8 +20,6 @@ namespace Tests
 	public class AssayTests
 	{
 		// A made-up template with one SNP at position 150.
-		const string Left = "GCTAAAGACAATTACATAACATACACGTCAGCACGAAACTTGTTGGCCCAGTGTGAATCGCTTAAGGGTTAAGTAAGTGTGATGCATACGCCTTTACTTGCTGTGTCCACCCCATCGGACTGGCATTTTTATTACACTCAGAAACAGAAC";
-		const string Right = "TCGGGTAATTTTGACAGGTCACGCAGAGGCGCGCCCTCCTGAAGTGCGTGGACACTCGCTATGAATCTCTGATTTACCCACTCTGCCAAACTCCAGCGCGGTCAGTTCCATCACCCTAAGTAACCGAATAATGCGTTCGCTCTATTGACT";
 		const string SnpTemplate = Left + "A/G" + Right;
 
 		static string TempFile(string name)

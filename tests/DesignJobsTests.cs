@@ -12,6 +12,7 @@ using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Exceptions;
 using Telvonix.SequenceFramework.Sequence;
 using Xunit;
+using static Tests.Shared;
 
 namespace Tests
 {
@@ -24,14 +25,7 @@ namespace Tests
 	public class DesignJobsTests
 	{
 		// A made-up template with one SNP at position 150.
-		const string Left = "GCTAAAGACAATTACATAACATACACGTCAGCACGAAACTTGTTGGCCCAGTGTGAATCGCTTAAGGGTTAAGTAAGTGTGATGCATACGCCTTTACTTGCTGTGTCCACCCCATCGGACTGGCATTTTTATTACACTCAGAAACAGAAC";
-		const string Right = "TCGGGTAATTTTGACAGGTCACGCAGAGGCGCGCCCTCCTGAAGTGCGTGGACACTCGCTATGAATCTCTGATTTACCCACTCTGCCAAACTCCAGCGCGGTCAGTTCCATCACCCTAAGTAACCGAATAATGCGTTCGCTCTATTGACT";
 		const string SnpTemplate = Left + "A/G" + Right;
-
-		static T Get<T>(AssayWindow w, string field)
-		{
-			return (T)typeof(AssayWindow).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w);
-		}
 
 		static object Call(object o, Type t, string method, params object[] args)
 		{

@@ -14,6 +14,7 @@ using Telvonix.Gui.Controls;
 using Telvonix.SequenceFramework.Analysis;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
+using static Tests.Shared;
 
 namespace Tests
 {
@@ -26,16 +27,9 @@ namespace Tests
 	public class EditJobsTests
 	{
 		// A made-up template with one SNP at position 150.
-		const string Left = "GCTAAAGACAATTACATAACATACACGTCAGCACGAAACTTGTTGGCCCAGTGTGAATCGCTTAAGGGTTAAGTAAGTGTGATGCATACGCCTTTACTTGCTGTGTCCACCCCATCGGACTGGCATTTTTATTACACTCAGAAACAGAAC";
-		const string Right = "TCGGGTAATTTTGACAGGTCACGCAGAGGCGCGCCCTCCTGAAGTGCGTGGACACTCGCTATGAATCTCTGATTTACCCACTCTGCCAAACTCCAGCGCGGTCAGTTCCATCACCCTAAGTAACCGAATAATGCGTTCGCTCTATTGACT";
 		const string Template = Left + "[A/G]" + Right;
 
 		static readonly Type EventManager = typeof(MainWindow).Assembly.GetType("GUIAssayDesign.SingletonEventManager");
-
-		static T Get<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
 
 		static object Call(object o, string name, params object[] args)
 		{

@@ -10,6 +10,7 @@ using Telvonix.SequenceFramework.Analysis;
 using Telvonix.SequenceFramework.Sequence;
 using Xunit;
 using SortOrder = Telvonix.SequenceFramework.Analysis.SortOrder;
+using static Tests.Shared;
 
 namespace Tests
 {
@@ -19,15 +20,6 @@ namespace Tests
 	/// </summary>
 	public class ListFileJobsTests
 	{
-		// A made-up template; the SNP at 150 is the design's target.
-		const string Left = "GCTAAAGACAATTACATAACATACACGTCAGCACGAAACTTGTTGGCCCAGTGTGAATCGCTTAAGGGTTAAGTAAGTGTGATGCATACGCCTTTACTTGCTGTGTCCACCCCATCGGACTGGCATTTTTATTACACTCAGAAACAGAAC";
-		const string Right = "TCGGGTAATTTTGACAGGTCACGCAGAGGCGCGCCCTCCTGAAGTGCGTGGACACTCGCTATGAATCTCTGATTTACCCACTCTGCCAAACTCCAGCGCGGTCAGTTCCATCACCCTAAGTAACCGAATAATGCGTTCGCTCTATTGACT";
-
-		static T Get<T>(object o, string field)
-		{
-			return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		static void Call(object o, string method)
 		{
 			o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new object[] { null, EventArgs.Empty });
