@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -273,40 +274,68 @@ namespace Tests
 			Close(window);
 		}
 
-		[Fact]
-		public void AlignPositionRenumbersTheSelectedBaseAndKeepsTheOffset()
+		// A left click on base p of the primer view's sequence, where the view draws it.
+		static void ClickBase(PrimerViewControl view, int p)
 		{
-			CAssay assay;
-			AssayWindow window = Open(AssayType.Genotyping, Template, false, out assay);
-			SelectTab(window, "tpTextEdit");
-			window.SequenceEditTextBox.Select(150, 1);
+			float x = (p - Get<HScrollBar>(view, "hScrollBar").Value + 7.5f) * Get<float>(view, "stringWidth");
+			MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, (int)x, 1, 0);
+			Call(view, "OnMouseDown", args);
+			Call(view, "OnMouseUp", args);
+			Application.DoEvents();
+		}
 
-			// The SNP, base 151, is to be numbered 1.
+		// Shows the number the align dialog offers, then answers it with the given number and button.
+		static decimal Align(AssayWindow window, int number, string button)
+		{
 			decimal shown = 0;
 			OnDialog("AlignPosition", f =>
 			{
-				NumericUpDown number = Get<NumericUpDown>(f, "nudPosition");
-				shown = number.Value;
-				number.Value = 1;
-				Get<Button>(f, "cmdOK").PerformClick();
+				NumericUpDown box = Get<NumericUpDown>(f, "nudPosition");
+				shown = box.Value;
+				box.Value = number;
+				Get<Button>(f, button).PerformClick();
 			});
 			window.ShowAlignDialog();
-			Assert.Equal(151, shown);
-			Assert.Equal("-150", assay.AlignOffset);
-			Assert.Equal(-150, window.PrimerView.SequenceOffset);
-			Assert.Equal(-150, window.SequenceEditTextBox.SequenceOffset);
+			return shown;
+		}
 
-			// Asked again, the base has its new number; Cancel leaves the offset as it is.
-			OnDialog("AlignPosition", f =>
-			{
-				shown = Get<NumericUpDown>(f, "nudPosition").Value;
-				Get<NumericUpDown>(f, "nudPosition").Value = 40;
-				Get<Button>(f, "cmdCancel").PerformClick();
-			});
-			window.ShowAlignDialog();
-			Assert.Equal(1, shown);
-			Assert.Equal("-150", assay.AlignOffset);
+		[Fact]
+		public void AlignPositionRenumbersTheSelectedBaseInBothViewsAndKeepsTheOffset()
+		{
+			// A new assay whose sequence is entered as the window's import enters it.
+			ProjectWindow project = new ProjectWindow(new CProject());
+			CAssay assay = project.AddNewAssay(AssayType.AQ);
+			AssayWindow window = Open(project, assay);
+			window.SetInitialSequence(Template);
+			SelectTab(window, "tpTextEdit");
+			window.SequenceEditTextBox.Select(150, 1);
+
+			// The SNP, base 151, is to be numbered 500.
+			Assert.Equal(151, Align(window, 500, "cmdOK"));
+			Assert.Equal("349", assay.AlignOffset);
+			Assert.Equal(349, window.PrimerView.SequenceOffset);
+			Assert.Equal(349, window.SequenceEditTextBox.SequenceOffset);
+
+			// A base picked in either view is the same base in the other, and has its aligned number;
+			// Cancel leaves the offset as it is.
+			window.SequenceEditTextBox.Select(140, 1);
+			Assert.Equal(140, window.PrimerView.SelectionStart);
+			int picked = window.VisibleSequenceRegion.Start + 5;
+			ClickBase(window.PrimerView, picked);
+			Assert.Equal(picked, window.PrimerView.SelectionStart);
+			Assert.Equal(picked, window.SequenceEditTextBox.SelectionStart);
+			Assert.Equal(picked + 350, Align(window, 40, "cmdCancel"));
+			Assert.Equal("349", assay.AlignOffset);
+
+			// Opened again, the editor numbers its lines from the offset, as the view does.
+			string file = TempLog() + ".xml";
+			assay.SaveAssayAs(file);
 			Close(window);
+			ProjectWindow reopened = new ProjectWindow(new CProject());
+			window = Open(reopened, reopened.AddExistingAssay(file));
+			Assert.Equal("350", Get<List<string>>(window.SequenceEditTextBox, "lineAnnotations")[0]);
+			Close(window);
+			File.Delete(file);
 		}
 
 		[Fact]

@@ -261,8 +261,8 @@ namespace Tests
 			ProjectWindow project = new ProjectWindow(new CProject());
 			CAssay assay = project.AddNewAssay(AssayType.Genotyping);
 			AssayWindow window = ShowWindow(assay, project);
-			assay.Sequence.SetSequence(Left.Substring(0, 60) + "C/T" + Left.Substring(60) + "A/G" + Right.Substring(0, 80) + "[GA]" + Right.Substring(80));
-			assay.SetTargetRegion();
+			// Entered as the window's import enters it: parsed, the editor shows the preferred alleles.
+			window.SetInitialSequence(Left.Substring(0, 60) + "Y" + Left.Substring(60) + "A/G" + Right.Substring(0, 80) + "[GA]" + Right.Substring(80));
 			Application.DoEvents();
 			try
 			{
@@ -272,13 +272,13 @@ namespace Tests
 				Assert.Equal("Assay1 - Position1 (SNP)", window.Text);
 
 				// First/previous/next/last centre the window on the polymorphism (OnChangeOverviewCenter):
-				// the view shows it and the editor's caret is put at it in the typed text.
+				// the view shows it and the editor's caret is put at it in the text the editor shows.
 				foreach (int i in new int[] { 2, 0, 1 })
 				{
 					window.CenterPosition(polys[i].Position);
 					Application.DoEvents();
 					Assert.True(window.VisibleSequenceRegion.Start <= polys[i].Position && polys[i].Position < window.VisibleSequenceRegion.End);
-					Assert.Equal(polys[i].PosInRepresentation, window.SequenceEditTextBox.SelectionStart);
+					Assert.Equal(polys[i].Position, window.SequenceEditTextBox.SelectionStart);
 				}
 
 				// Rename (tbPolyName_Leave): the target's name shows in the title.
@@ -300,7 +300,7 @@ namespace Tests
 				Application.DoEvents();
 				polys = assay.Sequence.GetPolymorphisms();
 				Assert.Equal(2, polys.Count);
-				Assert.Equal(typed.Remove(60, 3), assay.Sequence.Representation);
+				Assert.Equal(typed.Remove(60, 1), assay.Sequence.Representation);
 				Assert.Equal(150, polys[0].Position);
 				Assert.Equal("G", polys[0].PreferredAllele);
 			}

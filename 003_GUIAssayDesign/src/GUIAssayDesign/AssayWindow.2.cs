@@ -278,6 +278,7 @@ namespace GUIAssayDesign
             }
             // AlignOffset is a string. int.Parse throws if it is empty or not a number.
             primerView.SequenceOffset = int.Parse(assay.AlignOffset);
+            sequenceEditor.SequenceEdit.SequenceOffset = int.Parse(assay.AlignOffset);
         }
 
 

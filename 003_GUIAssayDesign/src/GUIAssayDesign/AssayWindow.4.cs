@@ -60,7 +60,7 @@ namespace GUIAssayDesign
             try
             {
                 primerView.CenterPosition(position);              
-                sequenceEditor.SequenceEdit.Select(assay.Sequence.TemplateSequence.PositionMapper(position, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped), 0);
+                sequenceEditor.SequenceEdit.Select(mode == Mode.Edit ? assay.Sequence.TemplateSequence.PositionMapper(position, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) : position, 0);
             }
             catch{}
         }

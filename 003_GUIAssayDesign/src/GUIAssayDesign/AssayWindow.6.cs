@@ -184,13 +184,13 @@ namespace GUIAssayDesign
 
             if (selectLowerChkBox.Checked)
             {
-                // The same mirroring as for the text editor, moved by the primer view's
-                // SequenceOffset.
-                primerView.Select(sequenceEditor.SequenceEdit.Text.Length - mainSelectionStart + primerView.SequenceOffset - mainSelectionLength, mainSelectionLength);
+                // The same mirroring as for the text editor; the view's SequenceOffset only
+                // numbers its ruler.
+                primerView.Select(sequenceEditor.SequenceEdit.Text.Length - mainSelectionStart - mainSelectionLength, mainSelectionLength);
             }
             else
             {
-                primerView.Select(mainSelectionStart + primerView.SequenceOffset, mainSelectionLength);
+                primerView.Select(mainSelectionStart, mainSelectionLength);
             }
 
         }
@@ -268,14 +268,13 @@ namespace GUIAssayDesign
 
                     if (selectLowerChkBox.Checked)
                     {
-                        // Mirrors the primer view index into upper-strand order after adding the
-                        // view's SequenceOffset, the inverse of the lower-strand branch in
-                        // UpdatePrimerViewSelection.
-                        mainSelectionStart = sequenceEditor.SequenceEdit.Text.Length - viewerControl.SelectionStart + viewerControl.SequenceOffset - length;
+                        // Mirrors the primer view index into upper-strand order, the inverse of the
+                        // lower-strand branch in UpdatePrimerViewSelection.
+                        mainSelectionStart = sequenceEditor.SequenceEdit.Text.Length - viewerControl.SelectionStart - length;
                     }
                     else
                     {
-                        mainSelectionStart = viewerControl.SelectionStart + viewerControl.SequenceOffset;
+                        mainSelectionStart = viewerControl.SelectionStart;
                     }
 
                     UpdateOriginalTextEditSelection();
