@@ -287,6 +287,18 @@ namespace GUIAssayDesign
             // Clearing the edited flag makes OnClosing skip the save prompt.
             assay.AssayEdited = false;
             Close();
+            // Mono ignores Close while another form is modal, as the batch dialog is: the window
+            // then goes through the same closing steps here.
+            if (!IsDisposed)
+            {
+                CancelEventArgs args = new CancelEventArgs();
+                OnClosing(args);
+                if (!args.Cancel)
+                {
+                    OnClosed(EventArgs.Empty);
+                    Dispose();
+                }
+            }
         }
         
         /// <summary>
