@@ -322,10 +322,12 @@ namespace GUIAssayDesign
             // of the active text box runs before the edited flag is checked. Without this, a
             // description, note or primer name still being typed would not reach the assay. The
             // loop wraps round to the first control when GetNextControl returns null, and stops
-            // when it comes back to the current control.
+            // when it comes back to the current control. With no active control there is nothing
+            // to leave: the loop is skipped, as it would never end while a modal dialog (the batch)
+            // keeps every control from taking focus.
             Control next = GetNextControl(ActiveControl, true);
             Control current = ActiveControl;
-            while(next != current && !next.Focus())
+            while(current != null && next != current && !next.Focus())
             {
                 next = GetNextControl(next, true);
                 if(next == null)
