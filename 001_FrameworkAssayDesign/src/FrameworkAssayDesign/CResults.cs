@@ -276,7 +276,7 @@ namespace FrameworkAssayDesign
 			}
 			else
 			{
-				FinalPCRPrimer = null;
+				this.finalPCRPrimerPair = null;
 			}
 
 			this.primerSetRes = primerSets;
@@ -298,7 +298,8 @@ namespace FrameworkAssayDesign
 			{
 				this.FinalSequencingPrimer = null;
 			}
-			primerSetRes.Filter (this.positionFilter);
+			if (primerSetRes != null)
+				primerSetRes.Filter (this.positionFilter);
 			if (this.CombinationResultsChanged != null)
 				this.CombinationResultsChanged (this, EventArgs.Empty);
 			this.NewAnalysis = true;
