@@ -522,12 +522,12 @@ namespace FrameworkAssayDesign
 
 			// re-set regions
 			if (frontTargetBackup != null && !frontTargetBackup.IsEmpty)
-                this.TargetRegion = new Region(this.Representation.Length - frontTargetBackup.End, frontTargetBackup.Length);
+                this.TargetRegion = new Region(this.Preferred.Length - frontTargetBackup.End, frontTargetBackup.Length);
 			// The forward and reverse primers swap roles when the strand is reversed.
 			if (pcrFrontBackup != null && !pcrFrontBackup.IsEmpty)
-                this.ReversePCRPrimerRegion = new Region(this.Representation.Length - pcrFrontBackup.End, pcrFrontBackup.Length);
+                this.ReversePCRPrimerRegion = new Region(this.Preferred.Length - pcrFrontBackup.End, pcrFrontBackup.Length);
 			if (pcrBackBackup != null && !pcrBackBackup.IsEmpty)
-                this.ForwardPCRPrimerRegion = new Region(this.Representation.Length - pcrBackBackup.End, pcrBackBackup.Length);
+                this.ForwardPCRPrimerRegion = new Region(this.Preferred.Length - pcrBackBackup.End, pcrBackBackup.Length);
 		}
 
         /// <summary>
