@@ -71,6 +71,7 @@ namespace Telvonix.Gui.Controls
         {
             notation = SequenceOutputNotation.AsTyped;
             buffer = "";
+            original = "";
             editedRegions = new TextEditCollection();
             RTFTags = new ArrayList();
             forwardPCRPrimerRegion = Telvonix.SequenceFramework.Analysis.Region.Empty;
@@ -1352,11 +1353,11 @@ namespace Telvonix.Gui.Controls
                 // The result is also kept as the revert point.
                 buffer = Trim(value);
                 original = buffer;
+                // Edits are cleared before RefreshText.
+                editedRegions.Clear();
 
                 RefreshText();
 
-                // Edits are cleared after RefreshText.
-                editedRegions.Clear();
                 isModified = false;
             }
         }
