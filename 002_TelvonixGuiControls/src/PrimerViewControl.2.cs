@@ -234,7 +234,7 @@ namespace Telvonix.Gui.Controls {
                             // Draws the target edge lines on every target column, including
                             // selected ones. Inside the selection the lines are white so they stay
                             // visible against the selection fill.
-                            if ((k >= TargetRegion.Start) && (k < TargetRegion.End))
+                            if (TargetRegion != null && (k >= TargetRegion.Start) && (k < TargetRegion.End))
                             {
                                 Pen borderPen = darkGrayBorderPen;
                                 if (k >= SelectionStart && k < (SelectionStart + SelectionLength))
