@@ -476,11 +476,11 @@ namespace Telvonix.Gui.Controls
 								desiredStart = targetPos + 1;
 							}
 
-							// If the site is not accepted, desiredStart is set one past the
-							// current start. The length cap below then still limits it.
+							// If the site is not accepted, desiredStart falls back to the
+							// current start, which makes the change check below skip the update.
 							if( !isAcceptedPriming( desiredStart - 1, desiredStart + ReversePCRPrimer.Length - 1 ) )
 							{
-								desiredStart = possibleStart + 1;
+								desiredStart = possibleStart;
 							}
 
 							// Shortening is limited to the primer's current length measured from
@@ -572,7 +572,7 @@ namespace Telvonix.Gui.Controls
 							}
 							else if( ( reversePCRPrimerStart + ReversePCRPrimer.Length ) > Template.Length )
 							{
-								reversePCRPrimerStart = Template.Length;
+								reversePCRPrimerStart = Template.Length - ReversePCRPrimer.Length;
 							}
 
 							if( targetPos != 0 && reversePCRPrimerStart < targetPos )
@@ -813,7 +813,7 @@ namespace Telvonix.Gui.Controls
 								}
 								else if( ( sequencingPrimerStart + SequencingPrimer.Length ) > Template.Length )
 								{
-									sequencingPrimerStart = Template.Length;
+									sequencingPrimerStart = Template.Length - SequencingPrimer.Length;
 								}
 
 								if( targetPos != 0 && sequencingPrimerStart < targetPos )
