@@ -565,6 +565,13 @@ namespace Telvonix.Gui.Controls {
 
 			//flush doublebuffer to the screen
 			e.Graphics.DrawImage(offscreenBitmap, this.AutoScrollPosition.X, this.AutoScrollPosition.Y);
+
+			offscreenGraphics.Dispose();
+			offscreenBitmap.Dispose();
+			p.Dispose();
+			selBrush.Dispose();
+			nameBrush.Dispose();
+			captionBrush.Dispose();
 		}
 
 		/// <summary>
