@@ -339,6 +339,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NewPolymorphismIsStoredAtTheBaseItsAlignedNumberNames()
+		{
+			ProjectWindow project = new ProjectWindow(new CProject());
+			CAssay assay = project.AddNewAssay(AssayType.AQ);
+			assay.Sequence.SetSequence(Template);
+			assay.AlignOffset = "10";
+			AssayWindow window = Open(project, assay);
+			WithMainWindow(main =>
+			{
+				BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
+				foreach (string box in new[] { "tbPosition", "tbVariation", "tbPolyName" })
+					typeof(MainWindow).GetField(box, f).SetValue(main, new TextBox());
+				typeof(MainWindow).GetField("activeAssay", f).SetValue(main, assay);
+				typeof(MainWindow).GetField("activeAssayWindow", f).SetValue(main, window);
+				// Base 50 (0-based) is numbered 61 with the offset.
+				Get<TextBox>(main, "tbPosition").Text = "61";
+				Get<TextBox>(main, "tbVariation").Text = "[C/T]";
+				Call(main, "lblSaveToList_Click", null, EventArgs.Empty);
+			});
+
+			Assert.Contains(assay.Sequence.GetPolymorphisms().ToArray(), p => p.Representation == "[C/T]" && p.Position == 50);
+			Close(window);
+		}
+
+		[Fact]
 		public void CutCopyPasteAndSelectAllInTheSequenceEditor()
 		{
 			CAssay assay;

@@ -759,7 +759,7 @@ namespace GUIAssayDesign
                     int lengthOfSequence = activeAssay.Sequence.Preferred.ToString().Length;
                     if (position > alignOffset && position < (alignOffset + lengthOfSequence))
                     {
-                        activeAssay.Sequence.AddPolymorphism((position - 1), strPoly, strName); // since position is 1 based
+                        activeAssay.Sequence.AddPolymorphism((position - 1 - alignOffset), strPoly, strName); // since position is 1 based
                         // Locking both boxes marks the entry as saved. lblSaveToList_Click then
                         // ignores further clicks.
                         tbPosition.ReadOnly = true;
@@ -933,6 +933,10 @@ namespace GUIAssayDesign
         /// </summary>
         private void OnAlignOffsetChanged(FrameworkAssayDesign.CAssay a, System.EventArgs e)
         {
+            if (currentPolymorphisms == null || selectedPolymorphismIndex < 1 || selectedPolymorphismIndex > currentPolymorphisms.Count)
+            {
+                return;
+            }
             FrameworkAssayDesign.CPolymorphism poly = (FrameworkAssayDesign.CPolymorphism)currentPolymorphisms[selectedPolymorphismIndex - 1];
             int displayPosition = poly.Position + 1 + Convert.ToInt32(activeAssay.AlignOffset, 10);
             tbPosition.Text = displayPosition.ToString();
