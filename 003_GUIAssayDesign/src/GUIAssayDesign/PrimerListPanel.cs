@@ -144,7 +144,7 @@ namespace GUIAssayDesign
 					this.Delete(current, EventArgs.Empty );
 					// Setting the selection through the property also raises Selected for the row
 					// that takes the deleted set's place.
-					this.SelectedPrimer = (PrimerSet)primerSets[index];
+					this.SelectedIndex = index;
 				}
 			}catch {}
 		}
@@ -690,14 +690,14 @@ namespace GUIAssayDesign
 
 		private void RedrawSelection(PrimerSet newSelection)
 		{
-			//grab the previous
-			if (memoryImage == null ||primerSets == null || primerSets.Count == 0)
-				return;
-
 			// The old selection has to be read before the weak reference is overwritten, or its
 			// highlight could not be erased.
 			PrimerSet oldSelection = this.SelectedPrimer;
 			selectedPrimerSet.Target = newSelection;
+
+			//grab the previous
+			if (memoryImage == null ||primerSets == null || primerSets.Count == 0)
+				return;
 
 			//repaint the previous
 			using(Graphics g = Graphics.FromImage(this.memoryImage))
@@ -737,13 +737,13 @@ namespace GUIAssayDesign
 
 		public void RedrawFinal(PrimerSet newFinal)
 		{		
-			if (memoryImage == null || primerSets == null || primerSets.Count == 0)
-				return;
-
 			// The old final set is read before the overwrite, for the same reason as in
 			// RedrawSelection.
 			PrimerSet oldFinal = this.FinalPrimer;
 			finalPrimerSet.Target = newFinal;
+
+			if (memoryImage == null || primerSets == null || primerSets.Count == 0)
+				return;
 
 			//prepare to paint the memory image
 			using(Graphics g = Graphics.FromImage(this.memoryImage))
