@@ -253,6 +253,11 @@ namespace GUIAssayDesign
                 }
 
 
+                if (activeAssayWindow != win)
+                {
+                    return;
+                }
+
                 // Cleared before the events fire, so listeners reading ActiveAssayWindow see null.
                 activeAssayWindow = null;
 
