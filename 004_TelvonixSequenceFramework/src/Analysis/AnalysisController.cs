@@ -379,7 +379,7 @@ namespace Telvonix.SequenceFramework.Analysis
 				InitializePCRPrimerDesign(xmlDoc.SelectSingleNode("PCRPrimerDesign"),
 					xmlWarnings.SelectSingleNode("PCRPrimerDesign"), assayType);
 				InitializeSequencingPrimerDesign(xmlDoc.SelectSingleNode("SequencingPrimerDesign"),
-					xmlWarnings.SelectSingleNode("PrimerSetDesign"), assayType);
+					xmlWarnings.SelectSingleNode("SequencingPrimerDesign"), assayType);
 				InitializePrimerSetDesign(xmlDoc.SelectSingleNode("PrimerSetDesign"),
 					xmlWarnings.SelectSingleNode("PrimerSetDesign"), assayType);
 
@@ -529,7 +529,7 @@ namespace Telvonix.SequenceFramework.Analysis
 								fwdUnique.ContainsKey(set.PCRPrimers.ReversePrimer))
 							{
 								set.CalculatePenaltyWithoutSequencingPrimer();
-								if (set.Penalty < upperLimit)
+								if (set.Score < upperLimit)
 								{
 									uniqueCandidates.Add(set);
 									stepCandidates.Remove(set);
@@ -662,7 +662,7 @@ namespace Telvonix.SequenceFramework.Analysis
 										// minPenaltyLimit is set to the worst remaining score, so
 										// weaker sets are only admitted while the list has free
 										// room.
-										nextStepCandidates.RemoveRange(countLimit - primerSets.Count - 1, nextStepCandidates.Count - countLimit + primerSets.Count);
+										nextStepCandidates.RemoveRange(countLimit - primerSets.Count, nextStepCandidates.Count - countLimit + primerSets.Count);
 									}
 
 									if (nextStepCandidates.Count > 0)
