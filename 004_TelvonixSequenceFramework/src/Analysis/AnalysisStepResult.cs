@@ -4,6 +4,7 @@ namespace Telvonix.SequenceFramework.Analysis
 	using System.Collections;
 	using System.Globalization;
 	using System.IO;
+	using System.Security;
 	using System.Text;
 	using System.Xml;
 	
@@ -88,9 +89,9 @@ namespace Telvonix.SequenceFramework.Analysis
 
 		public virtual void AddWarning(object aWarning, bool severeWarning)
 		{
-			// The latest call decides the severe flag, so adding a non-severe warning after a
-			// severe one clears it.
-			this.hasWarning = severeWarning;
+			// Once a severe warning has been added the severe flag stays set; non-severe
+			// warnings do not clear it.
+			this.hasWarning = this.hasWarning || severeWarning;
 			verboseWarnings.Add(aWarning);
 		}
 
@@ -108,7 +109,7 @@ namespace Telvonix.SequenceFramework.Analysis
 		{
 			get
 			{
-                // This culture is created but never used, since the brief output has no numbers.
+                // This culture is created but never used; brief values are written as they are.
                 NumberFormatInfo nfi = new CultureInfo(1033, false).NumberFormat;
 				StringBuilder x = new StringBuilder();
 
@@ -116,13 +117,22 @@ namespace Telvonix.SequenceFramework.Analysis
 				x.Append(this.Type);
 				x.Append(">");
 
+				foreach (string key in this.briefResults.Keys)
+				{
+					x.Append("<IntermediateResult name=\"");
+					x.Append(SecurityElement.Escape(key));
+					x.Append("\">");
+					x.Append(SecurityElement.Escape(this.briefResults[key].ToString()));
+					x.Append("</IntermediateResult>\n");
+				}
+
 				if (hasWarning)
                 {
 					// Every warning must be a string or this cast throws.
 					foreach (String warning in this.verboseWarnings)
 					{
 						x.Append("<Warning>");
-						x.Append(warning);
+						x.Append(SecurityElement.Escape(warning));
                         x.Append("</Warning>\n");
 					}
 				}
@@ -153,20 +163,20 @@ namespace Telvonix.SequenceFramework.Analysis
 
 				foreach(string key in this.verboseResults.Keys) {
 					x.Append("<IntermediateResult name=\"");
-						x.Append(key);
+						x.Append(SecurityElement.Escape(key));
 					x.Append("\" space=\"preserve\" brief=\"");
 						// The brief attribute records membership in the brief set so the setter
 						// can restore it.
 						x.Append(this.briefResults.Contains(key));
 					x.Append("\">");
-						x.Append(this.verboseResults[key].ToString());
+						x.Append(SecurityElement.Escape(this.verboseResults[key].ToString()));
 					x.Append("</IntermediateResult>\n");
 				}
 
 				foreach (String warning in this.verboseWarnings)
 				{
 					x.Append("<Warning>");
-					x.Append(warning);
+					x.Append(SecurityElement.Escape(warning));
                     x.Append("</Warning>\n");
 				}
 				x.Append("<SevereWarning>");
@@ -218,7 +228,7 @@ namespace Telvonix.SequenceFramework.Analysis
 				foreach (XmlNode valueNode in results)
 				{
 					string val = valueNode.InnerText; 
-					// Adding warnings here clears the severe flag; the saved flag is restored
+					// Adding warnings here does not set the severe flag; the saved flag is restored
 					// below, after all warnings are added.
 					this.AddWarning(val, false);
 				}
