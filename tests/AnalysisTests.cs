@@ -96,6 +96,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InDelAlleleHoldingBothAAndTIsBalancedForEitherPrimerDirection()
+		{
+			PolymorphismAnalysis pa = new PolymorphismAnalysis(Step("PolymorphismAnalysis", ""), null, AssayType.Genotyping);
+			Template region = new Template("GC[AT]GC");
+
+			Assert.Equal(0, pa.Analyze(new SequencingPrimer("ACGTACGTACGTACGT", false), region).Penalty);
+			Assert.Equal(0, pa.Analyze(new SequencingPrimer("ACGTACGTACGTACGT", true), region).Penalty);
+		}
+
+		[Fact]
 		public void StableGCRichThreePrimeEndIsPenalizedAboveATRich()
 		{
 			PrimerEndStabilityAnalysis pesa = new PrimerEndStabilityAnalysis(Step("PrimerEndStabilityAnalysis", EndStabilityParameters), null, AssayType.Genotyping);

@@ -57,14 +57,14 @@ namespace Telvonix.SequenceFramework.Analysis
                             else if (ss is InDel)
                             {
                                 // The number of split parts minus one equals the count of that
-                                // base. T is counted only when the allele has no A.
+                                // base. A and T are both counted.
                                 string[] partsA = s.Split(new char[] { 'A' });
                                 string[] partsT = s.Split(new char[] { 'T' });
                                 if (partsA.GetUpperBound(0) > 0)
                                 {
                                     aNumber += partsA.GetUpperBound(0);
                                 }
-                                else if (partsT.GetUpperBound(0) > 0)
+                                if (partsT.GetUpperBound(0) > 0)
                                 {
                                     tNumber += partsT.GetUpperBound(0);
                                 }
