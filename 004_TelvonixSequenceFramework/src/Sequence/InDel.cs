@@ -256,7 +256,7 @@ namespace Telvonix.SequenceFramework.Sequence
         {
             get
             {
-                return ComplementarySequence;
+                return GetReverseComplementarySequence(this.ToString());
             }
         }
 
