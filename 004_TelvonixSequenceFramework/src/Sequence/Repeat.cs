@@ -317,8 +317,8 @@ namespace Telvonix.SequenceFramework.Sequence
 
         public override void InsertBases(string bases, int start, int length, SequenceOutputNotation notation)
         {
-            this.sequence.Insert(start, bases);
-            SetSequence(this.sequence);
+            this.sequence = this.sequence.Insert(start, bases);
+            SetSequence(CreateRepeatString(this.sequence, this.repeatCounts));
         }
 
         /// <summary>
