@@ -265,7 +265,7 @@ namespace Telvonix.SequenceFramework.Sequence
         }
         public override void InsertBases(string bases, int start, int length, SequenceOutputNotation notation)
         {
-            sequence.Insert(start, bases);
+            sequence = sequence.Insert(start, bases);
             this.SetSequence(sequence);
         }
 
