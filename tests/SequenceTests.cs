@@ -36,11 +36,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AmbiguityLetterBeforeASlashKeepsTheBaseBeforeIt()
+		{
+			Template t = new Template("ACR/TG");
+
+			Assert.Equal("ACR/TG", t.Representation);
+			Assert.Equal("AC", t.Subsequences[0].ToString());
+			Assert.IsType<SNP>(t.Subsequences[1]);
+		}
+
+		[Fact]
+		public void ReverseAllelicSubstringsTakeTheHeadOfALongAllele()
+		{
+			Template t = new Template("AC[GAT]TT");
+
+			List<AllelicSubstring> subs = t.AllelicSubstrings(new PrimingPosition(t.Subsequences[0], 0), -1, 3, true);
+
+			// Deleted allele: ACT read back as AGT; inserted allele: ACG read back as CGT.
+			Assert.Equal(new[] { "AGT", "CGT" }, subs.ConvertAll(s => s.Sequence).ToArray());
+		}
+
+		[Fact]
 		public void RemovingAnInDelMergesTheConservedRunsAndRenumbersTheChain()
 		{
 			Template t = new Template("ACA/GTT[GA]CC");
+			Assert.Contains(t.ReverseAllelicSubstrings(2), s => s.LeftPrimingPosition.Target is InDel);
 
 			t.InsertSubsequence("", 7, 4, SequenceOutputNotation.AsTyped);
+
+			// Substrings worked out before the edit are not served after it.
+			Assert.DoesNotContain(t.ReverseAllelicSubstrings(2), s => s.LeftPrimingPosition.Target is InDel);
 
 			Assert.Equal(3, t.Subsequences.Count);
 			Subsequence merged = t.Subsequences[2];

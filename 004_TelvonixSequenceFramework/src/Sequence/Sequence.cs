@@ -151,7 +151,7 @@ namespace Telvonix.SequenceFramework.Sequence
 			int len = 3;
 			if (len + strt2 < seq.Length - 1)
 			{
-				while (seq[strt2 + len] == '/')
+				while (strt2 + len < seq.Length && seq[strt2 + len] == '/')
 				{
 					len += 2;
 				}
@@ -438,7 +438,7 @@ namespace Telvonix.SequenceFramework.Sequence
 				}
 			}
 
-			int startPosition = start - subseqStart.Position;
+			int startPosition = start - subseqStart.PosInRepresentation;
 			// A start inside a polymorphism moves to the beginning of the next subsequence, so the
 			// polymorphism is left out rather than cut.
 			if(keepPolymorphismsIntact && subseqStart is Polymorphism)
@@ -458,8 +458,8 @@ namespace Telvonix.SequenceFramework.Sequence
 				startPosition = 0;
 			}
 
-			int length = preferredLength - subseqStart.Position;
-			target = target.Substring(startPosition, length);
+			int length = start + preferredLength - subseqStart.PosInRepresentation - startPosition;
+			target += subseqStart.Representation.Substring(startPosition, length);
 
 			return target;
 		}
@@ -930,7 +930,8 @@ namespace Telvonix.SequenceFramework.Sequence
 			UpdateConnections();
 			UpdatePositions(0);
 			// Length counts preferred-allele characters, as SetSequence sets it.
-			length = ToString().Length;
+			this.sequence = ToString();
+			length = this.sequence.Length;
 
 			return newSubs;
 		}
@@ -1444,6 +1445,7 @@ namespace Telvonix.SequenceFramework.Sequence
 							// case. A letter in last position is always handled here.
 							if ((i >= seq.Length - 1 || seq[i + 1] == '/') && i != seq.Length - 1)
 							{
+								currentSubseq.Append(c);
 								continue;
 							}
 							if (currentSubseq.Length > 0)
@@ -2296,7 +2298,7 @@ namespace Telvonix.SequenceFramework.Sequence
 					string substringPart = polymorphism.Alleles[i];
 					if(substring.Length + substringPart.Length >= length)
 					{
-						substringPart = substringPart.Substring(substringPart.Length - length + substring.Length);
+						substringPart = substringPart.Substring(0, length - substring.Length);
 						string newSubstring = substring + substringPart;
 						result.Add(new AllelicSubstring(GetReverseComplementarySequence(newSubstring), newProfile, primingPosition, new PrimingPosition(subsequence, length - substring.Length - 1)));
 					}
