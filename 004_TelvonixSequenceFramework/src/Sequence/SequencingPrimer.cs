@@ -407,7 +407,7 @@ namespace Telvonix.SequenceFramework.Sequence
                         nextBases = "";
                     }
 
-                    if (nextBases.CompareTo(string.Empty) != 0)
+                    if (nextSS != targetend && nextBases.CompareTo(string.Empty) != 0)
                         names.Add(nextSS.Name);
 
                     if (nextSS == targetStart)
