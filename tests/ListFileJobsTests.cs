@@ -59,7 +59,7 @@ namespace Tests
 		}
 
 		// The main window's list, with its handlers: list events go to the assay, assay events back
-		// to the list (MainWindow.cs:307-310, MainWindow.6.cs OnCombinationItem*, ShowPrimerSets,
+		// to the list (MainWindow.cs:307-310, MainWindow.ActiveAssay.cs OnCombinationItem*, ShowPrimerSets,
 		// OnFinalPrimerSetChanged, OnActivePrimerSetChanged).
 		static PrimerListPanel ListFor(CAssay assay, Form form)
 		{
