@@ -346,8 +346,8 @@ namespace Telvonix.SequenceFramework.Analysis
 		{
 			DateTime t0 = DateTime.Now;
 
-			PrimerCollection validPCRPrimers = new PrimerCollection();
-			PrimerCollection invalidPCRPrimers = new PrimerCollection();
+			PrimerCollection forwardPCRPrimers = new PrimerCollection();
+			PrimerCollection reversePCRPrimers = new PrimerCollection();
 
 			PrimerCollection validSeqPrimers = new PrimerCollection();
 			PrimerCollection validPrimerSets = new PrimerCollection();
@@ -358,7 +358,7 @@ namespace Telvonix.SequenceFramework.Analysis
 
 			PrimerCollection bestPCRPrimerPairs = new PrimerCollection();
 
-			double minPenaltyLimit = 0.0;
+			double minNextStepScore = 0.0;
 
 			/**************************************************
 			 * Are Sequencing primers already set (assembly)
@@ -388,7 +388,7 @@ namespace Telvonix.SequenceFramework.Analysis
 				 * *******************************************************/
 
 				GeneratePCRPrimerCandidateSet(template, forwardPrimer, reversePrimer,
-					forwardPCRRegion, reversePCRRegion, validPCRPrimers, invalidPCRPrimers, alignOffset);
+					forwardPCRRegion, reversePCRRegion, forwardPCRPrimers, reversePCRPrimers, alignOffset);
 
 				GenerateSeqPrimerCandidateSet(template, sequencingPrimer, forwardSeqRegion,
 					reverseSeqRegion, generateForwardPrimers, generateReversePrimers, targetRegion,
@@ -401,14 +401,14 @@ namespace Telvonix.SequenceFramework.Analysis
 				// The cap multiplies the three candidate counts, so if any list is empty the limit
 				// becomes zero; the three lists are non-empty here because the generators throw
 				// when they produce nothing.
-				countLimit = Math.Min(countLimit, validSeqPrimers.Count * validPCRPrimers.Count * invalidPCRPrimers.Count);
+				countLimit = Math.Min(countLimit, validSeqPrimers.Count * forwardPCRPrimers.Count * reversePCRPrimers.Count);
 
 				// The best forward, reverse and sequencing penalties are combined as a root sum of
 				// squares, so with penalties 10, 20 and 20 the best possible set scores about 100
 				// - 30 = 70.
-				double maxPenalty = 100 - Math.Sqrt(
-					Math.Pow(((PCRPrimer) validPCRPrimers[0]).Penalty, 2) + 
-					Math.Pow(((PCRPrimer) invalidPCRPrimers[0]).Penalty, 2) +
+				double bestPossibleScore = 100 - Math.Sqrt(
+					Math.Pow(((PCRPrimer) forwardPCRPrimers[0]).Penalty, 2) + 
+					Math.Pow(((PCRPrimer) reversePCRPrimers[0]).Penalty, 2) +
 					Math.Pow(((SequencingPrimer) validSeqPrimers[0]).Penalty, 2));
 
 				double upperLimit = 95;
@@ -416,8 +416,8 @@ namespace Telvonix.SequenceFramework.Analysis
 				// The threshold search starts at 95 and steps down by 5. If even the best
 				// combination scores below 95, it starts 5 below that best score instead, never
 				// below 0, so the early rounds are not spent finding nothing.
-				if (maxPenalty < upperLimit)
-					upperLimit = Math.Max(maxPenalty - 5, 0);
+				if (bestPossibleScore < upperLimit)
+					upperLimit = Math.Max(bestPossibleScore - 5, 0);
 
 				// Only the first 30 primers of each direction are paired up front. Each later
 				// round widens this by one primer per direction, so pairing stays roughly linear
@@ -430,14 +430,14 @@ namespace Telvonix.SequenceFramework.Analysis
 				// Forward primers are spread over the template regions from the last region
 				// backward and reverse primers from the first region forward, so the first 30 are
 				// not all clustered at one position.
-				OrderPrimersByRegion(ref validPCRPrimers, false);
-				OrderPrimersByRegion(ref invalidPCRPrimers, true);
+				OrderPrimersByRegion(ref forwardPCRPrimers, false);
+				OrderPrimersByRegion(ref reversePCRPrimers, true);
 
 				PrimerCollection primerPairsOrdered = new PrimerCollection();
-				if (validPCRPrimers.Count == 1 && invalidPCRPrimers.Count == 1)
+				if (forwardPCRPrimers.Count == 1 && reversePCRPrimers.Count == 1)
 				{
 					PrimerCollection colList = new PrimerCollection();
-					colList.Add(new PCRPrimerPair((PCRPrimer) validPCRPrimers[0], (PCRPrimer) invalidPCRPrimers[0]));
+					colList.Add(new PCRPrimerPair((PCRPrimer) forwardPCRPrimers[0], (PCRPrimer) reversePCRPrimers[0]));
 					AnalyzePCRPrimerPairs(colList);
 					Console.WriteLine("Number of PCR Primer Pairs: 1");
 					AddValidPrimerSets(validSeqPrimers, validPrimerSets, (PCRPrimerPair) colList[0], useSeqPrimers);
@@ -447,8 +447,8 @@ namespace Telvonix.SequenceFramework.Analysis
 				}
 				else
 				{
-					primerPairsOrdered = CombinePCRPrimersAuto(validPCRPrimers.GetRange(0,Math.Min(listOffset,validPCRPrimers.Count)),
-						invalidPCRPrimers.GetRange(0,Math.Min(listOffset,invalidPCRPrimers.Count)), upperLimit);
+					primerPairsOrdered = CombinePCRPrimersAuto(forwardPCRPrimers.GetRange(0,Math.Min(listOffset,forwardPCRPrimers.Count)),
+						reversePCRPrimers.GetRange(0,Math.Min(listOffset,reversePCRPrimers.Count)), upperLimit);
 
 					bestPCRPrimerPairs = AnalyzeMostPromisingPCRPairsAuto(ref primerPairsOrdered, upperLimit);
 
@@ -512,7 +512,7 @@ namespace Telvonix.SequenceFramework.Analysis
 						stepCandidates.Sort(new ScoreComparer());
 
 						PrimerCollection uniqueCandidates = new PrimerCollection(500);
-						Hashtable fwdUnique = new Hashtable(60);
+						Hashtable analyzedPCRPrimers = new Hashtable(60);
 
 						while (stepCandidates.Count > 0)
 						{
@@ -525,8 +525,8 @@ namespace Telvonix.SequenceFramework.Analysis
 							// primer. A set that now falls under the threshold is deferred to the
 							// next round, so the sort order stays valid after the shared primer's
 							// penalty changes.
-							if (fwdUnique.ContainsKey(set.PCRPrimers.ForwardPrimer) ||
-								fwdUnique.ContainsKey(set.PCRPrimers.ReversePrimer))
+							if (analyzedPCRPrimers.ContainsKey(set.PCRPrimers.ForwardPrimer) ||
+								analyzedPCRPrimers.ContainsKey(set.PCRPrimers.ReversePrimer))
 							{
 								set.CalculatePenaltyWithoutSequencingPrimer();
 								if (set.Score < upperLimit)
@@ -539,16 +539,16 @@ namespace Telvonix.SequenceFramework.Analysis
 
 							// A missing "MisprimingAnalysis" result marks a PCR primer that has
 							// not been analysed yet. Each PCR primer is analysed once, and it is
-							// recorded in fwdUnique so sets sharing it get the recheck above.
+							// recorded in analyzedPCRPrimers so sets sharing it get the recheck above.
 							if (set.PCRPrimers.ForwardPrimer.AnalysisResult["MisprimingAnalysis"] == null)
 							{
 								MisprimingAnalyzePCRPrimer(set, false, template, false, alignOffset);
-								fwdUnique.Add(set.PCRPrimers.ForwardPrimer, null);
+								analyzedPCRPrimers.Add(set.PCRPrimers.ForwardPrimer, null);
 							}
 							if (set.PCRPrimers.ReversePrimer.AnalysisResult["MisprimingAnalysis"] == null)
 							{
 								MisprimingAnalyzePCRPrimer(set, true, template, false, alignOffset);
-								fwdUnique.Add(set.PCRPrimers.ReversePrimer, null);
+								analyzedPCRPrimers.Add(set.PCRPrimers.ReversePrimer, null);
 							}
 
 							if (setMIA.ScoreWeight >= 0)
@@ -645,7 +645,7 @@ namespace Telvonix.SequenceFramework.Analysis
 								// the number of slots still free.
 								if (!unique || otherSet != null)
 								{
-									if (set.Score > minPenaltyLimit)
+									if (set.Score > minNextStepScore)
 									{
 										nextStepCandidates.Add(set);
 									}
@@ -659,7 +659,7 @@ namespace Telvonix.SequenceFramework.Analysis
 									{
 										nextStepCandidates.Sort(new ScoreComparer());
 										// Only the best candidates that still fit are kept.
-										// minPenaltyLimit is set to the worst remaining score, so
+										// minNextStepScore is set to the worst remaining score, so
 										// weaker sets are only admitted while the list has free
 										// room.
 										nextStepCandidates.RemoveRange(countLimit - primerSets.Count, nextStepCandidates.Count - countLimit + primerSets.Count);
@@ -668,10 +668,10 @@ namespace Telvonix.SequenceFramework.Analysis
 									if (nextStepCandidates.Count > 0)
 									{
 										nextStepCandidates.Sort(new ScoreComparer());
-										minPenaltyLimit = ((PrimerSet) nextStepCandidates[nextStepCandidates.Count - 1]).Score;
+										minNextStepScore = ((PrimerSet) nextStepCandidates[nextStepCandidates.Count - 1]).Score;
 									}
 									else
-										minPenaltyLimit = 0.0;
+										minNextStepScore = 0.0;
 								}
 							}
 
@@ -684,9 +684,9 @@ namespace Telvonix.SequenceFramework.Analysis
 								{
 									foreach (DictionaryEntry kvp in uniqueSeqPrimers)
 									{
-										PrimerSet unk = (PrimerSet) kvp.Value;
-										if (unk != null)
-											primerSets.Add(unk);
+										PrimerSet fallbackSet = (PrimerSet) kvp.Value;
+										if (fallbackSet != null)
+											primerSets.Add(fallbackSet);
 									}
 								}
 								primerSets.Sort(new ScoreComparer());
@@ -702,8 +702,8 @@ namespace Telvonix.SequenceFramework.Analysis
 						// recalculated before the next sort.
 						foreach (PrimerSet set in stepCandidates)
 						{
-							if (fwdUnique.ContainsKey(set.PCRPrimers.ForwardPrimer) ||
-								fwdUnique.ContainsKey(set.PCRPrimers.ReversePrimer))
+							if (analyzedPCRPrimers.ContainsKey(set.PCRPrimers.ForwardPrimer) ||
+								analyzedPCRPrimers.ContainsKey(set.PCRPrimers.ReversePrimer))
 							{
 								set.CalculatePenaltyWithoutSequencingPrimer();
 							}
@@ -727,21 +727,21 @@ namespace Telvonix.SequenceFramework.Analysis
 						createSetsInNextStep = false;
 						listOffset = listOffset + 1;
 
-						if (listOffset < validPCRPrimers.Count)
+						if (listOffset < forwardPCRPrimers.Count)
 						{
-							PCRPrimer fwdPrimer = (PCRPrimer) validPCRPrimers[listOffset];
+							PCRPrimer fwdPrimer = (PCRPrimer) forwardPCRPrimers[listOffset];
 							fwdPCRPrimerPairsToAnalyze.Add(fwdPrimer);
 							fwdPCRPrimerPairsToAnalyze = CombinePCRPrimersAuto(fwdPCRPrimerPairsToAnalyze,
-								invalidPCRPrimers.GetRange(0,Math.Min(listOffset,invalidPCRPrimers.Count)),upperLimit);
+								reversePCRPrimers.GetRange(0,Math.Min(listOffset,reversePCRPrimers.Count)),upperLimit);
 						}
 
-						if (listOffset < invalidPCRPrimers.Count)
+						if (listOffset < reversePCRPrimers.Count)
 						{
-							PCRPrimer revPrimer = (PCRPrimer) invalidPCRPrimers[listOffset];
+							PCRPrimer revPrimer = (PCRPrimer) reversePCRPrimers[listOffset];
 							
 							revPCRPrimerPairsToAnalyze.Add(revPrimer);
 							revPCRPrimerPairsToAnalyze = CombinePCRPrimersAuto
-								(validPCRPrimers.GetRange(0,Math.Min(listOffset,validPCRPrimers.Count)), revPCRPrimerPairsToAnalyze, upperLimit);
+								(forwardPCRPrimers.GetRange(0,Math.Min(listOffset,forwardPCRPrimers.Count)), revPCRPrimerPairsToAnalyze, upperLimit);
 						}
 
 						primerPairsOrdered.AddRange(fwdPCRPrimerPairsToAnalyze);
@@ -835,10 +835,10 @@ namespace Telvonix.SequenceFramework.Analysis
 								if (nextStepCandidates.Count > 0)
 								{
 									nextStepCandidates.Sort(new ScoreComparer());
-									minPenaltyLimit = ((PrimerSet) nextStepCandidates[nextStepCandidates.Count - 1]).Score;
+									minNextStepScore = ((PrimerSet) nextStepCandidates[nextStepCandidates.Count - 1]).Score;
 								}
 								else
-									minPenaltyLimit = 0.0;
+									minNextStepScore = 0.0;
 							}
 
 							if (primerSets.Count + uniqueSeqPrimers.Count == countLimit)
@@ -847,9 +847,9 @@ namespace Telvonix.SequenceFramework.Analysis
 								{
 									foreach (DictionaryEntry kvp in uniqueSeqPrimers)
 									{
-										PrimerSet unk = (PrimerSet) kvp.Value;
-										if (unk != null)
-											primerSets.Add(unk);
+										PrimerSet fallbackSet = (PrimerSet) kvp.Value;
+										if (fallbackSet != null)
+											primerSets.Add(fallbackSet);
 									}
 								}
 								primerSets.Sort(new ScoreComparer());
@@ -1302,29 +1302,29 @@ namespace Telvonix.SequenceFramework.Analysis
 		{
 			int NrOfPrimersAdded = 0; 
 			
-			int sign = nrRegions - 1;
+			int regionIndex = nrRegions - 1;
 			if (reverse)
-				sign = 0;
+				regionIndex = 0;
 
 			double lowerBound = 0;
 			double upperBound = 0;
 			double regionLength = 0;
 			regionLength = (upperLimit - lowerLimit) / (double)nrRegions;
 
-			int hashKey;
-			bool[] hashKeys = new bool[nrRegions];
+			int position;
+			bool[] regionHasPrimers = new bool[nrRegions];
 			for(int i = 0; i < nrRegions; i++)
 			{
-				hashKeys[i] = true;
+				regionHasPrimers[i] = true;
 			}
 			bool stopSearch = false;
 			while(NrOfPrimersAdded < nrToOrder)
 			{
-				if(hashKeys[sign])
+				if(regionHasPrimers[regionIndex])
 				{
-					lowerBound = lowerLimit + sign * regionLength;
+					lowerBound = lowerLimit + regionIndex * regionLength;
 					upperBound = lowerBound + regionLength;
-					if (nrRegions - 1 == sign)
+					if (nrRegions - 1 == regionIndex)
 						upperBound = upperLimit + 1;
 
 					Primer primer;
@@ -1333,9 +1333,9 @@ namespace Telvonix.SequenceFramework.Analysis
 					for (int i = index; i < index + (nrToOrder - NrOfPrimersAdded); i++)
 					{
 						primer = (Primer)unOrderedPrimers[i];
-						hashKey = primer.GlobalPrimingPosition;
+						position = primer.GlobalPrimingPosition;
 
-						if (lowerBound <= hashKey && hashKey < upperBound)
+						if (lowerBound <= position && position < upperBound)
 						{
 							OrderedPrimers.Add(primer);
 							unOrderedPrimers.Remove(primer);
@@ -1345,21 +1345,21 @@ namespace Telvonix.SequenceFramework.Analysis
 						}
 					}
 					if (!stopSearch)
-						hashKeys[sign] = false;
+						regionHasPrimers[regionIndex] = false;
 				}
 				
 				if (reverse)
 				{
-					if (sign == nrRegions - 1)
-						sign = 0;
+					if (regionIndex == nrRegions - 1)
+						regionIndex = 0;
 					else
-						sign = sign + 1;
+						regionIndex = regionIndex + 1;
 
 				}
-				else if (sign == 0)
-					sign = nrRegions - 1;
+				else if (regionIndex == 0)
+					regionIndex = nrRegions - 1;
 				else
-					sign = sign - 1;
+					regionIndex = regionIndex - 1;
 
 				stopSearch = false;
 			}

@@ -17,9 +17,9 @@ namespace Telvonix.SequenceFramework.Analysis
         {
             // Indexing a Hashtable with a missing key yields null rather than throwing, which is
             // how an existing entry is detected.
-            AnalysisStepResult tempAspr = (AnalysisStepResult)this[result.Type];
+            AnalysisStepResult existing = (AnalysisStepResult)this[result.Type];
 
-            if (tempAspr != null)
+            if (existing != null)
             {
                 this[result.Type] = result;
             }

@@ -158,15 +158,15 @@ namespace Telvonix.SequenceFramework.Analysis
 		/// </summary>
 		protected double CalculateAnnealing(Annealing annealing, double[] weights, double addedComplementarity, bool stopAtLastBond)
 		{
-			int lstart = 0;
-			int ustart = 0;
+			int upperStart = 0;
+			int lowerStart = 0;
 
 			// The overlap starts PositionShift bases into the upper strand, or -PositionShift
 			// bases into the lower one.
 			if (annealing.PositionShift > 0)
-				lstart = annealing.PositionShift;
+				upperStart = annealing.PositionShift;
 			else
-				ustart = -annealing.PositionShift;
+				lowerStart = -annealing.PositionShift;
 
 			double[,] complementarityScores;
 			if (primerReactionType == PrimerReactionType.PCR)
@@ -186,8 +186,8 @@ namespace Telvonix.SequenceFramework.Analysis
 			double score = 0.0;
 			for (int i = 0; i < length; i++)
 			{
-				int up = Annealing.Bases.IndexOf(annealing.UpperStrand[i + lstart]);
-				int lp = Annealing.Bases.IndexOf(annealing.LowerStrand[i + ustart]);
+				int up = Annealing.Bases.IndexOf(annealing.UpperStrand[i + upperStart]);
+				int lp = Annealing.Bases.IndexOf(annealing.LowerStrand[i + lowerStart]);
 				// Bases outside ACGT add nothing.
 				if (up >= 0 && lp >= 0)
 					score += complementarityScores[up, lp] * weights[i] * bondPatternWeights[bondPat[i], bondPat[i + 1], bondPat[i + 2]];

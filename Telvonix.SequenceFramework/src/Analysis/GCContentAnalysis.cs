@@ -54,14 +54,14 @@ namespace Telvonix.SequenceFramework.Analysis {
                 result.ScoreWeight = ScoreWeight;
                 CultureInfo ci = new CultureInfo( 1033 );
 
-                double gcA = primerPair.ForwardPrimer.GCContent;
-                double gcB = primerPair.ReversePrimer.GCContent;
+                double forwardGC = primerPair.ForwardPrimer.GCContent;
+                double reverseGC = primerPair.ReversePrimer.GCContent;
                 // The spread is the max minus the min of the three GC contents, so one value far
                 // from the other two sets the penalty.
-                double gcC = primerPair.Amplicon.GCContent;
+                double ampliconGC = primerPair.Amplicon.GCContent;
 
-                double minGC = System.Math.Min( System.Math.Min( gcA, gcB ), gcC );
-                double maxGC = System.Math.Max( System.Math.Max( gcA, gcB ), gcC );
+                double minGC = System.Math.Min( System.Math.Min( forwardGC, reverseGC ), ampliconGC );
+                double maxGC = System.Math.Max( System.Math.Max( forwardGC, reverseGC ), ampliconGC );
 
                 double diffGC = maxGC - minGC;
                 // The plateau is clamped to maxDiffGC so the penalty function's optimum <= maximum

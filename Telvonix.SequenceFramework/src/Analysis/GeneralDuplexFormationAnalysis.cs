@@ -80,10 +80,10 @@ namespace Telvonix.SequenceFramework.Analysis
 					}
 					
 					// add warnings
-					double overLimit = ((Duplex)duplexes[0]).Penalty;
-					this.result.Penalty = overLimit;
+					double worstPenalty = ((Duplex)duplexes[0]).Penalty;
+					this.result.Penalty = worstPenalty;
 					
-					this.AddWarning(overLimit);
+					this.AddWarning(worstPenalty);
 				}
 	        } 
 	        catch (Exception exc) 

@@ -139,7 +139,7 @@ namespace Telvonix.SequenceFramework.Analysis
 			hairpinLoop.Penalty = CalculateAnnealingPenalty(hairpinLoop.Annealing);
 
 			// Width of the large loop range.
-			double heightSpan = 8;
+			double largeLoopRangeWidth = 8;
 
 			if (hairpinLoop.LoopSize > END_LOOP_SIZE_INTERVAL)
 			{	// Loop above the large loop limit.
@@ -151,7 +151,7 @@ namespace Telvonix.SequenceFramework.Analysis
 			{	// Loop within the large loop range.
 				// Linear ramp over loop sizes 8 to 15. The integer difference is divided by the
 				// double 8, so size 11 with factor 0.5 scales by 1 - 0.5*4/8 = 0.75.
-				hairpinLoop.Penalty = Math.Max(0, hairpinLoop.Penalty * (1 - (largeLoopPenaltyFactor * ((hairpinLoop.LoopSize - START_LOOP_SIZE_INTERVAL) / heightSpan))));
+				hairpinLoop.Penalty = Math.Max(0, hairpinLoop.Penalty * (1 - (largeLoopPenaltyFactor * ((hairpinLoop.LoopSize - START_LOOP_SIZE_INTERVAL) / largeLoopRangeWidth))));
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace Telvonix.SequenceFramework.Analysis
 			{
 				bool endExtendable = true;
 				double[] weight;
-				double bondWeight; 
+				double complementarity; 
 
 				// Make sure the end is EndExtendable: (positionShift > 0 && endMatches >= minEndMatches)
 				if (annealing.PositionShift <= 0 || annealing.ThreeEndMatches < minEndMatches)
@@ -265,18 +265,18 @@ namespace Telvonix.SequenceFramework.Analysis
 				{
 					weight = Weight(annealing.Bonds.Length, weightEndCount, weightEnd, minWeightPercentage, slopeSpan, SlopeMaximum.Left);
 					penalty = initialPenalty;
-					bondWeight = addedComplementarity;
+					complementarity = addedComplementarity;
 					penalty += CalculateEndMismatchPenalty(annealing, endExtendable);
 				}
 				else
 				{
 					weight = Weight(annealing.Bonds.Length, weightEndNonExtendable);
 					penalty = initialPenaltyNonExtendable;
-					bondWeight = addedComplementarityNonExtendable;
+					complementarity = addedComplementarityNonExtendable;
 					penalty += endMismatchPenaltyNonExtendable(annealing.ThreeEndMatches);
 				}
 
-				penalty += CalculateAnnealing(annealing, weight, bondWeight, true);
+				penalty += CalculateAnnealing(annealing, weight, complementarity, true);
 
 				// Clamped so that negative contributions never give a negative penalty.
 				if (penalty < 0)

@@ -449,7 +449,7 @@ namespace Telvonix.SequenceFramework.Analysis
                 return 0;
             }
             var alleles = GetAlleles(precedingSubseq);
-            int ret = 0, regCallAlleleLength = -1;
+            int ret = 0, recursiveRunLength = -1;
             for (int i = 0; i < alleles.Count; i++)
             {
                 int l = HomopolymerEndLength(precedingBase, alleles[i]);
@@ -458,18 +458,18 @@ namespace Telvonix.SequenceFramework.Analysis
                 // once per level and its result is shared by the other alleles.
                 if (l == alleles[i].Length)
                 {
-                    if (regCallAlleleLength == -1)
+                    if (recursiveRunLength == -1)
                     {
                         if (precedingSubseq.PreviousSubsequence != null)
                         {
-                            regCallAlleleLength = CalculatePrecedingPeakHeightThroughSNP(precedingBase, precedingSubseq.PreviousSubsequence);
+                            recursiveRunLength = CalculatePrecedingPeakHeightThroughSNP(precedingBase, precedingSubseq.PreviousSubsequence);
                         }
                         else
                         {
-                            regCallAlleleLength = 0;
+                            recursiveRunLength = 0;
                         }
                     }
-                    l = alleles[i].Length + regCallAlleleLength;
+                    l = alleles[i].Length + recursiveRunLength;
                 }
                 // The longest run over all alleles is used, so the worst case counts.
                 ret = Math.Max(ret, l);
@@ -484,24 +484,24 @@ namespace Telvonix.SequenceFramework.Analysis
                 return 0;
             }
             var alleles = GetAlleles(succeedingSubseq);
-            int ret = 0, regCallAlleleLength = -1;
+            int ret = 0, recursiveRunLength = -1;
             for (int i = 0; i < alleles.Count; i++)
             {
                 int l = HomopolymerStartLength(succeedingBase, alleles[i]);
                 if (l == alleles[i].Length)
                 {
-                    if (regCallAlleleLength == -1)
+                    if (recursiveRunLength == -1)
                     {
                         if (succeedingSubseq.NextSubsequence != null)
                         {
-                            regCallAlleleLength = CalculateSucceedingPeakHeightThroughSNP(succeedingBase, succeedingSubseq.NextSubsequence);
+                            recursiveRunLength = CalculateSucceedingPeakHeightThroughSNP(succeedingBase, succeedingSubseq.NextSubsequence);
                         }
                         else
                         {
-                            regCallAlleleLength = 0;
+                            recursiveRunLength = 0;
                         }
                     }
-                    l = alleles[i].Length + regCallAlleleLength;
+                    l = alleles[i].Length + recursiveRunLength;
                 }
                 ret = Math.Max(ret, l);
             }

@@ -17,11 +17,11 @@ namespace Telvonix.SequenceFramework.Analysis
 
         private static NumberFormatInfo _numberFormat = new CultureInfo("en-US", false).NumberFormat;
 
-        #region localized-phrase-hooplala
+        #region Function delegate
         public delegate double Function(double d);
         #endregion
 
-        #region additional-phrase-parser
+        #region XML parsing
         /// <summary>
         /// Parses a function from its child elements, for example:
         /// 
@@ -300,7 +300,7 @@ namespace Telvonix.SequenceFramework.Analysis
             };
         }
 
-        #region parser-gore-1
+        #region Table helpers
         /// <summary>
         /// Smallest and largest key of the table.
         /// </summary>

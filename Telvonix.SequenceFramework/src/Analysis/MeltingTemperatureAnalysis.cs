@@ -292,10 +292,10 @@ namespace Telvonix.SequenceFramework.Analysis
 
         private double NearestNeighbor_MisMatchTm(string upper, string lower, int shift, double concentration_factor)
         {
-            var dis1 = ThermodynamicsNG.Calculate(upper, lower, shift);
+            var duplexInfo = ThermodynamicsNG.Calculate(upper, lower, shift);
             // Concentrations are passed in molar units. The result from ThermodynamicsNG is
             // treated as kelvin and converted to °C here. concentration_factor is not used.
-            return ThermodynamicsNG.MeltingTemperature(dis1, this.primerConc / 1000000.0, _nnmm_NaConc, _nnmm_MgConc) + ABSOLUTE_ZERO;
+            return ThermodynamicsNG.MeltingTemperature(duplexInfo, this.primerConc / 1000000.0, _nnmm_NaConc, _nnmm_MgConc) + ABSOLUTE_ZERO;
         }
 
         /// <summary>
@@ -353,19 +353,19 @@ namespace Telvonix.SequenceFramework.Analysis
             var expanded = template.AllelicSubstrings(pos, 0, extended_size, primer.Reverse); // one sequence per allele
             double sum_tm = 0.0;
             int allele_count = expanded.Count;
-            foreach (var sbstrp in expanded)
+            foreach (var allelicSubstring in expanded)
             {
                 if (primer.Reverse)
                 {
                     // The shift lines the primer up inside the longer allelic substring. Both
                     // branches currently compute the same value.
-                    var shift = -(sbstrp.Sequence.Length - seq.Length - extra_shift);
-                    sum_tm += NearestNeighbor_MisMatchTm(seq, Sequence.Sequence.GetReverseComplementarySequence(sbstrp.Sequence), shift, allele_count);
+                    var shift = -(allelicSubstring.Sequence.Length - seq.Length - extra_shift);
+                    sum_tm += NearestNeighbor_MisMatchTm(seq, Sequence.Sequence.GetReverseComplementarySequence(allelicSubstring.Sequence), shift, allele_count);
                 }
                 else
                 {
-                    var shift = -(sbstrp.Sequence.Length - seq.Length - extra_shift);
-                    sum_tm += NearestNeighbor_MisMatchTm(seq, Sequence.Sequence.GetReverseComplementarySequence(sbstrp.Sequence), shift, allele_count);
+                    var shift = -(allelicSubstring.Sequence.Length - seq.Length - extra_shift);
+                    sum_tm += NearestNeighbor_MisMatchTm(seq, Sequence.Sequence.GetReverseComplementarySequence(allelicSubstring.Sequence), shift, allele_count);
                 }
             }
             // The result is the mean Tm over all alleles. An empty allele list gives 0/0, which is

@@ -27,12 +27,12 @@ namespace Telvonix.SequenceFramework.Analysis {
         if (autoPosition)
           AddMisprimingsAutoposition(primer, template, allPrimingSites);
         else AddMisprimings(primer, template, allPrimingSites);
-        int offset = 1;
+        int misprimingIndex = 1;
         // LCID 1033 fixes the decimal separator regardless of the user's culture.
         NumberFormatInfo nf = new CultureInfo(1033, false).NumberFormat;
         // Digit count for zero-padding labels, e.g. 12 sites gives "Mispriming 01" to "Mispriming
         // 12" so they sort as text.
-        int presentLength = primer.AllMisprimingSites.Count.ToString().Length;
+        int indexDigits = primer.AllMisprimingSites.Count.ToString().Length;
         foreach (PrimingSite ps in primer.AllMisprimingSites) {
           // Clamped to 0..100 before the worst value is taken, so the result penalty stays in that
           // range.
@@ -48,8 +48,8 @@ namespace Telvonix.SequenceFramework.Analysis {
           res.Append("\n   Penalty:                ");
           res.AppendFormat(nf, "{0:0}", ps.Penalty);
           if (ps.Penalty > worstMispriming) worstMispriming = ps.Penalty;
-          AddResult("Mispriming " + offset.ToString().PadLeft(presentLength, '0'), res, true);
-          ++offset;
+          AddResult("Mispriming " + misprimingIndex.ToString().PadLeft(indexDigits, '0'), res, true);
+          ++misprimingIndex;
         }
         AddWarning(worstMispriming);
         result.Penalty = worstMispriming;
@@ -170,22 +170,22 @@ namespace Telvonix.SequenceFramework.Analysis {
     private bool QualifiedAnnealing(string upper, string lower, int minMatches) {
       // pair-wise comparison
 
-      int msl = upper.Length;
-      int ssl = lower.Length;
-      int ml = Math.Min(msl, ssl);
+      int upperLength = upper.Length;
+      int lowerLength = lower.Length;
+      int overlapLength = Math.Min(upperLength, lowerLength);
       // Also guards the indexing at length-2 below, as long as minMatches is at least 2.
-      if (ml < minMatches) return false;
+      if (overlapLength < minMatches) return false;
 
       int match = 0;
-      if (upper[msl - 1] != lower[ssl - 1]) {
+      if (upper[upperLength - 1] != lower[lowerLength - 1]) {
         // A 3' end mismatch raises the required match count: by 2 if the next base pairs,
         // otherwise by 3, so a site with a poor 3' end must match more elsewhere to qualify.
-        if (upper[msl - 2] == lower[ssl - 2]) minMatches += 2; else minMatches += 3;
+        if (upper[upperLength - 2] == lower[lowerLength - 2]) minMatches += 2; else minMatches += 3;
       }
 
       // Walks both strings backwards from their 3' ends, so only the overlapping tail of the
       // longer string is compared.
-      for (int m = msl - 1, s = ssl - 1; m >= 0 && s >= 0; m--, s--) {
+      for (int m = upperLength - 1, s = lowerLength - 1; m >= 0 && s >= 0; m--, s--) {
         if (upper[m] == lower[s]) {
           match++;
           if (match == minMatches) return true;
@@ -232,8 +232,8 @@ namespace Telvonix.SequenceFramework.Analysis {
         int start, end, templateStart, templateEnd;
         AnalysisStepResult result = new AnalysisStepResult(Type, Name, Description);
         result.ScoreWeight = ScoreWeight;
-        int offset = 1;
-        int presentLength = sourcePrimer.AllMisprimingSites.Count.ToString().Length;
+        int misprimingIndex = 1;
+        int indexDigits = sourcePrimer.AllMisprimingSites.Count.ToString().Length;
         double worstMispriming = 0;
         foreach (PrimingSite primingSite in sourcePrimer.AllMisprimingSites) {
           // Also skips NaN penalties, since the negated comparison is true for NaN.
@@ -263,8 +263,8 @@ namespace Telvonix.SequenceFramework.Analysis {
           res.Append(" kcal/mol");
           res.Append("\n   Penalty:                        ");
           res.AppendFormat(nf, "{0:0}", ps.Penalty);
-          result.AddResult("Mispriming " + offset.ToString().PadLeft(presentLength, '0'), res, true);
-          ++offset;
+          result.AddResult("Mispriming " + misprimingIndex.ToString().PadLeft(indexDigits, '0'), res, true);
+          ++misprimingIndex;
         }
         AddWarning(result, worstMispriming);
         result.Penalty = worstMispriming;
@@ -282,7 +282,7 @@ namespace Telvonix.SequenceFramework.Analysis {
       double penalty = 0;
       bool extendable;
       double[] weights;
-      double pentalyConstants;
+      double complementarity;
       // minimum 3' end matches exceptions
       if (minEndMatches > annealing.ThreeEndMatches) { ps.Penalty = MINIMUM_PENALY; return; }
       // minimum matches exceptions
@@ -299,15 +299,15 @@ namespace Telvonix.SequenceFramework.Analysis {
             weights = Weight(annealing.Length, weightEndCount, weightEnd, minWeightPercentage, slopeSpan, SlopeMaximum.Left);
           } else weights = Weight(annealing.Length, weightEndCount, weightEnd, minWeightPercentage, slopeSpan, SlopeMaximum.Right);
           penalty = initialPenalty;
-          pentalyConstants = addedComplementarity;
+          complementarity = addedComplementarity;
         } else {
           // used for non-extendable annealing
           weights = Weight(annealing.Bonds.Length, weightEndNonExtendable);
           penalty = initialPenaltyNonExtendable;
-          pentalyConstants = addedComplementarityNonExtendable;
+          complementarity = addedComplementarityNonExtendable;
         }
         penalty += CalculateEndMismatchPenalty(annealing, extendable);
-        penalty += CalculateAnnealing(annealing, weights, pentalyConstants, false);
+        penalty += CalculateAnnealing(annealing, weights, complementarity, false);
         // If a sequencing primer has a penalty of 50 or above, then we know that it will be a mispriming site.
         // However, if we assign all misprimings a penalty of 50, then worst case mispriming will be 50,
         // correct?  Not necessary, since there could be some misprimings that have a higher penalty.

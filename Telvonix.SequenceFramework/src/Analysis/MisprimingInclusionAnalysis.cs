@@ -156,13 +156,13 @@ namespace Telvonix.SequenceFramework.Analysis {
             double dg3p = mispriming.Annealing.DeltaG(ClusterType.THREE_PRIME_CLUSTER);
             double dg = mispriming.Annealing.DeltaG();
 
-            string mate = mispriming.Annealing.ToAnnotatedString(true)
+            string resultText = mispriming.Annealing.ToAnnotatedString(true)
                 + "\n\n"
                 + "   Mispriming 3' Position: " + (specPos + 1).ToString()
                 + "\n"
                 + "   Penalty:                " + string.Format(nf, "{0:0}", mispriming.Penalty);
 
-            newResult.AddResult(tag, mate, true);
+            newResult.AddResult(tag, resultText, true);
         }
 
         private void CheckIfPrimerInsideAmplicon(ArrayList includedMisprimings, PrimerSet primerSet, Template template) {

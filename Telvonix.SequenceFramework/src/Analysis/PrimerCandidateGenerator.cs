@@ -36,7 +36,7 @@ namespace Telvonix.SequenceFramework.Analysis
         private MeltingTemperatureAnalysis mta;
         private int index;
         private int count;
-        private AnalysisProgressEventHandler ad;
+        private AnalysisProgressEventHandler progressHandler;
         public AnalysisController analysisController;
         private XmlNode xmlDoc;
         private XmlNode xmlWarnings;
@@ -260,9 +260,9 @@ namespace Telvonix.SequenceFramework.Analysis
             }
 
             Console.WriteLine("Number of Sequencing Primers: " + primers.Count);
-            IComparer positionScoreComp = new ScoreComparer();
+            IComparer scoreComparer = new ScoreComparer();
             // Because Sort resets any filter, the returned collection always starts unfiltered.
-            primers.Sort(positionScoreComp);
+            primers.Sort(scoreComparer);
 
             return primers;
         }
@@ -466,8 +466,8 @@ namespace Telvonix.SequenceFramework.Analysis
                 this.count = value;
                 // A progress event is raised only while Index lies in [0, Count] and a handler is
                 // attached.
-                if (this.Index > -1 && this.Index <= this.Count && this.ad != null)
-                    this.ad(this, this.progressMessage, EventArgs.Empty);
+                if (this.Index > -1 && this.Index <= this.Count && this.progressHandler != null)
+                    this.progressHandler(this, this.progressMessage, EventArgs.Empty);
             }
         }
         /// <summary>
@@ -482,8 +482,8 @@ namespace Telvonix.SequenceFramework.Analysis
             set
             {
                 this.index = value;
-                if (this.index > -1 && this.index <= this.Count && ad != null)
-                    this.ad(this, this.progressMessage, EventArgs.Empty);
+                if (this.index > -1 && this.index <= this.Count && progressHandler != null)
+                    this.progressHandler(this, this.progressMessage, EventArgs.Empty);
             }
         }
 
@@ -502,7 +502,7 @@ namespace Telvonix.SequenceFramework.Analysis
         #region Events
         /// <summary>
         /// The handler is updated with a compare-and-swap loop, which retries whenever another
-        /// thread changed ad at the same moment, so no addition or removal is lost.
+        /// thread changed progressHandler at the same moment, so no addition or removal is lost.
         /// </summary>
         public event AnalysisProgressEventHandler AnalysisProgress
         {
@@ -511,31 +511,31 @@ namespace Telvonix.SequenceFramework.Analysis
             //events on the same handler.
             add
             {
-                AnalysisProgressEventHandler handler = ad;
+                AnalysisProgressEventHandler handler = progressHandler;
                 AnalysisProgressEventHandler expectedValue;
                 do
                 {
                     expectedValue = handler;
                     AnalysisProgressEventHandler newMethod = (AnalysisProgressEventHandler)System.Delegate.Combine(expectedValue, value);
-                    handler = Interlocked.CompareExchange(ref ad, newMethod, expectedValue);
+                    handler = Interlocked.CompareExchange(ref progressHandler, newMethod, expectedValue);
                 } while (handler != expectedValue);
             }
             remove
             {
-                AnalysisProgressEventHandler handler = ad;
+                AnalysisProgressEventHandler handler = progressHandler;
                 AnalysisProgressEventHandler expectedValue;
                 do
                 {
                     expectedValue = handler;
                     AnalysisProgressEventHandler newMethod = (AnalysisProgressEventHandler)System.Delegate.Remove(expectedValue, value);
-                    handler = Interlocked.CompareExchange(ref ad, newMethod, expectedValue);
+                    handler = Interlocked.CompareExchange(ref progressHandler, newMethod, expectedValue);
                 } while (handler != expectedValue);
             }
         }
         private void OnAnalysisProgress(ProgressObject ac, string analysis, EventArgs e)
         {
-            if (ad != null)
-                ad(ac, analysis, e);
+            if (progressHandler != null)
+                progressHandler(ac, analysis, e);
         }
         #endregion
     }

@@ -216,16 +216,16 @@ namespace Telvonix.SequenceFramework.Analysis
         private double CalculateAnnealing(Annealing annealing, double[] weightLeft, double[] weightRight, double addedComplementarity)
         {
           
-            int lstart = 0;
-            int ustart = 0;
+            int upperStart = 0;
+            int lowerStart = 0;
 
             if (annealing.PositionShift > 0)
             {
-                lstart = annealing.PositionShift;
+                upperStart = annealing.PositionShift;
             }
             else
             {
-                ustart = -annealing.PositionShift;
+                lowerStart = -annealing.PositionShift;
             }
             
             double[,] complementarityScores;
@@ -257,8 +257,8 @@ namespace Telvonix.SequenceFramework.Analysis
 
             for (int i = 0; i < annealing.Length; i++)
             {
-                char ub = annealing.UpperStrand[i + lstart];
-                char lb = annealing.LowerStrand[i + ustart];
+                char ub = annealing.UpperStrand[i + upperStart];
+                char lb = annealing.LowerStrand[i + lowerStart];
                 int up = Annealing.Bases.IndexOf(ub);
                 int lp = Annealing.Bases.IndexOf(lb);
                 // Bases that are not in Annealing.Bases are skipped and add nothing to either

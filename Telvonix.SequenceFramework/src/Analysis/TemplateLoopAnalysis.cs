@@ -383,7 +383,7 @@ namespace Telvonix.SequenceFramework.Analysis
         private HairpinLoop MakeHairpin(PrimingSite primingSite, Template template, int minAnnealingLength,
             int maxAnnealingLength)
         {
-            string temp = template.ToString(primingSite.AlleleSpecificityProfile());
+            string templateText = template.ToString(primingSite.AlleleSpecificityProfile());
             // The position on the template strand, where the primer binds
             int position = template.AlleleSpecificPosition(primingSite.PrimingPosition,
                 primingSite.AlleleSpecificityProfile());
@@ -391,9 +391,9 @@ namespace Telvonix.SequenceFramework.Analysis
             {
                 // There must be room past the binding position for two annealing lengths plus a
                 // three-base loop.
-                if (temp.Length - position > 2 * minAnnealingLength + 3)
+                if (templateText.Length - position > 2 * minAnnealingLength + 3)
                 {
-                    HairpinLoop h = new HairpinLoop(temp, position, maxAnnealingLength, this);
+                    HairpinLoop h = new HairpinLoop(templateText, position, maxAnnealingLength, this);
                     return h;
                 }
                 else

@@ -258,10 +258,10 @@ namespace Telvonix.SequenceFramework.Analysis
 
 			// dS is set so that dH - T*dS/1000 equals dG at T = 1000/3.224 ≈ 310.15 K, since dH is
 			// 0. Example: dG 4.8 gives dS ≈ -15.48.
-			double dG_ = -dG * 3.224246332419797;
+			double dS = -dG * 3.224246332419797;
 
 			// loop-size only depends from dG, the enthalpy is set to '0'
-			return new ThermoDynamicsInfo(0, dG_, dG);
+			return new ThermoDynamicsInfo(0, dS, dG);
 		}
 
 		/// <summary>

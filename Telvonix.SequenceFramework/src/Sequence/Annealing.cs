@@ -453,8 +453,8 @@ namespace Telvonix.SequenceFramework.Sequence
                 upperAnnotation = upperAnnotation.PadLeft(lowerMargin + upperAnnotation.Length);
             }
 
-            string topIndex = bonds.ToString().PadLeft(lowerMargin + bonds.Length + FIFTH_END_LEFT.Length);
-            return upperAnnotation + "\n" + topIndex + "\n" + lowerAnnotation;
+            string bondLine = bonds.ToString().PadLeft(lowerMargin + bonds.Length + FIFTH_END_LEFT.Length);
+            return upperAnnotation + "\n" + bondLine + "\n" + lowerAnnotation;
         }
 
 
@@ -528,31 +528,31 @@ namespace Telvonix.SequenceFramework.Sequence
         /// </summary>
         public static double[,] PCRComplementarityScores(double addedCompl)
         {
-            double[,] bases = new double[4, 4];
+            double[,] scores = new double[4, 4];
 
-            bases[0, 0] = MISMATCHSCORE - addedCompl;
-            bases[0, 1] = MISMATCHSCORE - addedCompl;
-            bases[0, 2] = MISMATCHSCORE - addedCompl;
-            bases[0, 3] = AT_SCORE + addedCompl;
+            scores[0, 0] = MISMATCHSCORE - addedCompl;
+            scores[0, 1] = MISMATCHSCORE - addedCompl;
+            scores[0, 2] = MISMATCHSCORE - addedCompl;
+            scores[0, 3] = AT_SCORE + addedCompl;
 
-            bases[1, 0] = MISMATCHSCORE - addedCompl;
-            bases[1, 1] = MISMATCHSCORE - addedCompl;
-            bases[1, 2] = GC_SCORE + addedCompl;
-            bases[1, 3] = MISMATCHSCORE - addedCompl;
-
-
-            bases[2, 0] = MISMATCHSCORE - addedCompl;
-            bases[2, 1] = GC_SCORE + addedCompl;
-            bases[2, 2] = MISMATCHSCORE - addedCompl;
-            bases[2, 3] = MISMATCHSCORE - addedCompl; 
-
-            bases[3, 0] = AT_SCORE + addedCompl;
-            bases[3, 1] = MISMATCHSCORE - addedCompl;
-            bases[3, 2] = MISMATCHSCORE - addedCompl;
-            bases[3, 3] = MISMATCHSCORE - addedCompl;
+            scores[1, 0] = MISMATCHSCORE - addedCompl;
+            scores[1, 1] = MISMATCHSCORE - addedCompl;
+            scores[1, 2] = GC_SCORE + addedCompl;
+            scores[1, 3] = MISMATCHSCORE - addedCompl;
 
 
-            return bases;
+            scores[2, 0] = MISMATCHSCORE - addedCompl;
+            scores[2, 1] = GC_SCORE + addedCompl;
+            scores[2, 2] = MISMATCHSCORE - addedCompl;
+            scores[2, 3] = MISMATCHSCORE - addedCompl; 
+
+            scores[3, 0] = AT_SCORE + addedCompl;
+            scores[3, 1] = MISMATCHSCORE - addedCompl;
+            scores[3, 2] = MISMATCHSCORE - addedCompl;
+            scores[3, 3] = MISMATCHSCORE - addedCompl;
+
+
+            return scores;
         }
 
 
@@ -562,29 +562,29 @@ namespace Telvonix.SequenceFramework.Sequence
         /// </summary>
         public static double[,] SeqComplementarityScores(double addedCompl)
         {
-            double[,] bases = new double[4, 4];
+            double[,] scores = new double[4, 4];
 
-            bases[0, 0] = MISMATCHSCORE - addedCompl;
-            bases[0, 1] = MISMATCHSCORE - addedCompl;
-            bases[0, 2] = MISMATCHSCORE - addedCompl;
-            bases[0, 3] = AT_SCORE + addedCompl;
-
-
-            bases[1, 0] = MISMATCHSCORE - addedCompl;
-            bases[1, 1] = MISMATCHSCORE - addedCompl;
-            bases[1, 2] = GC_SCORE + addedCompl;
-            bases[1, 3] = MISMATCHSCORE - addedCompl;
-
-            bases[2, 0] = MISMATCHSCORE - addedCompl;
-            bases[2, 1] = GC_SCORE + addedCompl;
-            bases[2, 2] = MISMATCHSCORE - addedCompl;
-
-            bases[3, 0] = AT_SCORE + addedCompl;
-            bases[3, 1] = MISMATCHSCORE - addedCompl;
-            bases[3, 3] = MISMATCHSCORE - addedCompl;
+            scores[0, 0] = MISMATCHSCORE - addedCompl;
+            scores[0, 1] = MISMATCHSCORE - addedCompl;
+            scores[0, 2] = MISMATCHSCORE - addedCompl;
+            scores[0, 3] = AT_SCORE + addedCompl;
 
 
-            return bases;
+            scores[1, 0] = MISMATCHSCORE - addedCompl;
+            scores[1, 1] = MISMATCHSCORE - addedCompl;
+            scores[1, 2] = GC_SCORE + addedCompl;
+            scores[1, 3] = MISMATCHSCORE - addedCompl;
+
+            scores[2, 0] = MISMATCHSCORE - addedCompl;
+            scores[2, 1] = GC_SCORE + addedCompl;
+            scores[2, 2] = MISMATCHSCORE - addedCompl;
+
+            scores[3, 0] = AT_SCORE + addedCompl;
+            scores[3, 1] = MISMATCHSCORE - addedCompl;
+            scores[3, 3] = MISMATCHSCORE - addedCompl;
+
+
+            return scores;
 
         }
 
@@ -890,7 +890,7 @@ namespace Telvonix.SequenceFramework.Sequence
 			upperThreeEndMatches = 0;
 			upperThreeEndMatchesInclGT = 0;
 
-			bool exitLoop = false;
+			bool gtWobbleSeen = false;
 			int bondsNumber = upperStrandOverlap.Length;
 
 			for (int i = 0; i < bondsNumber; i++) 
@@ -899,12 +899,12 @@ namespace Telvonix.SequenceFramework.Sequence
 
                 if (bondType == SKIP_RIGHT_SIDE_ANNOTATION)
                 {
-                    lowerThreeEndMatches = !exitLoop ? lowerThreeEndMatches + 1 : lowerThreeEndMatches;
+                    lowerThreeEndMatches = !gtWobbleSeen ? lowerThreeEndMatches + 1 : lowerThreeEndMatches;
                     lowerThreeEndMatchesInclGT++;
                 }
                 else if (bondType == SKIP_LEFT_SIDE_ANNOTATION)
                 {
-                    exitLoop = true;
+                    gtWobbleSeen = true;
                     lowerThreeEndMatchesInclGT++;
                 }
                 else
@@ -913,7 +913,7 @@ namespace Telvonix.SequenceFramework.Sequence
                 }
 			}
 
-			exitLoop = false;
+			gtWobbleSeen = false;
 
 			for (int i = bondsNumber - 1; i >= 0; i--) 
 			{
@@ -921,12 +921,12 @@ namespace Telvonix.SequenceFramework.Sequence
 
                 if (bondType == SKIP_RIGHT_SIDE_ANNOTATION)
                 {
-                    upperThreeEndMatches = !exitLoop ? upperThreeEndMatches + 1 : upperThreeEndMatches;
+                    upperThreeEndMatches = !gtWobbleSeen ? upperThreeEndMatches + 1 : upperThreeEndMatches;
                     upperThreeEndMatchesInclGT++;
                 }
                 else if (bondType == SKIP_LEFT_SIDE_ANNOTATION)
                 {
-                    exitLoop = true;
+                    gtWobbleSeen = true;
                     upperThreeEndMatchesInclGT++;
                 }
                 else

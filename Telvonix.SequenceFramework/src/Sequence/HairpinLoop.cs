@@ -221,33 +221,33 @@ namespace Telvonix.SequenceFramework.Sequence
 
         public string ToStringRev(bool isTemplate)
         {
-            string endFiveBasesText1 = " -3'";
+            string upperEndLabel = " -3'";
             // By default biotyn is not included in primers. 
-            string endFiveBasesText2 = " -5'"; 
+            string lowerEndLabel = " -5'"; 
 
             // This is because biotyn labelled strands are to be used as templates.
             if ( isTemplate ) 
-                endFiveBasesText2 = " -Biotin-5'";
+                lowerEndLabel = " -Biotin-5'";
             
             // Take into account that the turn contains at least 5 bases, but if the 
             // total number of bases is even, the number of bases of the turn must be even, so it has to be 6
-            string  loopTurn1,
-                    bondsCount,
+            string  upperTurnBases,
+                    lowerTurnBases,
                     loopText;
 
             // A six-base turn is drawn with three bases on each strand and a bracket at the fold;
             // a five-base turn puts its middle base at the fold.
             if ( turn.Length == 6 )
             {
-                loopTurn1 = turn.Substring(3);
+                upperTurnBases = turn.Substring(3);
                 loopText = "(";
-                bondsCount = Sequence.GetReverseSequence(turn.Substring(0,3));
+                lowerTurnBases = Sequence.GetReverseSequence(turn.Substring(0,3));
             }
             else
             {
-                loopTurn1 = turn.Substring(3);
+                upperTurnBases = turn.Substring(3);
                 loopText = turn.Substring(2,1);
-                bondsCount = Sequence.GetReverseSequence(turn.Substring(0,2));
+                lowerTurnBases = Sequence.GetReverseSequence(turn.Substring(0,2));
             }
 
             // The bonds count is fine if the loop position is 0
@@ -283,9 +283,9 @@ namespace Telvonix.SequenceFramework.Sequence
             if ( upperStrandToPrint.Length > (40 + Annealing.Bonds.Length) )
                 upperStrandToPrint = upperStrandToPrint.Substring(0, 40+Annealing.Bonds.Length) + "...";
 
-            string upperStrandText = " " + loopTurn1        + lowerStrandToPrint + endFiveBasesText1;
+            string upperStrandText = " " + upperTurnBases        + lowerStrandToPrint + upperEndLabel;
             string text = loopText + bondsText;
-            string lowerStrandText = " " + bondsCount + upperStrandToPrint + endFiveBasesText2;
+            string lowerStrandText = " " + lowerTurnBases + upperStrandToPrint + lowerEndLabel;
 
             return upperStrandText + "\n" + text + "\n" + lowerStrandText;
 
@@ -294,32 +294,32 @@ namespace Telvonix.SequenceFramework.Sequence
 
         public string ToStringFwd(bool isTemplate)
         {
-            string endFiveBasesText1 = "5'- ";
+            string upperEndLabel = "5'- ";
             // By default biotyn is not included in primers. 
             if ( isTemplate ) // This is because biotyn labelled strands are to be used as templates.
-                endFiveBasesText1 = "5'-Biotin- ";
+                upperEndLabel = "5'-Biotin- ";
             
-            string endFiveBasesText2 = "3'- ";
+            string lowerEndLabel = "3'- ";
 
             // Take into account that the turn contains at least 5 bases, but if the 
             // total number of bases is even, the number of bases of the turn must be even, so it has to be 6
-            string  loopTurn1, 
-                    bondsCount,
+            string  upperTurnBases, 
+                    lowerTurnBases,
                     loopText;
 
             if ( turn.Length == 6 )
             {
-                loopTurn1 = turn.Substring(0,3).ToString();
+                upperTurnBases = turn.Substring(0,3).ToString();
                 loopText = ")";
-                bondsCount = Sequence.GetReverseSequence(turn.Substring(3));
+                lowerTurnBases = Sequence.GetReverseSequence(turn.Substring(3));
             }
             else
             {
-                loopTurn1 = turn.Substring(0,2).ToString();
+                upperTurnBases = turn.Substring(0,2).ToString();
                 loopText = turn.Substring(2,1).ToString();
                 // Both turn lengths give the lower row the bases from index 3 on, so a five-base
                 // turn shows two bases there and a six-base turn three.
-                bondsCount = Sequence.GetReverseSequence(turn.Substring(3));
+                lowerTurnBases = Sequence.GetReverseSequence(turn.Substring(3));
             }
 
             // If the primer is big it should be clipped
@@ -336,8 +336,8 @@ namespace Telvonix.SequenceFramework.Sequence
                 lowerStrandToPrint = lowerStrand.Substring(0,lowerStrand.Length-clip) + "...";
             }
 
-            upperStrandToPrint = upperStrandToPrint + loopTurn1;
-            lowerStrandToPrint = lowerStrandToPrint + bondsCount;
+            upperStrandToPrint = upperStrandToPrint + upperTurnBases;
+            lowerStrandToPrint = lowerStrandToPrint + lowerTurnBases;
 
             if ( upperStrandToPrint.Length > (40 + Annealing.Bonds.Length) )
                 upperStrandToPrint = "..." + upperStrandToPrint.Substring(upperStrandToPrint.Length - (40 + Annealing.Bonds.Length));
@@ -350,12 +350,12 @@ namespace Telvonix.SequenceFramework.Sequence
             // I shift to the right in order also to write the ' ' which 
             // appear when writing the first end five bases
             if ( loopPosition >= 0 )
-                bondsText = bondsText.PadLeft(bondsText.Length + upperStrandToPrint.Length - lowerStrandToPrint.Length + endFiveBasesText1.Length);
+                bondsText = bondsText.PadLeft(bondsText.Length + upperStrandToPrint.Length - lowerStrandToPrint.Length + upperEndLabel.Length);
             else
-                bondsText = bondsText.PadLeft(bondsText.Length + lowerStrandToPrint.Length - upperStrandToPrint.Length + endFiveBasesText2.Length);
+                bondsText = bondsText.PadLeft(bondsText.Length + lowerStrandToPrint.Length - upperStrandToPrint.Length + lowerEndLabel.Length);
 
-            upperStrandToPrint = endFiveBasesText1 + upperStrandToPrint;
-            lowerStrandToPrint = endFiveBasesText2 + lowerStrandToPrint;
+            upperStrandToPrint = upperEndLabel + upperStrandToPrint;
+            lowerStrandToPrint = lowerEndLabel + lowerStrandToPrint;
             
             bondsText = bondsText.PadRight(Math.Max(upperStrandToPrint.Length,lowerStrandToPrint.Length)) + loopText;
 
@@ -471,7 +471,7 @@ namespace Telvonix.SequenceFramework.Sequence
                 loopDeltaG = 9.1;
                 break;
             default:
-                loopDeltaG = CalcHighereverseLoopSizeDeltaG( loopSize );
+                loopDeltaG = CalcHigherLoopSizeDeltaG( loopSize );
                 break;
             }
 
@@ -482,7 +482,7 @@ namespace Telvonix.SequenceFramework.Sequence
         /// <summary>
         /// Banded values for loops of 32 or more; anything 100 or larger gets 12.3.
         /// </summary>
-        private double CalcHighereverseLoopSizeDeltaG( int loopSize )
+        private double CalcHigherLoopSizeDeltaG( int loopSize )
         {
             double loopDeltaG = 12.3;
 

@@ -8,11 +8,11 @@ namespace Telvonix.SequenceFramework.Sequence
 	/// </summary>
 	public class PDEXBinaryReader : BinaryReader
 	{
-		public PDEXBinaryReader(Stream output) : base(output)
+		public PDEXBinaryReader(Stream input) : base(input)
 		{
 		}
 
-		public PDEXBinaryReader(Stream output, Encoding encoding) : base(output, encoding)
+		public PDEXBinaryReader(Stream input, Encoding encoding) : base(input, encoding)
 		{
 		}
 

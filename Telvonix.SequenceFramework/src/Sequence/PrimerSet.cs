@@ -191,16 +191,16 @@ namespace Telvonix.SequenceFramework.Sequence
 			// With either primer missing there is nothing to compare, so the set stays valid.
 			if(SequencingPrimer != null && PCRPrimers != null)
 			{
-				int pos1 = SequencingPrimer.GlobalPrimingPosition + SequencingPrimer.Length; 
-				int pos2 = SequencingPrimer.GlobalPrimingPosition;
+				int seqPrimerEnd = SequencingPrimer.GlobalPrimingPosition + SequencingPrimer.Length; 
+				int seqPrimerStart = SequencingPrimer.GlobalPrimingPosition;
 
-				int pos3 = PCRPrimers.ReversePrimer.GlobalPrimingPosition + PCRPrimers.ReversePrimer.Length;
-				int pos4 = PCRPrimers.ForwardPrimer.GlobalPrimingPosition;
+				int reverseEnd = PCRPrimers.ReversePrimer.GlobalPrimingPosition + PCRPrimers.ReversePrimer.Length;
+				int forwardStart = PCRPrimers.ForwardPrimer.GlobalPrimingPosition;
 
 				// The set is valid only if the sequencing primer lies inside the amplified region:
 				// its end must not pass the reverse primer's end, and its start must not precede
 				// the forward primer's start.
-				if( pos1 > pos3 || pos2 < pos4)
+				if( seqPrimerEnd > reverseEnd || seqPrimerStart < forwardStart)
 				{
 					validSet = false;
 				}
@@ -383,11 +383,11 @@ namespace Telvonix.SequenceFramework.Sequence
 			
 			// Throws InvalidCastException if o is not a PrimerSet; comparison is by primer text
 			// and sequencing direction, not by identity.
-			PrimerSet b2	= (PrimerSet)o;
-			return ( b2.sequencingPrimer.ToString()  == this.sequencingPrimer.ToString() &&
-					 b2.pcrPrimers.ForwardPrimer.ToString() == this.pcrPrimers.ForwardPrimer.ToString() &&
-					 b2.pcrPrimers.ReversePrimer.ToString() == this.pcrPrimers.ReversePrimer.ToString() &&
-					 b2.sequencingPrimer.Reverse == this.sequencingPrimer.Reverse
+			PrimerSet other	= (PrimerSet)o;
+			return ( other.sequencingPrimer.ToString()  == this.sequencingPrimer.ToString() &&
+					 other.pcrPrimers.ForwardPrimer.ToString() == this.pcrPrimers.ForwardPrimer.ToString() &&
+					 other.pcrPrimers.ReversePrimer.ToString() == this.pcrPrimers.ReversePrimer.ToString() &&
+					 other.sequencingPrimer.Reverse == this.sequencingPrimer.Reverse
 					);
 		}
 

@@ -306,13 +306,13 @@ namespace Telvonix.SequenceFramework.Sequence
 			bw.Write(fTargetIndex);
 		}
 
-        private PrimingPosition ReadPrimingPosition(PDEXBinaryReader bw)
+        private PrimingPosition ReadPrimingPosition(PDEXBinaryReader br)
         {
             PrimingPosition result = new PrimingPosition();
 
-            result.Offset = (int)bw.ReadInt16();
+            result.Offset = (int)br.ReadInt16();
 		
-			short fTargetIndex = bw.ReadInt16();
+			short fTargetIndex = br.ReadInt16();
 			result.Target = template.Subsequences[(int)fTargetIndex];
 
 			return result;
@@ -347,7 +347,7 @@ namespace Telvonix.SequenceFramework.Sequence
 					bw.Write(this.reversePriming);
 
 
-                    int lenAlleleSpecificityProfile;
+                    int duplexDataLength;
 
 					// Writing the allele specificity profile as shorts
                     short fasLength = (short)this.alleleSpecificityProfile.Length;
@@ -363,8 +363,8 @@ namespace Telvonix.SequenceFramework.Sequence
 					byte[] duplexData = this.duplex.Annealing.WriteToStream();
 					// The variable holds the length of the annealing data, which is written ahead
 					// of the data so the reader knows how many bytes to take.
-					lenAlleleSpecificityProfile = duplexData.GetLength(0);
-					bw.Write(lenAlleleSpecificityProfile);
+					duplexDataLength = duplexData.GetLength(0);
+					bw.Write(duplexDataLength);
 					bw.Write(duplexData);
 
 

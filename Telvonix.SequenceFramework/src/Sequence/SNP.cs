@@ -179,8 +179,8 @@ namespace Telvonix.SequenceFramework.Sequence
                     if (SNP.SNPIUPACodes.IndexOf(c) != -1 && c != '/')
                     {
                         slashed = SNP.ToSlashed("" + c);
-                        string[] allodames = slashed.Split('/');
-                        foreach (string s in allodames)
+                        string[] codeBases = slashed.Split('/');
+                        foreach (string s in codeBases)
                         {
                             if (newSeq.IndexOf(s) > -1)
                                 throw new InvalidSNPException("Repeated polymorphism found in SNP sequence: " + c + " = " + slashed,

@@ -142,27 +142,27 @@ namespace Telvonix.SequenceFramework.Sequence
 			// for 'A/G', plus 2 for each further '/X'. Example: 'CCA/GTT' gives 'CC', then
 			// SNP.ToIUPAC('A/G'), then the result for 'TT'. Text without a slash is returned as it
 			// is.
-			int strt1 = seq.IndexOf('/');
-			if (strt1 == -1)
+			int slashIndex = seq.IndexOf('/');
+			if (slashIndex == -1)
 			{
 				return seq;
 			}
-			int strt2 = strt1 - 1;
+			int groupStart = slashIndex - 1;
 			int len = 3;
-			if (len + strt2 < seq.Length - 1)
+			if (len + groupStart < seq.Length - 1)
 			{
-				while (strt2 + len < seq.Length && seq[strt2 + len] == '/')
+				while (groupStart + len < seq.Length && seq[groupStart + len] == '/')
 				{
 					len += 2;
 				}
 			}
 			// A slash in first position, or a group that would run past the end, throws.
-			if (strt2 < 0 || (strt2 + len) > seq.Length)
+			if (groupStart < 0 || (groupStart + len) > seq.Length)
 			{
 				throw new InvalidSNPException("Illegal input. Slash found at sequence termination.");
 			}
-			string newSeq = seq.Substring(0, strt2) + SequenceFramework.Sequence.SNP.ToIUPAC(seq.Substring(strt2, len));
-			return newSeq + ConvertToIUPAC(seq.Substring(strt2 + len));
+			string newSeq = seq.Substring(0, groupStart) + SequenceFramework.Sequence.SNP.ToIUPAC(seq.Substring(groupStart, len));
+			return newSeq + ConvertToIUPAC(seq.Substring(groupStart + len));
 		}
 
 		
@@ -615,8 +615,8 @@ namespace Telvonix.SequenceFramework.Sequence
 		/// </summary>
 		public virtual int AlleleSpecificPositionMapper(int position, SequenceOutputNotation fromNotation, SequenceOutputNotation toNotation, IncludeAdjacent adjacent)
 		{
-			int fromLength = 0;
-			int toLength = 0;
+			int toPrefixLength = 0;
+			int fromPrefixLength = 0;
 
 			if(!((fromNotation == SequenceOutputNotation.PreferredAllele && toNotation == SequenceOutputNotation.Expanded) || 
 			   (fromNotation == SequenceOutputNotation.Expanded && toNotation == SequenceOutputNotation.PreferredAllele)))
@@ -630,8 +630,8 @@ namespace Telvonix.SequenceFramework.Sequence
 
 			
 			// polymorphismIndex is one past the list index of the subsequence holding position, so
-			// the loop covers only the ones before it. As named, fromLength sums lengths under
-			// profileTo and toLength under profileFrom. The result is the target-side prefix plus
+			// the loop covers only the ones before it. toPrefixLength sums lengths under
+			// profileTo and fromPrefixLength under profileFrom. The result is the target-side prefix plus
 			// position minus the source-side prefix, which carries the offset inside the
 			// containing subsequence over unchanged.
 			for(int i = 0; i < polymorphismIndex - 1; i++)
@@ -641,18 +641,18 @@ namespace Telvonix.SequenceFramework.Sequence
 				{
 					Polymorphism polymorphism = (Polymorphism)subsequence;
 					
-					fromLength += polymorphism.Alleles[profileTo[i]].ToString().Length;
-					toLength += polymorphism.Alleles[profileFrom[i]].ToString().Length;
+					toPrefixLength += polymorphism.Alleles[profileTo[i]].ToString().Length;
+					fromPrefixLength += polymorphism.Alleles[profileFrom[i]].ToString().Length;
 				}
 				else
 				{
-					fromLength += subsequence.ToString().Length;
-					toLength += subsequence.ToString().Length;
+					toPrefixLength += subsequence.ToString().Length;
+					fromPrefixLength += subsequence.ToString().Length;
 				}
 			}
-			fromLength += position - toLength;
+			toPrefixLength += position - fromPrefixLength;
 
-			return fromLength;
+			return toPrefixLength;
 		}
 		protected int position;
 		public virtual int Position
@@ -2039,19 +2039,19 @@ namespace Telvonix.SequenceFramework.Sequence
 							System.Collections.ArrayList allel = new System.Collections.ArrayList();
 
 							string repr = xPoly.SelectSingleNode("Representation").InnerText;
-							var ident = new UnknownSequence(repr, pos);
+							var unknown = new UnknownSequence(repr, pos);
 							
 							xName = xPoly.SelectSingleNode("Name");
 							if(xName != null)
 							{
-								ident.Name = xName.InnerText;
+								unknown.Name = xName.InnerText;
 							}
 							XmlNodeList xAlleles = xPoly.SelectNodes("Allele");
 							
-							ReadAllelesFromXml(xPoly, ident);
+							ReadAllelesFromXml(xPoly, unknown);
 							
-							pos += ident.ToString().Length;
-							subsequences.Add(ident);
+							pos += unknown.ToString().Length;
+							subsequences.Add(unknown);
 						}
 
 						start = s.IndexOf("{", start + 1);

@@ -219,14 +219,14 @@ namespace Telvonix.SequenceFramework.Sequence
         public void CalculateSequenceToAnalyze(bool reanalyze)
         {
             string nextBases = "";
-            Subsequence temp = null;
+            Subsequence neighbour = null;
             Subsequence targetStart = null;
             Subsequence targetend = null;
             List<string> names = new List<string>();
             // This is the depth to read past the target region. Later it holds the bases still
             // owed.
             int end = 25;
-            int sta = 0, dex = 0;
+            int targetStartPos = 0, targetEndPos = 0;
 
             Region targetRegion = new Region(Template.TargetRegion.Start, Template.TargetRegion.Length);
 
@@ -243,33 +243,33 @@ namespace Telvonix.SequenceFramework.Sequence
                     targetStart = this.Template.SubsequenceAtPosition(Template.TargetRegion.End, SequenceOutputNotation.PreferredAllele);
                     targetend = this.Template.SubsequenceAtPosition(Template.TargetRegion.Start + 1, SequenceOutputNotation.PreferredAllele);
 
-                    Subsequence pos = this.PrimingPosition.Target;
-                    string receipt;
-                    int deNodo = this.PrimingPosition.Offset;
+                    Subsequence primingTarget = this.PrimingPosition.Target;
+                    string primingBases;
+                    int primingOffset = this.PrimingPosition.Offset;
 
-                    if (pos is Repeat)
+                    if (primingTarget is Repeat)
                     {
-                        receipt = ((Repeat)pos).InDelNotation(true, true);
+                        primingBases = ((Repeat)primingTarget).InDelNotation(true, true);
                     }
                     /* Catching: SNP/SNP, Conserved, Repeat, Termination */
                     else
                     {
-                        receipt = pos.ReverseComplementaryRepresentation;
+                        primingBases = primingTarget.ReverseComplementaryRepresentation;
                     }
                     if (nextSS == targetend)
                     {
                         int preferredRegion = Template.TargetRegion.End - nextSS.Position;
                         int region = Template.TargetRegion.Length;
                         int primerPos = this.PrimingPosition.Offset - preferredRegion;
-                        if (receipt.Length - this.PrimingPosition.Offset + primerPos + region + end >= 0 &&
+                        if (primingBases.Length - this.PrimingPosition.Offset + primerPos + region + end >= 0 &&
                             primerPos - this.PrimingPosition.Offset + region + end < 0)
                         {
-                            nextBases = receipt.Substring(receipt.Length - this.PrimingPosition.Offset, primerPos + region + end);
+                            nextBases = primingBases.Substring(primingBases.Length - this.PrimingPosition.Offset, primerPos + region + end);
                             end = 0;
                         }
                         else
                         {
-                            nextBases = receipt.Substring(receipt.Length - this.PrimingPosition.Offset);
+                            nextBases = primingBases.Substring(primingBases.Length - this.PrimingPosition.Offset);
                             end = 25 - (Template.TargetRegion.Start - nextSS.Position);
                         }
                         names.Add(nextSS.Name);
@@ -278,51 +278,51 @@ namespace Telvonix.SequenceFramework.Sequence
                     {
                         // A non-target priming subsequence contributes bases only when the offset
                         // lies strictly inside it.
-                        if (this.PrimingPosition.Offset < receipt.Length - 1 && this.PrimingPosition.Offset > 0)
+                        if (this.PrimingPosition.Offset < primingBases.Length - 1 && this.PrimingPosition.Offset > 0)
                         {
-                            nextBases = receipt.Substring(receipt.Length - this.PrimingPosition.Offset);
+                            nextBases = primingBases.Substring(primingBases.Length - this.PrimingPosition.Offset);
                             names.Add(nextSS.Name);
                         }
                     }
 
-                    // sta and dex are lengths of nextBases at which the target begins and ends.
+                    // targetStartPos and targetEndPos are lengths of nextBases at which the target begins and ends.
                     // They are 1 when the priming subsequence itself holds that boundary.
                     if (nextSS == targetStart)
-                        sta = 1;
+                        targetStartPos = 1;
 
                     if (nextSS == targetend)
-                        dex = 1;
+                        targetEndPos = 1;
 
                     bool done = false;
                     // The walk stops at the template's first subsequence or once the depth is used
                     // up.
-                    while ((temp = nextSS.PreviousSubsequence) != null && !done)
+                    while ((neighbour = nextSS.PreviousSubsequence) != null && !done)
                     {
                         string nxtBase;
 
-                        if (temp is Repeat)
+                        if (neighbour is Repeat)
                         {
-                            nxtBase = ((Repeat)temp).InDelNotation(true, true);
+                            nxtBase = ((Repeat)neighbour).InDelNotation(true, true);
                         }
                         else
                         {
-                            nxtBase = temp.ReverseComplementaryRepresentation;
+                            nxtBase = neighbour.ReverseComplementaryRepresentation;
                         }
-                        names.Add(temp.Name);
+                        names.Add(neighbour.Name);
 
                         // At or beyond the target end, conserved sequence is cut to the remaining
                         // depth. A variable subsequence is added whole only while more than 15
                         // bases are owed; otherwise reading stops. A variable target end uses up
                         // no depth.
-                        if (temp.Position <= targetend.Position)
+                        if (neighbour.Position <= targetend.Position)
                         {
-                            if (temp is ConservedSequence)
+                            if (neighbour is ConservedSequence)
                             {
-                                if (temp == targetend)
+                                if (neighbour == targetend)
                                 {
                                     // When the target end is conserved, the depth is recomputed as
                                     // that subsequence's bases past the region start plus 25.
-                                    end = temp.Position + temp.Length - Template.TargetRegion.Start + 25;
+                                    end = neighbour.Position + neighbour.Length - Template.TargetRegion.Start + 25;
                                 }
                                 nextBases += nxtBase.Substring(0, System.Math.Min(end, nxtBase.Length));
                                 end -= (System.Math.Min(end, nxtBase.Length));
@@ -332,7 +332,7 @@ namespace Telvonix.SequenceFramework.Sequence
                                 if (end > 15)
                                 {
                                     nextBases += nxtBase;
-                                    end -= (temp == targetend ? 0 : temp.Length);
+                                    end -= (neighbour == targetend ? 0 : neighbour.Length);
                                 }
                                 else
                                 {
@@ -349,13 +349,13 @@ namespace Telvonix.SequenceFramework.Sequence
                             nextBases += nxtBase;
                         }
 
-                        if (temp == targetStart)
-                            sta = nextBases.Length;
+                        if (neighbour == targetStart)
+                            targetStartPos = nextBases.Length;
 
-                        if (temp == targetend)
-                            dex = nextBases.Length;
+                        if (neighbour == targetend)
+                            targetEndPos = nextBases.Length;
 
-                        nextSS = temp;
+                        nextSS = neighbour;
                     }
                 }
                 else
@@ -367,7 +367,7 @@ namespace Telvonix.SequenceFramework.Sequence
                     else
                         targetend = this.Template.SubsequenceAtPosition(Template.TargetRegion.End, SequenceOutputNotation.PreferredAllele);
 
-                    int deNodo = this.PrimingPosition.Offset;
+                    int primingOffset = this.PrimingPosition.Offset;
 
                     if (nextSS is Repeat)
                     {
@@ -385,7 +385,7 @@ namespace Telvonix.SequenceFramework.Sequence
                         // bases are taken from index 5.
                         if (PrimingPosition.Offset + 1 + Template.TargetRegion.Length + end < nextBases.Length)
                         {
-                            nextBases = nextBases.Substring(deNodo + 1, Template.TargetRegion.Length + end);
+                            nextBases = nextBases.Substring(primingOffset + 1, Template.TargetRegion.Length + end);
                             end = 0;
                         }
                         else
@@ -393,14 +393,14 @@ namespace Telvonix.SequenceFramework.Sequence
                             // Otherwise the rest of the subsequence is taken, and the depth owed
                             // is reduced by the bases already past the region end.
                             end = 25 - (nextSS.Position + nextBases.Length - Template.TargetRegion.End);
-                            nextBases = nextBases.Substring(deNodo + 1);
+                            nextBases = nextBases.Substring(primingOffset + 1);
                         }
 
                         names.Add(nextSS.Name);
                     }
-                    else if (deNodo < nextBases.Length)
+                    else if (primingOffset < nextBases.Length)
                     {
-                        nextBases = nextBases.Substring(deNodo + 1);
+                        nextBases = nextBases.Substring(primingOffset + 1);
                     }
                     else
                     {
@@ -411,38 +411,38 @@ namespace Telvonix.SequenceFramework.Sequence
                         names.Add(nextSS.Name);
 
                     if (nextSS == targetStart)
-                        sta = 1;
+                        targetStartPos = 1;
 
                     if (nextSS == targetend)
-                        dex = 1;
+                        targetEndPos = 1;
 
                     bool done = false;
                     // Forward counterpart of the reverse walk, following NextSubsequence with
                     // plain representations.
-                    while ((temp = nextSS.NextSubsequence) != null && !done)
+                    while ((neighbour = nextSS.NextSubsequence) != null && !done)
                     {
                         string nxtBase;
 
-                        if (temp is Repeat)
+                        if (neighbour is Repeat)
                         {
-                            nxtBase = ((Repeat)temp).InDelNotation(false, false);
+                            nxtBase = ((Repeat)neighbour).InDelNotation(false, false);
                         }
                         else
                         {
-                            nxtBase = temp.Representation;
+                            nxtBase = neighbour.Representation;
                         }
-                        names.Add(temp.Name);
+                        names.Add(neighbour.Name);
 
-                        if (temp.Position >= targetend.Position)
+                        if (neighbour.Position >= targetend.Position)
                         {
-                            if (temp is ConservedSequence)
+                            if (neighbour is ConservedSequence)
                             {
-                                if (temp == targetend)
+                                if (neighbour == targetend)
                                 {
                                     // With a region ending at 110 and a conserved target end
                                     // starting at 100, the depth becomes 35: 10 bases to finish
                                     // the region plus 25.
-                                    end = Template.TargetRegion.End - temp.Position + 25;
+                                    end = Template.TargetRegion.End - neighbour.Position + 25;
                                 }
                                 nextBases += nxtBase.Substring(0, System.Math.Min(end, nxtBase.Length));
                                 end -= (System.Math.Min(end, nxtBase.Length));
@@ -452,7 +452,7 @@ namespace Telvonix.SequenceFramework.Sequence
                                 if (end > 15)
                                 {
                                     nextBases += nxtBase;
-                                    end -= (temp == targetend ? 0 : temp.Length);
+                                    end -= (neighbour == targetend ? 0 : neighbour.Length);
                                 }
                                 else
                                 {
@@ -468,13 +468,13 @@ namespace Telvonix.SequenceFramework.Sequence
                             nextBases += nxtBase;
                         }
 
-                        if (temp == targetStart)
-                            sta = nextBases.Length;
+                        if (neighbour == targetStart)
+                            targetStartPos = nextBases.Length;
 
-                        if (temp == targetend)
-                            dex = nextBases.Length;
+                        if (neighbour == targetend)
+                            targetEndPos = nextBases.Length;
 
-                        nextSS = temp;
+                        nextSS = neighbour;
                     }
 
                 }
@@ -486,8 +486,8 @@ namespace Telvonix.SequenceFramework.Sequence
             if (this.S2A == null || reanalyze)
             {
                 s2a = new SequenceToAnalyze(nextBases);
-                s2a.TargetStartPos = sta;
-                s2a.TargetEndPos = dex;
+                s2a.TargetStartPos = targetStartPos;
+                s2a.TargetEndPos = targetEndPos;
                 this.S2A = s2a;
             }
             else

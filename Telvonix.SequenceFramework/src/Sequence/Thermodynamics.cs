@@ -92,8 +92,8 @@ namespace Telvonix.SequenceFramework.Sequence {
         public static double deltaH( String s ) {
             double hSum = 0.0D;
             for( int i = 0; i < s.Length - 1; i++ ) {
-                String th = s.Substring( i, 2 );
-                hSum += (Double)deltaHTable[th];
+                String pair = s.Substring( i, 2 );
+                hSum += (Double)deltaHTable[pair];
             }
             return hSum * -100.0;
         }
@@ -104,8 +104,8 @@ namespace Telvonix.SequenceFramework.Sequence {
         public static double deltaS( String s ) {
             double sSum = 0.0D;
             for( int i = 0; i < s.Length - 1; i++ ) {
-                String th = s.Substring( i, 2 );
-                sSum += (Double)deltaSTable[th];
+                String pair = s.Substring( i, 2 );
+                sSum += (Double)deltaSTable[pair];
             }
             return sSum * ( -0.1 );
         }
