@@ -1766,8 +1766,7 @@ namespace Telvonix.SequenceFramework.Analysis
 		{
 			if (dfa.ScoreWeight != -1)
 			{
-				AnalysisStepResult ps3 = dfa.Analyze(p1, p2);
-				return ps3;
+				return dfa.Analyze(p1, p2);
 			}
 			else
 				return null;

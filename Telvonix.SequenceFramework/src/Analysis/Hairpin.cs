@@ -167,9 +167,7 @@ namespace Telvonix.SequenceFramework.Analysis
 			double loopDG = hp.LoopSizeDeltaG(hp.LoopSize);
 
 			// Total
-			double retVal = bondDG + loopDG;
-
-			return retVal;
+			return bondDG + loopDG;
 		}
 		#endregion
 

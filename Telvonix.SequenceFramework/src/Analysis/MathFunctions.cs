@@ -315,9 +315,8 @@ namespace Telvonix.SequenceFramework.Analysis
             max = double.MinValue;
             foreach (double k in values.Keys)
             {
-                double d = (double)k;
-                min = Math.Min(d, min);
-                max = Math.Max(d, max);
+                min = Math.Min(k, min);
+                max = Math.Max(k, max);
             }
         }
         #endregion

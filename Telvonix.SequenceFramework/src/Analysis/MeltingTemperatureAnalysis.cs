@@ -271,20 +271,17 @@ namespace Telvonix.SequenceFramework.Analysis
         #region Old_Strings_Methods
         private double NearestNeighborTm(Primer primer)
         {
-            double primerTemperature = this.Tm_NearestNeighbor(primer);
-            return primerTemperature;
+            return this.Tm_NearestNeighbor(primer);
         }
 
         private double GCContent(Primer primer)
         {
-            double primerTemperature = this.Tm_GCContent(primer);
-            return primerTemperature;
+            return this.Tm_GCContent(primer);
         }
 
         private double ATx2_GCx4(Primer primer)
         {
-            double primerTemperature = this.Tm_ATx2_GCx4(primer.ToString());
-            return primerTemperature;
+            return this.Tm_ATx2_GCx4(primer.ToString());
         }
         #endregion
 

@@ -260,9 +260,8 @@ namespace Telvonix.SequenceFramework.Analysis
             }
 
             Console.WriteLine("Number of Sequencing Primers: " + primers.Count);
-            IComparer scoreComparer = new ScoreComparer();
             // Because Sort resets any filter, the returned collection always starts unfiltered.
-            primers.Sort(scoreComparer);
+            primers.Sort(new ScoreComparer());
 
             return primers;
         }

@@ -118,11 +118,9 @@ namespace Telvonix.SequenceFramework.Analysis {
                         slopeMaximum
                     );
 
-                double adcomp = addedComplementarity;
-
                 penalty += CalcSeqFivePrimeOverhangPenalty( annealing );
                 penalty += CalculateAnnealing( annealing,
-                    weight, adcomp,
+                    weight, addedComplementarity,
                     false );
 
                 if( penalty < 0 ) {

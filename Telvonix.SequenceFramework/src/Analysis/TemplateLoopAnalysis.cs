@@ -227,8 +227,7 @@ namespace Telvonix.SequenceFramework.Analysis
             double b = Math.Log(0.01) / 43;
             if (h.LoopSize > OPTIMAL_LOOP_SIZE)
             {
-                // A literal 7 is used here, the same value as OPTIMAL_LOOP_SIZE.
-                h.Penalty *= 1 - this.largeLoopPenaltyFactor * (1 - Math.Exp(b * (h.LoopSize - 7)));
+                h.Penalty *= 1 - this.largeLoopPenaltyFactor * (1 - Math.Exp(b * (h.LoopSize - OPTIMAL_LOOP_SIZE)));
             }
             // If the first three bonds are matched but a gap of more than 3 follows, a large loop
             // is capped at a penalty of 20.
@@ -287,9 +286,7 @@ namespace Telvonix.SequenceFramework.Analysis
 
         private bool IsExtendable(Annealing annealing)
         {
-            bool b = NewIsExtendable(annealing);
-
-            return b;
+            return NewIsExtendable(annealing);
         }
 
         /// <summary>
@@ -393,8 +390,7 @@ namespace Telvonix.SequenceFramework.Analysis
                 // three-base loop.
                 if (templateText.Length - position > 2 * minAnnealingLength + 3)
                 {
-                    HairpinLoop h = new HairpinLoop(templateText, position, maxAnnealingLength, this);
-                    return h;
+                    return new HairpinLoop(templateText, position, maxAnnealingLength, this);
                 }
                 else
                     return null;

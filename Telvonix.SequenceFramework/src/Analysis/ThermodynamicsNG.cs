@@ -737,8 +737,7 @@ namespace Telvonix.SequenceFramework.Analysis
 			// the result corresponds to 1M Na and is then salt compensated
 
 			double Tm_0 = (ti.dH * 1000) / (ti.dS + GAS_CONSTANT * Math.Log(Ct / (ti.Symmetric ? 1 : 4)));
-			double Tm_1 = SaltCompensateTm(Tm_0, ti, NaConc, MgConc);
-			return Tm_1;
+			return SaltCompensateTm(Tm_0, ti, NaConc, MgConc);
 		}
 
 		/// <summary>

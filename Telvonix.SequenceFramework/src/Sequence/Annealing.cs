@@ -830,7 +830,7 @@ namespace Telvonix.SequenceFramework.Sequence
                     }
 
 
-                    bondTypes[i] = 0;
+                    bondTypes[i] = Annealing.SKIP_NOTHING;
                     bonds[i] = false;
                 }
             }

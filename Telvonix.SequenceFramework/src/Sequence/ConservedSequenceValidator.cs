@@ -30,8 +30,7 @@ namespace Telvonix.SequenceFramework.Sequence
                         {
                             // The exception carries the position of the first bad character, so
                             // the check stops at the first failure.
-                            SequenceValidationException ex = new SequenceValidationException("Incorrect character in conserved sequence: " + seq[i], i);
-                            throw ex;
+                            throw new SequenceValidationException("Incorrect character in conserved sequence: " + seq[i], i);
                         }
                 }
             }

@@ -153,8 +153,7 @@ namespace Telvonix.SequenceFramework.Sequence
 
         private void CreateAnnealing()
         {
-            int offset = loopPosition;
-            annealing = new Annealing(upperStrand, lowerStrand, offset, annealingMaxLength, true);
+            annealing = new Annealing(upperStrand, lowerStrand, loopPosition, annealingMaxLength, true);
             annealing.FilterSingleFivePrimeBonds();
         }
 
@@ -253,8 +252,7 @@ namespace Telvonix.SequenceFramework.Sequence
             // The bonds count is fine if the loop position is 0
             // I must move it some spaces if we are considering the loop
             // position, and if we have a big loop I must clip it
-            BondsArray ba = Annealing.Bonds.ReverseSequence;
-            string bondsText = ba.ToString();
+            string bondsText = Annealing.Bonds.ReverseSequence.ToString();
 
             // Pads the bond marks so they line up under the shorter strand plus the turn bases
             // drawn on that row.

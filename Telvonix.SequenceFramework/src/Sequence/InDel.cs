@@ -211,8 +211,7 @@ namespace Telvonix.SequenceFramework.Sequence
             get
             {
                 // Uses the raw content, so any SNP notation inside the brackets appears as typed.
-                string notation = "[" + this.sequence + "]";
-                return notation;
+                return "[" + this.sequence + "]";
             }
         }
 

@@ -183,8 +183,7 @@ namespace Telvonix.SequenceFramework.Sequence
 
             if (filter != null)
             {
-                ArrayList l     = filter.Filter (this);
-                filteredCollection = l;
+                filteredCollection = filter.Filter (this);
                 filterApplied = true;
             }
             else
@@ -385,13 +384,13 @@ namespace Telvonix.SequenceFramework.Sequence
             System.IO.MemoryStream stream = new System.IO.MemoryStream(data);
             PDEXBinaryReader reader = new PDEXBinaryReader(stream);
 
-            int count = (int)reader.ReadInt16();
+            int count = reader.ReadInt16();
             if (count > 0)
             {
                 byte primerType = reader.ReadByte();
                 // Count is set to 0, but nothing else reads it after this point, so no items are
                 // added.
-                if (primerType == (byte)1)
+                if (primerType == 1)
                 {
                     // For old primer collections
                     count = 0;

@@ -310,10 +310,10 @@ namespace Telvonix.SequenceFramework.Sequence
         {
             PrimingPosition result = new PrimingPosition();
 
-            result.Offset = (int)br.ReadInt16();
+            result.Offset = br.ReadInt16();
 		
 			short fTargetIndex = br.ReadInt16();
-			result.Target = template.Subsequences[(int)fTargetIndex];
+			result.Target = template.Subsequences[fTargetIndex];
 
 			return result;
         }

@@ -345,8 +345,7 @@ namespace Telvonix.SequenceFramework.Sequence
         {
             get
             {
-                String notation = CreateRepeatString(this.sequence, this.repeatCounts);
-                return notation;
+                return CreateRepeatString(this.sequence, this.repeatCounts);
             }
         }
 

@@ -352,14 +352,13 @@ namespace Telvonix.SequenceFramework.Sequence
         {
             // One table serves both directions. Slashed keys always contain '/' and code keys
             // never do, so the two halves cannot collide.
-            Dictionary<string, string> d = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                  {"A/C", "M"}, {"A/G", "R"}, {"A/T", "W"}, {"C/G", "S"}, {"C/T", "Y"}, {"G/T", "K"}, {"A/C/G", "V"},
                  {"A/C/T", "H"}, {"A/G/T", "D"}, {"C/G/T", "B"}, {"A/C/G/T", "N"},
                  {"M", "A/C"}, {"R", "A/G"}, {"W", "A/T"}, {"S", "C/G"}, {"Y", "C/T"}, {"K", "G/T"}, {"V", "A/C/G"},
                  {"H", "A/C/T"}, {"D", "A/G/T"}, {"B", "C/G/T"}, {"N", "A/C/G/T"},
             };
-            return d;
         }
 
         public virtual string ToSlashed()

@@ -1631,8 +1631,7 @@ namespace Telvonix.SequenceFramework.Sequence
 				res[cnt] = seq[i];
 				cnt++;
 			}
-			string s = new string(res);
-			return s;
+			return new string(res);
 		}
 
 		/// <summary>
@@ -1683,8 +1682,7 @@ namespace Telvonix.SequenceFramework.Sequence
 					cnt++;
 				}
 			}
-			string s = new string(res, 0, cnt);
-			return s;
+			return new string(res, 0, cnt);
 		}
 
 		public static char GetComplementaryBase(char seq)

@@ -97,11 +97,10 @@ namespace Telvonix.SequenceFramework.Sequence
 			get
 			{
 				// Sequence
-				string seq = "<SequenceToAnalyze>"
+				return "<SequenceToAnalyze>"
 					+ "<Sequence>" + this.Representation + "</Sequence>"
 					+ this.analysisResults.Xml
 					+ "</SequenceToAnalyze>";
-				return seq;
 			}
 			set
 			{

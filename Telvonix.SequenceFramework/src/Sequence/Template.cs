@@ -129,7 +129,7 @@ namespace Telvonix.SequenceFramework.Sequence
             {
                 // Only SNPs and non-polymorphism subsequences are allowed inside a priming site.
                 // Any other Polymorphism fails the check.
-                if (subsequences[i] as Polymorphism is Polymorphism && (subsequences[i] as Polymorphism) as SNP == null)
+                if (subsequences[i] is Polymorphism && !(subsequences[i] is SNP))
                     return false;
             }
             return true;
@@ -247,8 +247,8 @@ namespace Telvonix.SequenceFramework.Sequence
 
             for (int i = startPos; i <= endPos; i++)
             {
-                if (subsequences[i] as Polymorphism is Polymorphism
-                    && (subsequences[i] as Polymorphism) as SNP == null)
+                if (subsequences[i] is Polymorphism
+                    && !(subsequences[i] is SNP))
                 {
                     throw new PyroException("Primers are not allowed over InDels or Unknown sequences.");
                 }
@@ -302,7 +302,7 @@ namespace Telvonix.SequenceFramework.Sequence
 
             for (int i = startPos; i <= endPos; i++)
             {
-                if (subsequences[i] as Polymorphism is Polymorphism && (subsequences[i] as Polymorphism) as SNP == null)
+                if (subsequences[i] is Polymorphism && !(subsequences[i] is SNP))
                     throw new PyroException("Primers are not allowed over InDels or Unknown sequences.");
             }
             pos.Target = right;

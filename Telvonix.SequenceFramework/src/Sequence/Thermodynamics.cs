@@ -117,8 +117,7 @@ namespace Telvonix.SequenceFramework.Sequence {
             double absTemp = temperature - ABSOLUTE_ZERO;
             double dH = Thermodynamics.deltaH( s );
             double dS = Thermodynamics.deltaS( s );
-            double dG = ( dH - ( absTemp * dS ) );
-            return dG;
+            return ( dH - ( absTemp * dS ) );
         }
     }
 }
