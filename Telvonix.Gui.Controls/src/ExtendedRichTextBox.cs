@@ -353,7 +353,7 @@ namespace Telvonix.Gui.Controls
         /// </summary>
         private bool ProcessInput(char input)
         {           
-            bool h = false;
+            bool handled = false;
             try 
             {
                 // Control characters, space and backslash are rejected; a backslash would start an
@@ -369,8 +369,8 @@ namespace Telvonix.Gui.Controls
                         if(evtArgs.Handled)
                             return true;
                     }
-                    h = RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectedText.Length);
-                    h =  InsertText(SelectionStart, (input.ToString().ToUpper())) ? true : h;
+                    handled = RemoveText(SelectionStart, SelectionLength, base.SelectionStart + base.SelectedText.Length);
+                    handled =  InsertText(SelectionStart, (input.ToString().ToUpper())) ? true : handled;
                         
                     if(TextUpdated != null)
                         TextUpdated(this, EventArgs.Empty);
@@ -382,7 +382,7 @@ namespace Telvonix.Gui.Controls
             {
                 return false;
             }
-            return h;
+            return handled;
         }
 
         #endregion
@@ -472,14 +472,14 @@ namespace Telvonix.Gui.Controls
                 // match are skipped.
                 while (j < startIdxOld && i < startIdxNew)
                 {
-                    Subsequence temp = newTemplate.Subsequences[i - 1];
+                    Subsequence newSubseq = newTemplate.Subsequences[i - 1];
                     Subsequence old = template.Subsequences[j - 1];
-                    if (temp.Representation == old.Representation)
+                    if (newSubseq.Representation == old.Representation)
                     {
-                        if (temp is Polymorphism && old is Polymorphism)
+                        if (newSubseq is Polymorphism && old is Polymorphism)
                         {
-                            ((Polymorphism)temp).Name = ((Polymorphism)template.Subsequences[j - 1]).Name;
-                            ((Polymorphism)temp).SelectedAllele = ((Polymorphism)old).SelectedAllele;
+                            ((Polymorphism)newSubseq).Name = ((Polymorphism)template.Subsequences[j - 1]).Name;
+                            ((Polymorphism)newSubseq).SelectedAllele = ((Polymorphism)old).SelectedAllele;
                         }
                         j++;
                     }
@@ -1103,7 +1103,7 @@ namespace Telvonix.Gui.Controls
         {
             int endIdx = startIdx + buf.Length;
             int strPosIdx = 0;    //holds pos in string buffer
-            int tempRtfStartIdx = 0;   //local copy of global rtfStartIdx
+            int consumedTagCount = 0;   //local copy of global rtfStartIdx
             // RTFTags must be sorted by position. Every tag at or before the end of this chunk
             // goes into it; a tag exactly at endIdx lands before the line break added by the
             // caller. strPosIdx shifts later insertions past the tags already placed, and
@@ -1116,10 +1116,10 @@ namespace Telvonix.Gui.Controls
                 {
                     buf = buf.Insert(r.Position - startIdx + strPosIdx, r.Tag);
                     strPosIdx = strPosIdx + r.Tag.Length;
-                    tempRtfStartIdx++;
+                    consumedTagCount++;
                 }
             }
-            rtfStartIdx = rtfStartIdx + tempRtfStartIdx;
+            rtfStartIdx = rtfStartIdx + consumedTagCount;
         }
 
         private void AddBoldTags(int start, int end)

@@ -141,21 +141,21 @@ namespace Telvonix.Gui.Controls
 					{
 						if( resetToolTip && args.Y >= FORWARD_PRIMER_LOCATION.Y && args.Y <= ( FORWARD_PRIMER_LOCATION.Y + FORWARD_PRIMER_SIZE.Height ) )
 						{
-							int singleAlleleOffset = (int)FORWARD_PRIMER_LOCATION.X + (int)FORWARD_PRIMER_SIZE.Width + 4;
+							int warningIconLeft = (int)FORWARD_PRIMER_LOCATION.X + (int)FORWARD_PRIMER_SIZE.Width + 4;
 							// The warning icon sits 4 pixels to the right of the primer box. The
 							// hit area is taken as 4 + 16 pixels wide.
-							if( args.X >= singleAlleleOffset && args.X <= singleAlleleOffset + 4 + 16 )
+							if( args.X >= warningIconLeft && args.X <= warningIconLeft + 4 + 16 )
 							{
 								string warnings = "";
 								string nl = "";
 								// All warning lists are joined into one tooltip with CRLF between
 								// entries. No separator goes before the first entry, because nl
 								// stays empty until after it is added.
-								foreach( ArrayList aArrayList in forwardPCRPrimer.AnalysisResult.Warnings.Values )
+								foreach( ArrayList warningList in forwardPCRPrimer.AnalysisResult.Warnings.Values )
 								{
-									for( int i = 0; i < aArrayList.Count; i++ )
+									for( int i = 0; i < warningList.Count; i++ )
 									{
-										warnings += ( nl + aArrayList[ i ] );
+										warnings += ( nl + warningList[ i ] );
 										nl = "\r\n";
 									}
 								}
@@ -170,24 +170,24 @@ namespace Telvonix.Gui.Controls
 					{
 						if( resetToolTip && args.Y >= REVERSE_PRIMER_LOCATION.Y && args.Y <= ( REVERSE_PRIMER_LOCATION.Y + REVERSE_PRIMER_SIZE.Height ) )
 						{
-							int singleAlleleOffset = (int)REVERSE_PRIMER_LOCATION.X + (int)REVERSE_PRIMER_SIZE.Width + 4;
+							int warningIconLeft = (int)REVERSE_PRIMER_LOCATION.X + (int)REVERSE_PRIMER_SIZE.Width + 4;
 							// For the reverse primer the icon moves a further 20 pixels right
 							// when a primer is biotinylated. The hit width here is the real
 							// width of warningImage.
 							if( biotinylatedPrimer != PrimerType.None )
 							{
-								singleAlleleOffset += 20;
+								warningIconLeft += 20;
 							}
 
-							if( args.X >= singleAlleleOffset && args.X <= singleAlleleOffset + warningImage.Width )
+							if( args.X >= warningIconLeft && args.X <= warningIconLeft + warningImage.Width )
 							{
 								string warnings = "";
 								string nl = "";
-								foreach( ArrayList aArrayList in reversePCRPrimer.AnalysisResult.Warnings.Values )
+								foreach( ArrayList warningList in reversePCRPrimer.AnalysisResult.Warnings.Values )
 								{
-									for( int i = 0; i < aArrayList.Count; i++ )
+									for( int i = 0; i < warningList.Count; i++ )
 									{
-										warnings += ( nl + aArrayList[ i ] );
+										warnings += ( nl + warningList[ i ] );
 										nl = "\r\n";
 									}
 								}
@@ -202,16 +202,16 @@ namespace Telvonix.Gui.Controls
 					{
 						if( resetToolTip && args.Y >= SEQUENCING_PRIMER_LOCATION.Y && args.Y <= ( SEQUENCING_PRIMER_LOCATION.Y + SEQUENCING_PRIMER_SIZE.Height ) )
 						{
-							int singleAlleleOffset = (int)SEQUENCING_PRIMER_LOCATION.X + (int)SEQUENCING_PRIMER_SIZE.Width + 4;
-							if( args.X >= singleAlleleOffset && args.X <= singleAlleleOffset + 4 + 16 )
+							int warningIconLeft = (int)SEQUENCING_PRIMER_LOCATION.X + (int)SEQUENCING_PRIMER_SIZE.Width + 4;
+							if( args.X >= warningIconLeft && args.X <= warningIconLeft + 4 + 16 )
 							{
 								string warnings = "";
 								string nl = "";
-								foreach( ArrayList aArrayList in sequencingPrimer.AnalysisResult.Warnings.Values )
+								foreach( ArrayList warningList in sequencingPrimer.AnalysisResult.Warnings.Values )
 								{
-									for( int i = 0; i < aArrayList.Count; i++ )
+									for( int i = 0; i < warningList.Count; i++ )
 									{
-										warnings += ( nl + aArrayList[ i ] );
+										warnings += ( nl + warningList[ i ] );
 										nl = "\r\n";
 									}
 								}
@@ -329,7 +329,7 @@ namespace Telvonix.Gui.Controls
 							// The +1 converts the zero-based column under the pointer into the
 							// one-based start that the priming arithmetic uses.
 							int desiredStart = (int)( ( args.X - ( 7 - hScrollBar.Value )*stringWidth )/stringWidth ) + 1;
-							int possibleStart = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) - ForwardPCRPrimer.Length + 1; 
+							int currentStart = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) - ForwardPCRPrimer.Length + 1; 
 							// The left edge may not pass the sequencing primer's start or go below
 							// 0. It also stops at most one past the primer's 3' end.
 							if( SequencingPrimer != null && desiredStart >= ( Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) - SequencingPrimer.Length + 1 ) )
@@ -346,7 +346,7 @@ namespace Telvonix.Gui.Controls
 								desiredStart = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) + 1;
 							}
 
-							if( desiredStart != possibleStart )
+							if( desiredStart != currentStart )
 							{
 								// Any failure while extracting or building the primer is
 								// swallowed, so the current primer stays as it is for this move.
@@ -377,7 +377,7 @@ namespace Telvonix.Gui.Controls
 						else if( !locked && mouseTarget == MouseTarget.ForwardPCRPrimerRight )
 						{
 							int desiredEnd = (int)( ( args.X - ( 7 - hScrollBar.Value )*stringWidth )/stringWidth ) + 1;
-							int possibleEnd = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) + 1;
+							int currentEnd = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) + 1;
 
 							// A targetPos of 0 is treated as no target, so no limit is applied.
 							int targetPos = GetTargetPosition( false );
@@ -391,7 +391,7 @@ namespace Telvonix.Gui.Controls
 							// update.
 							if( !isAcceptedPriming( desiredEnd - ForwardPCRPrimer.Length, desiredEnd - 1 ) )
 							{
-								desiredEnd = possibleEnd;
+								desiredEnd = currentEnd;
 							}
 
 							// Keeps the primer at least one base long, with the end placed after
@@ -401,7 +401,7 @@ namespace Telvonix.Gui.Controls
 								desiredEnd = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) - ForwardPCRPrimer.Length + 2;
 							}
 
-							if( desiredEnd != possibleEnd )
+							if( desiredEnd != currentEnd )
 							{
 								try
 								{
@@ -468,7 +468,7 @@ namespace Telvonix.Gui.Controls
 						else if( !locked && mouseTarget == MouseTarget.ReversePCRPrimerLeft )
 						{
 							int desiredStart = (int)( ( args.X - ( 7 - hScrollBar.Value )*stringWidth )/stringWidth ) + 1;
-							int possibleStart = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + 1;
+							int currentStart = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + 1;
 							int targetPos = GetTargetPosition( true );
 							// The reverse primer must start after the target position.
 							if( targetPos != 0 && desiredStart <= targetPos )
@@ -480,17 +480,17 @@ namespace Telvonix.Gui.Controls
 							// current start, which makes the change check below skip the update.
 							if( !isAcceptedPriming( desiredStart - 1, desiredStart + ReversePCRPrimer.Length - 1 ) )
 							{
-								desiredStart = possibleStart;
+								desiredStart = currentStart;
 							}
 
 							// Shortening is limited to the primer's current length measured from
 							// its current start.
-							if( desiredStart > ( possibleStart + ReversePCRPrimer.Length ) )
+							if( desiredStart > ( currentStart + ReversePCRPrimer.Length ) )
 							{
-								desiredStart = possibleStart + ReversePCRPrimer.Length;
+								desiredStart = currentStart + ReversePCRPrimer.Length;
 							}
 
-							if( desiredStart != possibleStart )
+							if( desiredStart != currentStart )
 							{
 								try
 								{
@@ -518,7 +518,7 @@ namespace Telvonix.Gui.Controls
 						else if( !locked && mouseTarget == MouseTarget.ReversePCRPrimerRight )
 						{
 							int desiredEnd = (int)( ( args.X - ( 7 - hScrollBar.Value )*stringWidth )/stringWidth ) + 1;
-							int possibleEnd = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + ReversePCRPrimer.Length;
+							int currentEnd = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + ReversePCRPrimer.Length;
 
 							// The reverse primer's far end may not move inside the sequencing
 							// primer's end, and may not pass the template length.
@@ -537,7 +537,7 @@ namespace Telvonix.Gui.Controls
 								desiredEnd = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + 1;
 							}
 
-							if( desiredEnd != possibleEnd )
+							if( desiredEnd != currentEnd )
 							{
 								try
 								{
@@ -609,7 +609,7 @@ namespace Telvonix.Gui.Controls
 							// bounded by the target and by the reverse PCR primer's end.
 							if( !SequencingPrimer.Reverse )
 							{
-								int possibleStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition )  - SequencingPrimer.Length + 1; 
+								int currentStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition )  - SequencingPrimer.Length + 1; 
 								if( ForwardPCRPrimer != null && desiredStart <= ( Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) - ForwardPCRPrimer.Length ) )
 								{
 									desiredStart = Template.AlleleSpecificPosition( ForwardPCRPrimer.PrimingPosition ) - ForwardPCRPrimer.Length + 1;
@@ -624,7 +624,7 @@ namespace Telvonix.Gui.Controls
 									desiredStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition );
 								}
 
-								if( desiredStart != possibleStart )
+								if( desiredStart != currentStart )
 								{
 									try
 									{
@@ -648,7 +648,7 @@ namespace Telvonix.Gui.Controls
 							else
 							{
 								int targetPos = GetTargetPosition( true );
-								int possibleStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition );
+								int currentStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition );
 								if( targetPos != 0 && desiredStart < targetPos )
 								{
 									desiredStart = targetPos;
@@ -661,7 +661,7 @@ namespace Telvonix.Gui.Controls
 									desiredStart = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + SequencingPrimer.Length - 1;
 								}
 
-								if( desiredStart != possibleStart )
+								if( desiredStart != currentStart )
 								{
 									try
 									{
@@ -690,7 +690,7 @@ namespace Telvonix.Gui.Controls
 							if( !SequencingPrimer.Reverse )
 							{
 								int targetPos = GetTargetPosition( false );
-								int possibleEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + 1;
+								int currentEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + 1;
 								if( targetPos != 0 && desiredEnd > targetPos )
 								{
 									desiredEnd = targetPos;
@@ -701,7 +701,7 @@ namespace Telvonix.Gui.Controls
 									desiredEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) - SequencingPrimer.Length + 2;
 								}
 
-								if( desiredEnd != possibleEnd )
+								if( desiredEnd != currentEnd )
 								{
 									try
 									{
@@ -724,7 +724,7 @@ namespace Telvonix.Gui.Controls
 							}
 							else
 							{
-								int possibleEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + SequencingPrimer.Length;
+								int currentEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + SequencingPrimer.Length;
 								if( ReversePCRPrimer != null && desiredEnd > ( Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + ReversePCRPrimer.Length ) )
 								{
 									desiredEnd = Template.AlleleSpecificPosition( ReversePCRPrimer.PrimingPosition ) + ReversePCRPrimer.Length;
@@ -739,7 +739,7 @@ namespace Telvonix.Gui.Controls
 									desiredEnd = Template.AlleleSpecificPosition( SequencingPrimer.PrimingPosition ) + 1;
 								}
 
-								if( desiredEnd != possibleEnd )
+								if( desiredEnd != currentEnd )
 								{
 									try
 									{

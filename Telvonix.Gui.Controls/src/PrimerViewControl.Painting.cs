@@ -196,8 +196,8 @@ namespace Telvonix.Gui.Controls {
                                     // polymorphism. A selected allele of length 0 (for example a
                                     // deletion) gets no column highlight.
                                     Polymorphism curPoly = (Polymorphism)curSubseq;
-                                    int curType = curPoly.Alleles[curPoly.SelectedAllele].Length;
-                                    if (curType > 0)
+                                    int alleleLength = curPoly.Alleles[curPoly.SelectedAllele].Length;
+                                    if (alleleLength > 0)
                                     {
                                         // When the next column is also a variant, the fill is one
                                         // pixel wider so adjacent variant columns join without a
@@ -319,7 +319,7 @@ namespace Telvonix.Gui.Controls {
                             if (curSub is Polymorphism)
                             {
                                 Polymorphism curPoly = (Polymorphism)curSub;
-                                int curType = curPoly.Alleles[curPoly.SelectedAllele].Length;
+                                int alleleLength = curPoly.Alleles[curPoly.SelectedAllele].Length;
                                 int curPos = curSub.Position;
                                 Brush polyBrush = Brushes.DarkGray;
                                 // Variant markers use the same column mapping as the bases:
@@ -344,7 +344,7 @@ namespace Telvonix.Gui.Controls {
                                                 // Each variant is added to polymorhicPositions as a
                                                 // screen span so it can be hit-tested later. An SNP
                                                 // spans one column, and InDels, repeats and
-                                                // microsatellites span curType columns.
+                                                // microsatellites span alleleLength columns.
                                                 polymorhicPositions.Add(new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, stringWidth, curPoly));
                                                 break;
                                             }
@@ -352,16 +352,16 @@ namespace Telvonix.Gui.Controls {
                                             {
                                                 InDel curInDel = (InDel)curSub;
                                                 // The span is added even when the selected allele is
-                                                // empty (curType 0), so the position can still be
+                                                // empty (alleleLength 0), so the position can still be
                                                 // hit even though no bracket is drawn.
-                                                PolymorphicPosition pPos = new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, curType * stringWidth, curPoly);
+                                                PolymorphicPosition pPos = new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, alleleLength * stringWidth, curPoly);
                                                 polymorhicPositions.Add(pPos);
-                                                if (curType == 0) { break; }
+                                                if (alleleLength == 0) { break; }
                                                 // A one-base InDel gets both brackets as a single
                                                 // "[]" string. It is shifted left by a quarter of
                                                 // the string's width so it roughly centres on the
                                                 // column.
-                                                if (curType == 1)
+                                                if (alleleLength == 1)
                                                 {
                                                     SizeF stringSizeSNP = g.MeasureString("[]", Font);
                                                     g.DrawString("[]", Font, polyBrush, x - stringSizeSNP.Width / 4, TEMPLATE_LOCATION.Y - 15);
@@ -369,34 +369,34 @@ namespace Telvonix.Gui.Controls {
                                                 }
                                                 g.DrawString("[", Font, polyBrush, x, TEMPLATE_LOCATION.Y - 15);
                                                 // For longer alleles the closing bracket goes on the
-                                                // last column. Example: curType 4 puts "]" three
+                                                // last column. Example: alleleLength 4 puts "]" three
                                                 // columns to the right of "[".
-                                                float endBracketX = x + (curType - 1) * stringWidth;
+                                                float endBracketX = x + (alleleLength - 1) * stringWidth;
                                                 g.DrawString("]", Font, polyBrush, endBracketX, TEMPLATE_LOCATION.Y - 15);
                                                 break;
                                             }
                                         case SubsequenceType.Repeat:
                                             {
                                                 Repeat curRepeat = (Repeat)curSub;
-                                                PolymorphicPosition pPos = new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, curType * stringWidth, curPoly);
+                                                PolymorphicPosition pPos = new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, alleleLength * stringWidth, curPoly);
                                                 polymorhicPositions.Add(pPos);
-                                                if (curType == 0) { break; }
+                                                if (alleleLength == 0) { break; }
                                                 // A one-base repeat shows only the opening
                                                 // parenthesis.
-                                                if (curType == 1)
+                                                if (alleleLength == 1)
                                                 {
                                                     g.DrawString("(", Font, polyBrush, x, TEMPLATE_LOCATION.Y - 15);
                                                     break;
                                                 }
                                                 g.DrawString("(", Font, polyBrush, x, TEMPLATE_LOCATION.Y - 15);
-                                                float endBracketX = x + (curType - 1) * stringWidth;
+                                                float endBracketX = x + (alleleLength - 1) * stringWidth;
                                                 g.DrawString(")", Font, polyBrush, endBracketX, TEMPLATE_LOCATION.Y - 15);
                                                 break;
                                             }
                                         // Unknown sequences get a hit area but no marker text.
                                         case SubsequenceType.Unknown:
                                             {
-                                                polymorhicPositions.Add(new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, curType * stringWidth, curPoly));
+                                                polymorhicPositions.Add(new PolymorphicPosition((7 + curPos - hScrollBar.Value) * stringWidth, alleleLength * stringWidth, curPoly));
                                                 break;
                                             }
                                     }

@@ -371,27 +371,27 @@ namespace Telvonix.Gui.Controls
             {
                 // Each key press replaces the timer, so the buffer clears 500 ms after the last
                 // key. The whole sequence must be typed with gaps shorter than that.
-                if (dohTimer != null)
+                if (keyBufferTimer != null)
                 {
-                    dohTimer.Stop();
-                    dohTimer.Dispose();
+                    keyBufferTimer.Stop();
+                    keyBufferTimer.Dispose();
                 }
 
                 // Keys collect by KeyCode name, so typing P, R, A, D, A gives "PRADA". The buffer
                 // only grows, so after a wrong key the match can only happen once the timer clears
                 // the buffer.
-                doh += e.KeyCode.ToString();
-                dohTimer = new Timer();
-                dohTimer.Interval = 500;
-                dohTimer.Tick += dohTimer_Tick;
+                typedKeys += e.KeyCode.ToString();
+                keyBufferTimer = new Timer();
+                keyBufferTimer.Interval = 500;
+                keyBufferTimer.Tick += keyBufferTimer_Tick;
 
-                if (doh.Equals("PRADA"))
+                if (typedKeys.Equals("PRADA"))
                 {
-                    doh = string.Empty;
+                    typedKeys = string.Empty;
                     StartPrada();
                 }
 
-                dohTimer.Start();
+                keyBufferTimer.Start();
                 
             }
             catch
@@ -402,28 +402,28 @@ namespace Telvonix.Gui.Controls
             base.OnKeyDown(e);
         }
 
-        private string doh = string.Empty;
+        private string typedKeys = string.Empty;
 
         private void StartPrada()
         {
             try
             {
                 hScrollBar.Value = 0;
-                dohPos = 0;
-                dohTimer.Dispose();
+                animationStep = 0;
+                keyBufferTimer.Dispose();
 
                 // Only one animation timer may run at a time. A previous one is stopped before a
                 // new one starts.
-                if (dohdohTimer != null)
+                if (animationTimer != null)
                 {
-                    dohdohTimer.Stop();
-                    dohdohTimer.Dispose();
+                    animationTimer.Stop();
+                    animationTimer.Dispose();
                 }
 
-                dohdohTimer = new Timer();
-                dohdohTimer.Interval = 150;
-                dohdohTimer.Tick += dohdohTimer_Tick;
-                dohdohTimer.Start();
+                animationTimer = new Timer();
+                animationTimer.Interval = 150;
+                animationTimer.Tick += animationTimer_Tick;
+                animationTimer.Start();
             }
             catch
             {
@@ -432,7 +432,7 @@ namespace Telvonix.Gui.Controls
             }
         }
 
-        private void DoDohStep()
+        private void AnimationStep()
         {
             // The window starts one character left of the scroll value, clamped at 0, and ends at
             // the last visible character or the sequence end, whichever comes first.
@@ -444,7 +444,7 @@ namespace Telvonix.Gui.Controls
             {
                 if (i < deltaG.Count)
                 {
-                    if (dohPos > VISIBLE_CHARS)
+                    if (animationStep > VISIBLE_CHARS)
                     {
                         // NextDouble() - 1.0 lies in [-1, 0), so after the shift phase each ΔG
                         // value only drops, by up to maxDG / 20 per step; with maxDG = 10, each
@@ -453,7 +453,7 @@ namespace Telvonix.Gui.Controls
                     }
                     else
                     {
-                        // While dohPos is at most VISIBLE_CHARS, each step copies a neighbour's
+                        // While animationStep is at most VISIBLE_CHARS, each step copies a neighbour's
                         // value into the ΔG entry, so the graph appears to slide; later steps add
                         // noise instead.
                         if (i < deltaG.Count - 1 && i < VISIBLE_CHARS - 1)
@@ -465,7 +465,7 @@ namespace Telvonix.Gui.Controls
 
                 if (i < meltingTemperatures.Count)
                 {
-                    if (dohPos > VISIBLE_CHARS)
+                    if (animationStep > VISIBLE_CHARS)
                     {
                         // Subtracting the negative term raises each Tm by up to minTm / 100 per
                         // step after the shift phase; the branch below lowers it during the shift
@@ -479,11 +479,11 @@ namespace Telvonix.Gui.Controls
                 }
             }
 
-            if (dohPos > 100)
+            if (animationStep > 100)
             {
                 // After step 100 the selection blinks: it is on for two steps and off for two. At
                 // 150 ms per step, a full cycle is 600 ms.
-                if (dohPos % 4 < 2)
+                if (animationStep % 4 < 2)
                 {
                     selectionStart = 0;
                     selectionEnd = end;
@@ -496,36 +496,36 @@ namespace Telvonix.Gui.Controls
             }
 
             // The credits string is padded on both sides with pos + end + 1 spaces, so it scrolls
-            // in from blank and back out. Substring(dohPos) moves it one character per step and is
+            // in from blank and back out. Substring(animationStep) moves it one character per step and is
             // clamped to the text length.
             string spaces = new string(' ', pos + end + 1);
             string text = spaces + "ALEX MORROW - ROBIN FIELD - SAM TUCKER - CASEY HOLT - JORDAN PIKE - TAYLOR REED - MORGAN LANE - JAMIE CROSS - RILEY STONE - DREW MARSH" + spaces;
-            text = text.Substring(Math.Min(dohPos, text.Length));
+            text = text.Substring(Math.Min(animationStep, text.Length));
             // The scrolling text is drawn in place of the complementary strand.
             complTemplSequence = text;
             this.Refresh();
-            // The animation ends at dohPos 180, after 181 steps or about 27 seconds at 150 ms. It
+            // The animation ends at animationStep 180, after 181 steps or about 27 seconds at 150 ms. It
             // then reassigns Template, the same call that StartPrada's failure path makes.
-            if (dohPos == 180)
+            if (animationStep == 180)
             {
-                dohdohTimer.Stop();
-                dohdohTimer.Dispose();
+                animationTimer.Stop();
+                animationTimer.Dispose();
                 Template = template;
             }
 
-            dohPos++;
+            animationStep++;
         }
 
-        void dohTimer_Tick(object sender, EventArgs e)
+        void keyBufferTimer_Tick(object sender, EventArgs e)
         {
             // One-shot timer: it disposes itself and clears the key buffer on its first tick.
-            dohTimer.Dispose();
-            doh = string.Empty;
+            keyBufferTimer.Dispose();
+            typedKeys = string.Empty;
         }
 
-        void dohdohTimer_Tick(object sender, EventArgs e)
+        void animationTimer_Tick(object sender, EventArgs e)
         {
-            this.DoDohStep();
+            this.AnimationStep();
         }
 
         int GetTargetPosition(bool reverse)

@@ -189,9 +189,9 @@ namespace Telvonix.Gui.Controls
 
 		private System.Windows.Forms.ToolTip toolTip1;
 		private System.Windows.Forms.HScrollBar hScrollBar;
-		private System.Windows.Forms.Timer dohTimer;
-		private System.Windows.Forms.Timer dohdohTimer;
-		private int dohPos;
+		private System.Windows.Forms.Timer keyBufferTimer;
+		private System.Windows.Forms.Timer animationTimer;
+		private int animationStep;
 
 		#region Events
 		public event System.EventHandler SelectionChanged;

@@ -191,19 +191,19 @@ namespace Telvonix.Gui.Controls
 											break;
 									}
 
-									SizeF byteSize = bg.MeasureString(str, this.Font);
+									SizeF labelSize = bg.MeasureString(str, this.Font);
 									
 									// A dotted stem in 2-pixel steps runs from just below the
 									// label down to the strip, stopping 2 pixels short of the
 									// line.
-									for(int i = (int)(polyLevel + byteSize.Height); i < lineLevel - 2; i += 2)
+									for(int i = (int)(polyLevel + labelSize.Height); i < lineLevel - 2; i += 2)
 									{
 										bg.DrawLine(polyPen, x,(float) i, x, i + 0.5f);
 									}
 
 									// The label is centred on the polymorphism position using its
 									// measured width.
-									x = x - byteSize.Width /2;
+									x = x - labelSize.Width /2;
 									bg.DrawString(str, this.Font, polyBrush, x, polyLevel);
 								}
 							}
@@ -330,7 +330,7 @@ namespace Telvonix.Gui.Controls
 						// A sequencing mispriming site is drawn only when both PCR primers exist,
 						// and only when it lies strictly between their priming positions, inside
 						// the amplicon.
-						bool sqPrimerSite = ForwardPCRPrimer != null && ReversePCRPrimer != null;
+						bool bothPcrPrimersSet = ForwardPCRPrimer != null && ReversePCRPrimer != null;
 
 						// draw sequencing primer
 						if(SequencingPrimer != null && SequencingPrimer.Length > 0)
@@ -347,7 +347,7 @@ namespace Telvonix.Gui.Controls
 
 								if(SequencingPrimer.AllMisprimingSites != null && SequencingPrimer.AllMisprimingSites.Count > 0)
 								{
-									if(sqPrimerSite)
+									if(bothPcrPrimersSet)
 									{
 										for(int i = 0; i < SequencingPrimer.AllMisprimingSites.Count; i++)
 										{
@@ -382,7 +382,7 @@ namespace Telvonix.Gui.Controls
 
 								if(SequencingPrimer.AllMisprimingSites != null && SequencingPrimer.AllMisprimingSites.Count > 0)
 								{
-									if(sqPrimerSite)
+									if(bothPcrPrimersSet)
 									{
 										for(int i = 0; i < SequencingPrimer.AllMisprimingSites.Count; i++)
 										{

@@ -1502,13 +1502,13 @@ namespace FrameworkAssayDesign
 			{
 				// Backslashes and slashes are treated as separators, and only a trailing ".xml" (any
 				// case) is removed. For example, "C:\a\b.v2.xml" gives "b.v2".
-				string[] s1 = Path.Split(new char[] { '\\', '/' });
-				string s2 = s1[s1.Length - 1];
-				string[] s3 = s2.Split(new char[] { '.' });
-				if (s3.Length > 1 && s3[s3.Length - 1].ToLower() == "xml")
-					res = string.Join(".", s3, 0, s3.Length - 1);
+				string[] pathParts = Path.Split(new char[] { '\\', '/' });
+				string fileName = pathParts[pathParts.Length - 1];
+				string[] nameParts = fileName.Split(new char[] { '.' });
+				if (nameParts.Length > 1 && nameParts[nameParts.Length - 1].ToLower() == "xml")
+					res = string.Join(".", nameParts, 0, nameParts.Length - 1);
 				else
-					res = s2;
+					res = fileName;
 			}
 			return res;
 		}
@@ -1626,11 +1626,11 @@ namespace FrameworkAssayDesign
 		// NOTE: This should be renamed... doesn't *only* remove analysis results...
 		public void RemoveAnalysisResultFromActivePrimers(bool ForceRemovalOfActivePrimerSet)
 		{
-			bool removePrimers;
+			bool keepPrimers;
 
 			// If we need to rerun the primers, remove the analysis result
-			removePrimers = !ForceRemovalOfActivePrimerSet;
-			if (HaveTemplate(this.ActiveSequencingPrimer, this.Sequence.TemplateSequence) && removePrimers != false)
+			keepPrimers = !ForceRemovalOfActivePrimerSet;
+			if (HaveTemplate(this.ActiveSequencingPrimer, this.Sequence.TemplateSequence) && keepPrimers != false)
 			{
 				if (this.ActiveSequencingPrimer.AnalysisResult != null)
 					this.ActiveSequencingPrimer.AnalysisResult.Clear();
@@ -1640,8 +1640,8 @@ namespace FrameworkAssayDesign
 			else
 				this.SetActiveSequencingPrimer(null);
 
-			removePrimers = !ForceRemovalOfActivePrimerSet;
-			if (HaveTemplate(this.ActiveFwdPCRPrimer, this.Sequence.TemplateSequence) && removePrimers != false)
+			keepPrimers = !ForceRemovalOfActivePrimerSet;
+			if (HaveTemplate(this.ActiveFwdPCRPrimer, this.Sequence.TemplateSequence) && keepPrimers != false)
 			{
 				if (this.ActiveFwdPCRPrimer.AnalysisResult != null)
 					this.ActiveFwdPCRPrimer.AnalysisResult.Clear();
@@ -1649,8 +1649,8 @@ namespace FrameworkAssayDesign
 			else
 				this.SetActiveFwdPCRPrimer(null);
 
-			removePrimers = !ForceRemovalOfActivePrimerSet;
-			if (HaveTemplate(this.ActiveRevPCRPrimer, this.Sequence.TemplateSequence) && removePrimers != false)
+			keepPrimers = !ForceRemovalOfActivePrimerSet;
+			if (HaveTemplate(this.ActiveRevPCRPrimer, this.Sequence.TemplateSequence) && keepPrimers != false)
 			{
 				if (this.ActiveRevPCRPrimer.AnalysisResult != null)
 					this.ActiveRevPCRPrimer.AnalysisResult.Clear();
@@ -3394,8 +3394,8 @@ namespace FrameworkAssayDesign
 		{
 			int idSequence = 1;
 			int idPCR = 1;
-			int seq_id = 1;
-			int pcr_ids_assigned = 1;
+			int fwdPcrId = 1;
+			int revPcrId = 1;
 
 			NameSet usedPrimerNames = new NameSet();
 			UniquePrimerNameGenerator seq_ng = new UniquePrimerNameGenerator('S', usedPrimerNames);
@@ -3450,13 +3450,13 @@ namespace FrameworkAssayDesign
 					if (primerSet.PCRPrimers.ForwardPrimer.ID == 0)
 					{
 						fwd_ng.SetName(primerSet.PCRPrimers.ForwardPrimer);
-						primerSet.PCRPrimers.ForwardPrimer.ID = seq_id++;
+						primerSet.PCRPrimers.ForwardPrimer.ID = fwdPcrId++;
 					}
 
 					if (primerSet.PCRPrimers.ReversePrimer.ID == 0)
 					{
 						rev_ng.SetName(primerSet.PCRPrimers.ReversePrimer);
-						primerSet.PCRPrimers.ReversePrimer.ID = pcr_ids_assigned++;
+						primerSet.PCRPrimers.ReversePrimer.ID = revPcrId++;
 					}
 				
 					(pcrPrimers).Add(primerSet.PCRPrimers);
@@ -3470,12 +3470,12 @@ namespace FrameworkAssayDesign
 			// maximum amplicon length up to the target start. For example, with a scan end of 300,
 			// MaxAmpliconLength 250 and a target start of 100, the region is 50 long, starting at
 			// 50.
-			int seqPrimerStartPos = (int)Math.Floor((double)Math.Max(0, revSeqPrimer5PrimerEnd - pcrPrimerDesign.MaxAmpliconLength));
-			int seqPrimerEndPos = targetStart;
+			int regionStart = (int)Math.Floor((double)Math.Max(0, revSeqPrimer5PrimerEnd - pcrPrimerDesign.MaxAmpliconLength));
+			int regionEnd = targetStart;
 
-			int seqPrimerFwdRegionLength = (int)Math.Floor((double)Math.Max(0, seqPrimerEndPos - seqPrimerStartPos));
+			int regionLength = (int)Math.Floor((double)Math.Max(0, regionEnd - regionStart));
 
-			if (seqPrimerFwdRegionLength < PCRPrimerDesign.MinPrimerLength)
+			if (regionLength < PCRPrimerDesign.MinPrimerLength)
 			{
 				throw new PyroException(
 					"Could not generate primer pairs with current amplicon length settings (max amplicon length = " +
@@ -3483,7 +3483,7 @@ namespace FrameworkAssayDesign
 					);
 			}
 
-			return new Region(seqPrimerStartPos, seqPrimerFwdRegionLength);
+			return new Region(regionStart, regionLength);
 		}
   
 		private Region CalculateReversePCRRegion(int fwdSeqPrimer5PrimeEnd, int targetEnd, int length)
@@ -3491,12 +3491,12 @@ namespace FrameworkAssayDesign
 			// The reverse PCR region starts just after the target and ends at the maximum amplicon
 			// length past the left end of the sequencing scan. Too short a region throws the same
 			// amplicon message.
-			int seqPrimerStartPos = (int)Math.Floor((double)Math.Min(length - 1, targetEnd + 1));
+			int regionStart = (int)Math.Floor((double)Math.Min(length - 1, targetEnd + 1));
 
-			int seqPrimerEndPos = (int)Math.Floor((double)Math.Min(length, fwdSeqPrimer5PrimeEnd + pcrPrimerDesign.MaxAmpliconLength));
-			int seqPrimerRevRegionLength = (int)Math.Floor((double)Math.Max(0, seqPrimerEndPos - seqPrimerStartPos));
+			int regionEnd = (int)Math.Floor((double)Math.Min(length, fwdSeqPrimer5PrimeEnd + pcrPrimerDesign.MaxAmpliconLength));
+			int regionLength = (int)Math.Floor((double)Math.Max(0, regionEnd - regionStart));
 
-			if (seqPrimerRevRegionLength < PCRPrimerDesign.MinPrimerLength)
+			if (regionLength < PCRPrimerDesign.MinPrimerLength)
 			{
 				throw new PyroException(
 					"Could not generate primer pairs with current amplicon length settings (max amplicon length = " +
@@ -3504,7 +3504,7 @@ namespace FrameworkAssayDesign
 					);
 			}
 
-			return new Region(seqPrimerStartPos, seqPrimerRevRegionLength);
+			return new Region(regionStart, regionLength);
 		}
 
 		private Region CalculateReverseSequencingPrimerRegion(Region expandedTargetRegion, int length)
@@ -3537,38 +3537,38 @@ namespace FrameworkAssayDesign
 		{
 			// The old end is kept before Start changes, so the length can be recomputed from the
 			// mapped end. With IncludeAdjacent.Right, whole alleles are included at both ends.
-			int backupLength = forwardPCRPrimerRegion.End;
+			int oldEnd = forwardPCRPrimerRegion.End;
 
 			int start = t.AlleleSpecificPositionMapper(forwardPCRPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			forwardPCRPrimerRegion.Start = start;
-			forwardPCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
+			forwardPCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(oldEnd, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapReversePCRPrimerRegion(Template t, Region reversePCRPrimerRegion)
 		{
-			int backupLength = reversePCRPrimerRegion.End;
+			int oldEnd = reversePCRPrimerRegion.End;
 
 			int start = t.AlleleSpecificPositionMapper(reversePCRPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			reversePCRPrimerRegion.Start = start;
-			reversePCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
+			reversePCRPrimerRegion.Length = t.AlleleSpecificPositionMapper(oldEnd, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapForwardSequencingPrimerRegion(Template t, Region forwardSequencingPrimerRegion)
 		{
-			int backupLength = forwardSequencingPrimerRegion.End;
+			int oldEnd = forwardSequencingPrimerRegion.End;
 
 			int start = t.AlleleSpecificPositionMapper(forwardSequencingPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			forwardSequencingPrimerRegion.Start = start;
-			forwardSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
+			forwardSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(oldEnd, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		private void MapReverseSequencingPrimerRegion(Template t, Region reverseSequencingPrimerRegion)
 		{
-			int backupLength = reverseSequencingPrimerRegion.End;
+			int oldEnd = reverseSequencingPrimerRegion.End;
 
 			int start = t.AlleleSpecificPositionMapper(reverseSequencingPrimerRegion.Start, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right);
 			reverseSequencingPrimerRegion.Start = start;
-			reverseSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(backupLength, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
+			reverseSequencingPrimerRegion.Length = t.AlleleSpecificPositionMapper(oldEnd, SequenceOutputNotation.Expanded, SequenceOutputNotation.PreferredAllele, IncludeAdjacent.Right) - start;
 		}
 
 		class NameSet

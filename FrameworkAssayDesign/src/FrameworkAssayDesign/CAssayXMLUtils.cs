@@ -72,7 +72,7 @@ namespace FrameworkAssayDesign
             if (src == null || dest == null)
                 return;
 
-            int srcChildElements = 0;
+            int destChildElements = 0;
 
             foreach (XmlNode d in dest.ChildNodes)
             {
@@ -80,13 +80,13 @@ namespace FrameworkAssayDesign
                 {
                     ImportSettings(src.SelectSingleNode(d.Name), d);
                     // This counts dest's element children; zero marks dest as a leaf.
-                    srcChildElements++;
+                    destChildElements++;
                 }
             }
 
             if (IsEditable(dest))
             {
-                if (srcChildElements == 0)
+                if (destChildElements == 0)
                 {
                     dest.InnerText = src.InnerText;
 

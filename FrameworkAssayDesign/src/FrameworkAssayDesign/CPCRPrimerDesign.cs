@@ -49,13 +49,13 @@ namespace FrameworkAssayDesign
 
             // The node must be captured before ReplaceChild. After the swap, pcrPrimerDesign
             // resolves to the imported node.
-            XmlNode temp1Node = pcrPrimerDesign;
+            XmlNode oldNode = pcrPrimerDesign;
             // ImportNode makes a deep copy owned by this assay's document. A node from another
             // document cannot be inserted directly.
-            XmlNode temp2Node = temp1Node.OwnerDocument.ImportNode( pcrPrimerDesignNode, true );
+            XmlNode importedNode = oldNode.OwnerDocument.ImportNode( pcrPrimerDesignNode, true );
             // Replaces the whole section, so every setting, including the algorithm just set, now
             // comes from the source assay.
-            CAssayXMLUtils.GetSettingsFor( _assay.AllSettings().DocumentElement, _assay.ApplicationType ).ReplaceChild( temp2Node, temp1Node );
+            CAssayXMLUtils.GetSettingsFor( _assay.AllSettings().DocumentElement, _assay.ApplicationType ).ReplaceChild( importedNode, oldNode );
         }
 
         private XmlNode pcrPrimerDesign

@@ -151,12 +151,12 @@ namespace FrameworkAssayDesign
 				{
 					// The old allele is read before SelectedAllele is overwritten so the event can
 					// report both values.
-					string a = ali[polymorphism.SelectedAllele];
+					string oldAllele = ali[polymorphism.SelectedAllele];
 					polymorphism.SelectedAllele = idx;
 
 					/*Trigger Event*/
 					if (PreferredAlleleChanged != null)
-						PreferredAlleleChanged(this, new PreferredAlleleChangedEventArgs(value, a));
+						PreferredAlleleChanged(this, new PreferredAlleleChangedEventArgs(value, oldAllele));
 				}
 				else
 				{

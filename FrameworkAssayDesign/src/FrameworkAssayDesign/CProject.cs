@@ -184,9 +184,9 @@ namespace FrameworkAssayDesign
             string name;
             if (this.path != null)
             {
-                string[] temp = this.path.Split(new char[] { '\\', '/' });
-                string[] temp2 = temp[temp.Length - 1].Split(new char[] { '.' });
-                name = temp2[0];
+                string[] pathParts = this.path.Split(new char[] { '\\', '/' });
+                string[] nameParts = pathParts[pathParts.Length - 1].Split(new char[] { '.' });
+                name = nameParts[0];
             }
             else
             {

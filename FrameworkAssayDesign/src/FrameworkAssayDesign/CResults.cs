@@ -323,7 +323,7 @@ namespace FrameworkAssayDesign
 		{
 			// The filter is lifted so that every primer set is written, not only the visible ones.
 			// It is put back at the end if one was set.
-			IResultFilter cdf = this.CombinationResults.CurrentFilter;
+			IResultFilter currentFilter = this.CombinationResults.CurrentFilter;
 			this.CombinationResults.Filter (null);
 			MemoryStream ms = new MemoryStream ();
 			PDEXBinaryWriter bw = new PDEXBinaryWriter(ms);
@@ -408,14 +408,14 @@ namespace FrameworkAssayDesign
 					// block may exceed the number of sets that are read back.
 					if (i >= 0 && i < this.pcrPrimerRes.Count && j >= 0 && j < this.sequencingPrimerRes.Count )
 					{
-						byte[] AddResult = ps.AnalysisResult.WriteToStream();
-						int l = AddResult.GetLength (0);
+						byte[] analysisBytes = ps.AnalysisResult.WriteToStream();
+						int l = analysisBytes.GetLength (0);
 						bw.Write ((short)ps.Id);
 						bw.Write ((short)i);
 						bw.Write ((short)j);
 						bw.Write (ps.ManualEdited);
 						bw.Write (l);
-						bw.Write ((byte[])AddResult);
+						bw.Write ((byte[])analysisBytes);
 					}
 					else
 					{
@@ -435,9 +435,9 @@ namespace FrameworkAssayDesign
 			ms.Capacity = (int)ms.Length;
 			bw.Close();
 			ms.Close();
-			if (cdf != null)
+			if (currentFilter != null)
 			{
-				this.CombinationResults.Filter (cdf);
+				this.CombinationResults.Filter (currentFilter);
 			}
 			return ms.GetBuffer();
 		}
@@ -507,12 +507,12 @@ namespace FrameworkAssayDesign
 					if (i != -1)
 					{
 						PrimerSet ps = new PrimerSet();
-						int f = br.ReadInt16();
-						int r = br.ReadInt16();
+						int pcrIndex = br.ReadInt16();
+						int seqIndex = br.ReadInt16();
 						ps.ManualEdited = br.ReadBoolean();
 						ps.Id = i;
-						ps.PCRPrimers = (PCRPrimerPair)this.pcrPrimerRes[f];
-						ps.SequencingPrimer = (SequencingPrimer)this.sequencingPrimerRes[r];
+						ps.PCRPrimers = (PCRPrimerPair)this.pcrPrimerRes[pcrIndex];
+						ps.SequencingPrimer = (SequencingPrimer)this.sequencingPrimerRes[seqIndex];
 						l = br.ReadInt32();
 						byte[] pb = br.ReadBytes(l);
 						ps.AnalysisResult.ReadFromStream (pb, template);    
@@ -645,9 +645,9 @@ namespace FrameworkAssayDesign
 					// limit; a stored value above it throws instead of casting to an undefined
 					// member.
 					Array sortOrder = Enum.GetValues (typeof (SortOrder));
-					int enumCount = (int)sortOrder.GetValue (sortOrder.Length-1);
-					int sampleOrder = Int32.Parse (xd.DocumentElement.SelectSingleNode ("InitialPrimerSetSortOrder").InnerText);
-					if (sampleOrder <= enumCount)
+					int maxSortOrder = (int)sortOrder.GetValue (sortOrder.Length-1);
+					int storedSortOrder = Int32.Parse (xd.DocumentElement.SelectSingleNode ("InitialPrimerSetSortOrder").InnerText);
+					if (storedSortOrder <= maxSortOrder)
 					{
 						this.initialPrimerSetSortOrder = (SortOrder)(Int32.Parse (xd.DocumentElement.SelectSingleNode ("InitialPrimerSetSortOrder").InnerText));
 					}
@@ -716,15 +716,15 @@ namespace FrameworkAssayDesign
 					this.primerSetRes = new PrimerCollection();
 					foreach (XmlElement p in list.ChildNodes)
 					{
-						int f = Int32.Parse (p.SelectSingleNode ("PCRPrimerIndex").InnerText);
-						int r = Int32.Parse (p.SelectSingleNode ("SequencingPrimerIndex").InnerText);
+						int pcrIndex = Int32.Parse (p.SelectSingleNode ("PCRPrimerIndex").InnerText);
+						int seqIndex = Int32.Parse (p.SelectSingleNode ("SequencingPrimerIndex").InnerText);
 						// Combinations whose indexes fall outside the loaded lists are dropped
 						// without error.
-						if (f >= 0 && f < this.pcrPrimerRes.Count && r >= 0 && r < this.sequencingPrimerRes.Count)
+						if (pcrIndex >= 0 && pcrIndex < this.pcrPrimerRes.Count && seqIndex >= 0 && seqIndex < this.sequencingPrimerRes.Count)
 						{
 							PrimerSet ps = new PrimerSet (
-								(PCRPrimerPair)this.pcrPrimerRes[f], 
-								(SequencingPrimer)this.sequencingPrimerRes[r]);
+								(PCRPrimerPair)this.pcrPrimerRes[pcrIndex], 
+								(SequencingPrimer)this.sequencingPrimerRes[seqIndex]);
 							ps.Id = Int32.Parse (p.SelectSingleNode ("Id").InnerText);
 							XmlNode n = p.SelectSingleNode ("AnalysisStepResults");
 							if (n != null)

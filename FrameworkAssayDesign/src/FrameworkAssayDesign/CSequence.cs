@@ -413,8 +413,8 @@ namespace FrameworkAssayDesign
             // The replacement is parsed so its preferred length, not its raw text length, is used
             // for the shift; "(A/GG)" counts as its preferred allele.
             Template poly = new Template(repr);
-            int representationLength = poly.ToString().Length;
-            int lengthDiff = representationLength - length;    // length difference after and before change
+            int preferredLength = poly.ToString().Length;
+            int lengthDiff = preferredLength - length;    // length difference after and before change
 
             ChangeRegions(start, lengthDiff);
         }
@@ -566,19 +566,19 @@ namespace FrameworkAssayDesign
                 }
             }
 
-            bool nameFreeOrMax = true;
-            while (nameFreeOrMax)
+            bool nameTaken = true;
+            while (nameTaken)
             {
                 counter++;
 
                 string possibleName = nameStem + counter.ToString();
-                nameFreeOrMax = false;
+                nameTaken = false;
 
                 foreach (string name in polyNames)
                 {
                     if ((name != null) && (possibleName == name))
                     {
-                        nameFreeOrMax = true;
+                        nameTaken = true;
                         break;
                     }
                 }
@@ -994,9 +994,9 @@ namespace FrameworkAssayDesign
             }
         }
 
-        private static char[] GetSNPAlleles(char charUIPAC)
+        private static char[] GetSNPAlleles(char iupacChar)
         {
-            string[] alleles = SNP.ToSlashed(charUIPAC.ToString()).Split('/');
+            string[] alleles = SNP.ToSlashed(iupacChar.ToString()).Split('/');
 
             char[] resultChars = new char[alleles.Length];
 
