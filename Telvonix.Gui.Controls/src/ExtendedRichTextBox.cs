@@ -23,8 +23,8 @@ namespace Telvonix.Gui.Controls
 
         private const int WM_SETREDRAW = 0x000B;
         private const int WM_USER = 0x0400;
-        private const int EM_GETEVENTMASK = (0x0400 + 59);
-        private const int EM_SETEVENTMASK = (0x0400 + 69);
+        private const int EM_GETEVENTMASK = (WM_USER + 59);
+        private const int EM_SETEVENTMASK = (WM_USER + 69);
 
         private String[] REGIONS;
         private String HEADER;  
@@ -939,7 +939,7 @@ namespace Telvonix.Gui.Controls
                 default:
                     // In AsTyped notation the only separator is one line break per full line. With
                     // an interval of 60, pos 130 maps to 130 + 2 = 132.
-                    posToSet = pos + (int)Math.Floor((double)(pos / RETURNINTERVAL));
+                    posToSet = pos + pos / RETURNINTERVAL;
                     numOfSpaces = 0;
                     break;
             }
@@ -958,13 +958,13 @@ namespace Telvonix.Gui.Controls
             switch (this.notation)
             {
                 case SequenceOutputNotation.PreferredAllele:
-                    bufferPos = pos - (int)Math.Floor((double)(pos / (WM_SETREDRAW)));
+                    bufferPos = pos - pos / (WM_SETREDRAW);
                     break;
                 default:
                     // This is the inverse of the AsTyped mapping: each display line takes interval
                     // + 1 characters, counting its break. With an interval of 60, display position
                     // 132 maps back to 132 - floor(132 / 61) = 130.
-                    bufferPos = pos - (int)Math.Floor((double)(pos / (RETURNINTERVAL + 1)));
+                    bufferPos = pos - pos / (RETURNINTERVAL + 1);
                     break;
             }
 

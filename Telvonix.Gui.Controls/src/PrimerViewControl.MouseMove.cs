@@ -49,7 +49,7 @@ namespace Telvonix.Gui.Controls
 									// back and dividing by 1000 gives the displayed value. For
 									// example, an entry of 2500 with maxDG of -8000 shows as "dG =
 									// -5.5".
-									double tmpValue = ( ((Double)deltaG[i]) + maxDG )/1000;
+									double tmpValue = ( deltaG[i] + maxDG )/1000;
 									tmpValue = Math.Round( tmpValue, 2 );
 									string value = tmpValue.ToString();
 									// The decimal comma is replaced so that the tooltip always
@@ -76,7 +76,7 @@ namespace Telvonix.Gui.Controls
 									// with stringWidth 10, X 95 and scroll 40, the index is 9 + 40
 									// - 7 = 42.
 									int location = (int)( args.X/stringWidth ) + hScrollBar.Value - 7;
-									double tmpValue = Math.Round( ( ((Double)meltingTemperatures[ location ])  + minTm ), 2 );
+									double tmpValue = Math.Round( ( meltingTemperatures[ location ]  + minTm ), 2 );
 									string value = tmpValue.ToString();
 									value = "Tm = " + value.Replace( ",", "." );
 									toolTip1.SetToolTip( this, value );
@@ -915,7 +915,7 @@ namespace Telvonix.Gui.Controls
 							{
 								// The pointer snaps to the nearest base boundary, and the
 								// selection end is never negative.
-								int selectIndex = (int)Math.Round( (double)(args.X/stringWidth) ) + hScrollBar.Value - 7;
+								int selectIndex = (int)Math.Round( args.X/stringWidth ) + hScrollBar.Value - 7;
 								selectionEnd = Math.Max( selectIndex, 0 );
 							}
 						}

@@ -56,7 +56,7 @@ namespace Telvonix.Gui.Controls {
                     // Counts the columns right of the gutter. Example: Width 800 and stringWidth
                     // 10 give 800 / 10 - 6 = 74. The base loop below runs from -1 to VISIBLE_CHARS
                     // so a partly visible column at each edge is still drawn.
-                    VISIBLE_CHARS = (int)(this.Width / stringWidth - 7 + 1);
+                    VISIBLE_CHARS = (int)(this.Width / stringWidth - SEQUENCE_INSET + 1);
 
                     FORWARD_PRIMER_SIZE = new SizeF(stringWidth * ((ForwardPCRPrimer != null) ? ForwardPCRPrimer.Length + 1 : 0), stringHeight + 2);
                     FORWARD_PCR_AREA_SIZE = new SizeF(stringWidth * ForwardPCRPrimerRegion.Length, 20);
@@ -268,7 +268,7 @@ namespace Telvonix.Gui.Controls {
                                 // then multiplied by GRAPH_HEIGHT. x is recomputed from k and
                                 // equals (l + 7) * stringWidth. Each bar rectangle is stored in
                                 // tmRects for hit testing.
-                                float height = (float)(((double)meltingTemperatures[k] + lowOffsetTm) / ampTm);
+                                float height = (float)((meltingTemperatures[k] + lowOffsetTm) / ampTm);
                                 height = height * GRAPH_HEIGHT;
                                 x = stringWidth * (k - scrollOffset);
                                 tmRects.Add(new RectangleF(x, currentY - height, stringWidth, height));
@@ -287,8 +287,8 @@ namespace Telvonix.Gui.Controls {
                         // the segment is not drawn.
                         for (int p = 1; p < deltaG.Count; p++)
                         {
-                            float h1 = currentY - (float)(((double)deltaG[p - 1] + lowOffsetDG) / ampDG) * GRAPH_HEIGHT;
-                            float h2 = currentY - (float)(((double)deltaG[p] + lowOffsetDG) / ampDG) * GRAPH_HEIGHT;
+                            float h1 = currentY - (float)((deltaG[p - 1] + lowOffsetDG) / ampDG) * GRAPH_HEIGHT;
+                            float h2 = currentY - (float)((deltaG[p] + lowOffsetDG) / ampDG) * GRAPH_HEIGHT;
                             float x = (p - 0.5f - scrollOffset) * stringWidth;
                             deltaGRects.Add(new RectangleF(x - 4, h1 - 5, 8, 8));
                             // A segment is drawn only if every template base from p - 1 through p
@@ -508,7 +508,7 @@ namespace Telvonix.Gui.Controls {
                         && SequencingPrimer.AllMisprimingSites != null
                         && SequencingPrimer.AllMisprimingSites.Count > 0)
                     {
-                        float hStringHeight = (float)(SEQUENCING_PRIMER_SIZE.Height / 2);
+                        float hStringHeight = SEQUENCING_PRIMER_SIZE.Height / 2;
                         PointF[] sMispPoints = new PointF[5];
                         string bonds = "";
                         for (int u = 0; u < SequencingPrimer.AllMisprimingSites.Count; u++)
@@ -823,7 +823,7 @@ namespace Telvonix.Gui.Controls {
                     && SequencingPrimer.Length != 0
                     && !SequencingPrimer.Reverse)
                     {
-                        float hStringHeight = (float)(SEQUENCING_PRIMER_SIZE.Height / 2);
+                        float hStringHeight = SEQUENCING_PRIMER_SIZE.Height / 2;
                         PointF[] pName = new PointF[5];
                         Pen pBorder = Pens.White;
                         string bonds = "";
@@ -988,7 +988,7 @@ namespace Telvonix.Gui.Controls {
                     && SequencingPrimer.AllMisprimingSites != null
                     && SequencingPrimer.AllMisprimingSites.Count > 0)
                     {
-                        float hStringHeight = (float)(SEQUENCING_PRIMER_SIZE.Height / 2);
+                        float hStringHeight = SEQUENCING_PRIMER_SIZE.Height / 2;
                         PointF[] sMispPoints = new PointF[5];
                         string bonds = "";
                         for (int u = 0; u < SequencingPrimer.AllMisprimingSites.Count; u++)
@@ -1236,7 +1236,7 @@ namespace Telvonix.Gui.Controls {
                     && SEQUENCING_PRIMER_LOCATION.X < this.Width)
                     {
                         //// Sequencing primer reverse graphics
-                        float hStringHeight = (float)(SEQUENCING_PRIMER_SIZE.Height / 2);
+                        float hStringHeight = SEQUENCING_PRIMER_SIZE.Height / 2;
                         Pen pBorder = Pens.White;
                         PointF[] pName = new PointF[5];
                         string bonds = "";
@@ -1577,8 +1577,8 @@ namespace Telvonix.Gui.Controls {
                 finally
                 {
                     // The Graphics is disposed before the bitmap that it draws into.
-                    if (g != null) ((IDisposable)g).Dispose();
-                    if (b != null) ((IDisposable)b).Dispose();
+                    if (g != null) g.Dispose();
+                    if (b != null) b.Dispose();
                 }
             }
             catch

@@ -75,8 +75,7 @@ namespace Telvonix.Gui.Controls
             {
                 // The region starts one position before the scroll value and spans the fixed
                 // number of visible characters.
-                Region inView = new Region(hScrollBar.Value - 1, VISIBLE_CHARS);
-                return inView;
+                return new Region(hScrollBar.Value - 1, VISIBLE_CHARS);
             }
         }
 

@@ -188,7 +188,7 @@ namespace Telvonix.Gui.Controls
 	            else if (args.Button == MouseButtons.Left &&
 	                mouseTarget == MouseTarget.ShowHideArea)
 	            {
-	            	focusedControl = 0;
+	            	focusedControl = MouseTarget.None;
 	                // Only the leftmost six character widths act as show/hide toggles.
 	                if (mouseDownLocation.X < stringWidth * 6)
 	                {
@@ -244,7 +244,7 @@ namespace Telvonix.Gui.Controls
 
             	// If anything above throws, the empty catch swallows it and mouseTarget keeps its
             	// value.
-            	mouseTarget = 0;
+            	mouseTarget = MouseTarget.None;
         	}
         	catch {
         	}

@@ -83,7 +83,7 @@ namespace Telvonix.Gui.Controls
 			{					
 				// This shifts the values so the largest is 0. For example, rounded values -3, -7
 				// and -5 with maxDG = -3 become 0, -4 and -2.
-				deltaG[index] = (double)deltaG[index] - maxDG;
+				deltaG[index] = deltaG[index] - maxDG;
 			}
 		}
 
@@ -148,7 +148,7 @@ namespace Telvonix.Gui.Controls
 			{
 				// This shifts the values so the smallest is 0. For example, 52, 60 and 55 with
 				// minTm = 52 become 0, 8 and 3.
-				meltingTemperatures[index] = (double)meltingTemperatures[index] - minTm;
+				meltingTemperatures[index] = meltingTemperatures[index] - minTm;
 			}
 		}
 		int regionOfInterestStart = 0;

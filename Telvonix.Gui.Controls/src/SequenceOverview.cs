@@ -94,7 +94,7 @@ namespace Telvonix.Gui.Controls
 					{
 						// The sequence strip runs along the vertical middle of the control; the
 						// primer, polymorphism and visible-range marks are offset from this level.
-						float lineLevel = (float) Math.Round(Math.Floor((double) this.Height / 2.0));
+						float lineLevel = (float) Math.Round(Math.Floor(this.Height / 2.0));
 						float sqLevel = 7.0f;
 						float pmLevel = 12.0f;
 
@@ -198,7 +198,7 @@ namespace Telvonix.Gui.Controls
 									// line.
 									for(int i = (int)(polyLevel + labelSize.Height); i < lineLevel - 2; i += 2)
 									{
-										bg.DrawLine(polyPen, x,(float) i, x, i + 0.5f);
+										bg.DrawLine(polyPen, x,i, x, i + 0.5f);
 									}
 
 									// The label is centred on the polymorphism position using its

@@ -484,9 +484,7 @@ namespace Telvonix.Gui.Controls {
 		/// </summary>
 		private static string GetNodePrettyName(XmlNode node) {
 			XmlAttribute att = node.Attributes["name"];
-			string name = att != null ? att.InnerText : node.Name;
-
-			return name;
+			return att != null ? att.InnerText : node.Name;
 		}
 
 		/// <summary>

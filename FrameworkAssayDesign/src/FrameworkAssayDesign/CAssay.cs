@@ -495,7 +495,7 @@ namespace FrameworkAssayDesign
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(this.sequencingPrimerDesign.Xml);
 
-				AnalysisController analyzer = new AnalysisController((XmlNode)doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/SequencingPrimerDesign"), ApplicationType);
+				AnalysisController analyzer = new AnalysisController(doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/SequencingPrimerDesign"), ApplicationType);
 
 				if (this.Sequence.TemplateSequence.Representation.Length > 0)
 				{
@@ -556,7 +556,7 @@ namespace FrameworkAssayDesign
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(this.pcrPrimerDesign.Xml);
 
-				AnalysisController analyzer = new AnalysisController((XmlNode)doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
+				AnalysisController analyzer = new AnalysisController(doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
 
 				if (this.Sequence.TemplateSequence.Representation.Length > 0)
 					analyzer.AnalyzePCRPrimers(primerArray, this.Sequence.TemplateSequence, autoPosition, int.Parse(AlignOffset));
@@ -583,7 +583,7 @@ namespace FrameworkAssayDesign
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(this.pcrPrimerDesign.Xml);
 
-				AnalysisController analyzer = new AnalysisController((XmlNode)doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
+				AnalysisController analyzer = new AnalysisController(doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
 
 				if (this.Sequence.TemplateSequence.Representation.Length > 0)
 					analyzer.AnalyzePCRPrimers(primerArray, this.Sequence.TemplateSequence, autoPosition, int.Parse(AlignOffset));
@@ -619,7 +619,7 @@ namespace FrameworkAssayDesign
 					XmlDocument doc = new XmlDocument();
 					doc.LoadXml(this.pcrPrimerDesign.Xml);
 
-					AnalysisController analyzer = new AnalysisController((XmlNode)doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
+					AnalysisController analyzer = new AnalysisController(doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PCRPrimerDesign"), ApplicationType);
 
 					// Old results are cleared so that both primers are reanalyzed, because the
 					// single-primer checks elsewhere skip primers that already have results.
@@ -982,7 +982,7 @@ namespace FrameworkAssayDesign
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(primerSetDesign.Xml);
 
-				AnalysisController analyzer = new AnalysisController((XmlNode)doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PrimerSetDesign"), ApplicationType);
+				AnalysisController analyzer = new AnalysisController(doc.DocumentElement, warningsDoc.SelectSingleNode("Warnings/PrimerSetDesign"), ApplicationType);
 
 				// Initialize the SequencingPrimerDesign settings so the ComputeDecreasedScore works, since we call AnalyzePrimerSet directly without AnalyzeSequencingPrimer
 				XmlDocument docseq = new XmlDocument();
@@ -1470,10 +1470,8 @@ namespace FrameworkAssayDesign
 		public int AddActivePrimerSetToList(Telvonix.SequenceFramework.Analysis.SortOrder sortOrder, bool uniqueSeqPrimer)
 		{
 			SequencingPrimerPositionFilter filter = uniqueSeqPrimer ? new SequencingPrimerPositionFilter() : null;
-			int res = results.AddPrimerSetToList(activePrimerSet,
+			return results.AddPrimerSetToList(activePrimerSet,
 				new ScoreComparer(sortOrder, this.Sequence.TargetRegion), filter, true);
-
-			return res;
 		}
 
 		public void RemoveActivePrimerSetFromList(Telvonix.SequenceFramework.Analysis.SortOrder sortOrder, bool uniqueSeqPrimer)
@@ -3409,20 +3407,17 @@ namespace FrameworkAssayDesign
 				PrimerSet first = (PrimerSet)primerSets[0];
 				if (fwdPCRPrimerLocked)
 				{
-					string n = first.PCRPrimers.ForwardPrimer.Name;
-					usedPrimerNames.Add(n);
+					usedPrimerNames.Add(first.PCRPrimers.ForwardPrimer.Name);
 					first.PCRPrimers.ForwardPrimer.ID = 0;
 				}
 				if (revPCRPrimerLocked)
 				{
-					string n = first.PCRPrimers.ReversePrimer.Name;
-					usedPrimerNames.Add(n);
+					usedPrimerNames.Add(first.PCRPrimers.ReversePrimer.Name);
 					first.PCRPrimers.ReversePrimer.ID = 0;
 				}
 				if (seqPrimerLocked)
 				{
-					string n = first.SequencingPrimer.Name;
-					usedPrimerNames.Add(n);
+					usedPrimerNames.Add(first.SequencingPrimer.Name);
 					first.SequencingPrimer.ID = 0;
 				}
 			}
@@ -3470,10 +3465,10 @@ namespace FrameworkAssayDesign
 			// maximum amplicon length up to the target start. For example, with a scan end of 300,
 			// MaxAmpliconLength 250 and a target start of 100, the region is 50 long, starting at
 			// 50.
-			int regionStart = (int)Math.Floor((double)Math.Max(0, revSeqPrimer5PrimerEnd - pcrPrimerDesign.MaxAmpliconLength));
+			int regionStart = Math.Max(0, revSeqPrimer5PrimerEnd - pcrPrimerDesign.MaxAmpliconLength);
 			int regionEnd = targetStart;
 
-			int regionLength = (int)Math.Floor((double)Math.Max(0, regionEnd - regionStart));
+			int regionLength = Math.Max(0, regionEnd - regionStart);
 
 			if (regionLength < PCRPrimerDesign.MinPrimerLength)
 			{
@@ -3491,10 +3486,10 @@ namespace FrameworkAssayDesign
 			// The reverse PCR region starts just after the target and ends at the maximum amplicon
 			// length past the left end of the sequencing scan. Too short a region throws the same
 			// amplicon message.
-			int regionStart = (int)Math.Floor((double)Math.Min(length - 1, targetEnd + 1));
+			int regionStart = Math.Min(length - 1, targetEnd + 1);
 
-			int regionEnd = (int)Math.Floor((double)Math.Min(length, fwdSeqPrimer5PrimeEnd + pcrPrimerDesign.MaxAmpliconLength));
-			int regionLength = (int)Math.Floor((double)Math.Max(0, regionEnd - regionStart));
+			int regionEnd = Math.Min(length, fwdSeqPrimer5PrimeEnd + pcrPrimerDesign.MaxAmpliconLength);
+			int regionLength = Math.Max(0, regionEnd - regionStart);
 
 			if (regionLength < PCRPrimerDesign.MinPrimerLength)
 			{
@@ -3514,10 +3509,9 @@ namespace FrameworkAssayDesign
 			int seqPrimerStartPos = Math.Min(length - 1, expandedTargetRegion.End + sequencingPrimerDesign.MinDistance);
 			int seqPrimerEndPos = Math.Min(length - 1, expandedTargetRegion.End + sequencingPrimerDesign.MaxDistance);
 
-			int startPoint = seqPrimerStartPos;
-			int seqPrimerLength = Math.Min(length, seqPrimerEndPos) - startPoint + 1;
+			int seqPrimerLength = Math.Min(length, seqPrimerEndPos) - seqPrimerStartPos + 1;
 
-			return new Region(startPoint, seqPrimerLength);
+			return new Region(seqPrimerStartPos, seqPrimerLength);
 		}
 
 		private Region CalculateForwardSequencingPrimerRegion(Region expandedTargetRegion, int length)
@@ -3622,8 +3616,7 @@ namespace FrameworkAssayDesign
 				// Existing names are kept, so locked and user-named primers keep their names.
 				if (p.Name == null)
 				{
-					string n = GetNext();
-					p.Name = n;
+					p.Name = GetNext();
 				}
 			}
 		}

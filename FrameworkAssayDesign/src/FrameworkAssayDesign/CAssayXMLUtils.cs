@@ -33,7 +33,7 @@ namespace FrameworkAssayDesign
             // inject the new settings node
             string setup_path;
             XmlDocument setupNodeDoc = LoadDefaultSettings(out setup_path);
-            XmlElement settingsNode = (XmlElement)output.ImportNode((XmlNode)setupNodeDoc.DocumentElement, true);
+            XmlElement settingsNode = (XmlElement)output.ImportNode(setupNodeDoc.DocumentElement, true);
             // If PCRPrimerDesign is absent, the null reference node makes InsertBefore append at
             // the end.
             pdex.InsertBefore(settingsNode, pcrParameters);
@@ -124,8 +124,7 @@ namespace FrameworkAssayDesign
         public static XmlNode GetSettingsFor(XmlNode settings, AssayType assayType)
         {
             // Returns null when there is no child named after the assay type.
-            XmlNode node = settings.SelectSingleNode(assayType.ToString());
-            return node;
+            return settings.SelectSingleNode(assayType.ToString());
         }
 
         public static XmlDocument LoadDefaultSettings()

@@ -277,7 +277,6 @@ namespace FrameworkAssayDesign
 
         public void SaveAssayAs(string filePath, CAssay assay)
         {
-            int assayIdx = this.assays.IndexOf(assay);
             assay.SaveAssayAs(filePath);
         }
 

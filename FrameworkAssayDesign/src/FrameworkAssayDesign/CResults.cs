@@ -415,7 +415,7 @@ namespace FrameworkAssayDesign
 						bw.Write ((short)j);
 						bw.Write (ps.ManualEdited);
 						bw.Write (l);
-						bw.Write ((byte[])analysisBytes);
+						bw.Write (analysisBytes);
 					}
 					else
 					{
