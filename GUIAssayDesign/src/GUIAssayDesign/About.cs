@@ -46,10 +46,10 @@ namespace GUIAssayDesign
             
             this.lblVersion.Text = "PyroMark Assay Design version " + Application.ProductVersion.ToString();
 
-            string tmp = "" + "\u00A9 Copyright 2008 - 2016 RALSATRA group\r\n" + "Telvonix and Pyrogram are registered trademarks of the RALSATRA group.\r\n" + "Microsoft and Windows are either registered trademarks or trademarks of Microsoft Corporation in the United States and/or other countries.\r\n" + "All other trademarks are the property of their respective owners. ";
-            tmp += "\r\n\r\nPlease visit www.ralsatra.com";
+            string disclaimer = "" + "\u00A9 Copyright 2008 - 2016 RALSATRA group\r\n" + "Telvonix and Pyrogram are registered trademarks of the RALSATRA group.\r\n" + "Microsoft and Windows are either registered trademarks or trademarks of Microsoft Corporation in the United States and/or other countries.\r\n" + "All other trademarks are the property of their respective owners. ";
+            disclaimer += "\r\n\r\nPlease visit www.ralsatra.com";
 
-            this.tbDisclaimer.Text = tmp;
+            this.tbDisclaimer.Text = disclaimer;
             // Clears the selection so the text does not appear highlighted when the dialog opens.
             this.tbDisclaimer.SelectionStart = 0;
             this.tbDisclaimer.SelectionLength = 0;
@@ -392,12 +392,12 @@ namespace GUIAssayDesign
 
         private void ShowCredits()
         {
-            string tmp = "This fine program was created by:\r\n" + "Paula Brenner - 1st Sponsor\r\n" + "Clara Weston - 2nd Sponsor\r\n" + "Henrik Alder - 1st Project Manager\r\n" + "Oskar Fenwick - 2nd Project Manager\r\n" + "Tobias Marsh - Systems Developer\r\n" + "Viktor Hale - Systems Developer\r\n" + "Stefan Crane - Systems Developer\r\n" + "Lena Dorsey - Systems Developer\r\n" + "Jonas Pike - Systems Developer\r\n" + "Emil Vance - Systems Developer\r\n" + "Peter Holt - Systems Developer\r\n" + "Daniel Reed - Systems Developer\r\n" + "Simon Lark - Usability\r\n" + "Ingrid Moss - Test\r\n" + "Clara Weston - Test\r\n" + "Sofia Banks - Test\r\n" + "Helena Frost - Test\r\n" + "Karin Webb - Test\r\n" + "Julia Stone - Test\r\n" + "Linnea Gray - Test\r\n" + "Elsa North - Test\r\n" + "\r\n" + "Updated to version 2.0 by:\r\n" + "Marta Quill - 1st Sponsor\r\n" + "Sara Thorne - 2nd Sponsor\r\n" + "Axel Brook - 1st Project Manager\r\n" + "Karin Webb - 2nd Project Manager\r\n" + "Hugo Lane - Systems Developer\r\n" + "Leo Carver - Systems Developer\r\n" + "Filip Ward - Test\r\n" + "Greta Vale - Test\r\n" + "Sofia Banks - Test\r\n" + "Karin Webb - Test";
+            string credits = "This fine program was created by:\r\n" + "Paula Brenner - 1st Sponsor\r\n" + "Clara Weston - 2nd Sponsor\r\n" + "Henrik Alder - 1st Project Manager\r\n" + "Oskar Fenwick - 2nd Project Manager\r\n" + "Tobias Marsh - Systems Developer\r\n" + "Viktor Hale - Systems Developer\r\n" + "Stefan Crane - Systems Developer\r\n" + "Lena Dorsey - Systems Developer\r\n" + "Jonas Pike - Systems Developer\r\n" + "Emil Vance - Systems Developer\r\n" + "Peter Holt - Systems Developer\r\n" + "Daniel Reed - Systems Developer\r\n" + "Simon Lark - Usability\r\n" + "Ingrid Moss - Test\r\n" + "Clara Weston - Test\r\n" + "Sofia Banks - Test\r\n" + "Helena Frost - Test\r\n" + "Karin Webb - Test\r\n" + "Julia Stone - Test\r\n" + "Linnea Gray - Test\r\n" + "Elsa North - Test\r\n" + "\r\n" + "Updated to version 2.0 by:\r\n" + "Marta Quill - 1st Sponsor\r\n" + "Sara Thorne - 2nd Sponsor\r\n" + "Axel Brook - 1st Project Manager\r\n" + "Karin Webb - 2nd Project Manager\r\n" + "Hugo Lane - Systems Developer\r\n" + "Leo Carver - Systems Developer\r\n" + "Filip Ward - Test\r\n" + "Greta Vale - Test\r\n" + "Sofia Banks - Test\r\n" + "Karin Webb - Test";
 
             Font font = new Font("Arial", 10, FontStyle.Regular);
 
             this.tbDisclaimer.Font = font;
-            this.tbDisclaimer.Text = tmp;
+            this.tbDisclaimer.Text = credits;
             this.tbDisclaimer.SelectionStart = 0;
             this.tbDisclaimer.SelectionLength = 0;
         }

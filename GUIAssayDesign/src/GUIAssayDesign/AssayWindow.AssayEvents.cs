@@ -12,26 +12,26 @@ namespace GUIAssayDesign
 {
     public partial class AssayWindow : System.Windows.Forms.Form
     {
-        private EventHandler af;
-        private PrimerViewControl.PolymorphismClickDelegate ag;
-        private EventHandler<CurrentEditorChangedEventArgs> ah;
+        private EventHandler visibleRegionChanged;
+        private PrimerViewControl.PolymorphismClickDelegate polymorphismSelected;
+        private EventHandler<CurrentEditorChangedEventArgs> currentEditorChanged;
 
         public event EventHandler VisibleRegionChanged
         {
-            add { af += value; }
-            remove { af -= value; }
+            add { visibleRegionChanged += value; }
+            remove { visibleRegionChanged -= value; }
         }
 
         public event PrimerViewControl.PolymorphismClickDelegate PolymorphismSelected
         {
-            add { ag += value; }
-            remove { ag -= value; }
+            add { polymorphismSelected += value; }
+            remove { polymorphismSelected -= value; }
         }
 
 		public event EventHandler<CurrentEditorChangedEventArgs> CurrentEditorChanged
 		{
-			add { ah += value; }
-			remove { ah -= value; }
+			add { currentEditorChanged += value; }
+			remove { currentEditorChanged -= value; }
 		}
 
 		#region Accessor methods
@@ -269,13 +269,13 @@ namespace GUIAssayDesign
 
         private void SetRegions(SequenceRegion region)
         {
-            int eventStart = 0;
-            int eventLength = 0;
+            int selectionStart = 0;
+            int selectionLength = 0;
 
             if ( tcSequence.SelectedTab == tpSequence )
             {
-                eventStart = this.primerView.SelectionStart;
-                eventLength = this.primerView.SelectionLength;
+                selectionStart = this.primerView.SelectionStart;
+                selectionLength = this.primerView.SelectionLength;
 
                 if ( this.primerView.SelectionLength <= 0 )
                 {
@@ -286,8 +286,8 @@ namespace GUIAssayDesign
             }
             else if ( tcSequence.SelectedTab == tpTextEdit )
             {
-                eventStart = sequenceEditor.SequenceEdit.SelectionStart;
-                eventLength = sequenceEditor.SequenceEdit.SelectionLength;
+                selectionStart = sequenceEditor.SequenceEdit.SelectionStart;
+                selectionLength = sequenceEditor.SequenceEdit.SelectionLength;
             }
             else
             {
@@ -308,7 +308,7 @@ namespace GUIAssayDesign
 
             // Catches the text editor path, where an empty selection reaches here without the
             // earlier graphic-view check.
-            if ( eventLength == 0 || eventStart < 0 )
+            if ( selectionLength == 0 || selectionStart < 0 )
             {
                 System.Windows.Forms.MessageBox.Show(this, "Please mark a region", AssayWindow.POPUPCAPTION,
                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -317,16 +317,16 @@ namespace GUIAssayDesign
 
             if ( region == SequenceRegion.ForwardPCRRegion )
             {
-                assay.Sequence.ForwardPCRPrimerRegion = new Region(eventStart, eventLength);
+                assay.Sequence.ForwardPCRPrimerRegion = new Region(selectionStart, selectionLength);
             }
             else if ( region == SequenceRegion.ReversePCRRegion )
             {
-                assay.Sequence.ReversePCRPrimerRegion = new Region(eventStart, eventLength);
+                assay.Sequence.ReversePCRPrimerRegion = new Region(selectionStart, selectionLength);
             }
             else if ( region == SequenceRegion.Target )
             {
 
-				Region r = new Region(eventStart, eventLength);
+				Region r = new Region(selectionStart, selectionLength);
 
 				// The target is checked against all three active primers before anything is
 				// stored. On failure it throws, so neither the assay nor the view is left half
@@ -528,10 +528,10 @@ namespace GUIAssayDesign
 		public void SetPCRPrimer(bool biotin)
 		{
 			PrimingPosition pp = new PrimingPosition();
-			int seqPrimerStart = primerView.SelectionStart;
-			int seqPrimerLength = primerView.SelectionLength;
+			int selectionStart = primerView.SelectionStart;
+			int selectionLength = primerView.SelectionLength;
 
-			int endPosition = seqPrimerStart + seqPrimerLength;
+			int endPosition = selectionStart + selectionLength;
 			// A selection running past the template is clipped so that its end equals the template
 			// length. With a template of 100 and a selection from 95 of length 10, the length
 			// becomes 5.
@@ -539,7 +539,7 @@ namespace GUIAssayDesign
 			{
 				//adjust the last click position to fall just past the end of template
 				endPosition = assay.Sequence.TemplateSequence.Length;
-				seqPrimerLength = endPosition - seqPrimerStart;
+				selectionLength = endPosition - selectionStart;
 			}
 			
 			PrimerType primerType = PrimerType.None;
@@ -548,17 +548,17 @@ namespace GUIAssayDesign
 			{
 				primerType = PrimerType.ForwardPCRPrimer;
 			}
-			else if (IsDownstream(seqPrimerStart))
+			else if (IsDownstream(selectionStart))
 			{
 				primerType = PrimerType.ReversePCRPrimer;
 			}
 			else if ( assay.Sequence.TargetRegion.IsEmpty )
 			{
-				if ( seqPrimerStart >= assay.Sequence.ForwardPCRPrimerRegion.Start && endPosition <= assay.Sequence.ForwardPCRPrimerRegion.End )
+				if ( selectionStart >= assay.Sequence.ForwardPCRPrimerRegion.Start && endPosition <= assay.Sequence.ForwardPCRPrimerRegion.End )
 				{
 					primerType = PrimerType.ForwardPCRPrimer;
 				}
-				else if ( seqPrimerStart >= assay.Sequence.ReversePCRPrimerRegion.Start && endPosition <= assay.Sequence.ReversePCRPrimerRegion.End )
+				else if ( selectionStart >= assay.Sequence.ReversePCRPrimerRegion.Start && endPosition <= assay.Sequence.ReversePCRPrimerRegion.End )
 				{
 					primerType = PrimerType.ReversePCRPrimer;
 				}
@@ -570,7 +570,7 @@ namespace GUIAssayDesign
 
 					try
 					{
-						string bases = PrimerCandidateGenerator.ConvertSNPToBase(assay.Sequence.TemplateSequence.ForwardPrimerSequence(seqPrimerStart, seqPrimerLength, ref pp));
+						string bases = PrimerCandidateGenerator.ConvertSNPToBase(assay.Sequence.TemplateSequence.ForwardPrimerSequence(selectionStart, selectionLength, ref pp));
 					
 						if (bases.Length > 0 && assay.Sequence.Preferred.Length > 0)
 						{
@@ -601,7 +601,7 @@ namespace GUIAssayDesign
 				case PrimerType.ReversePCRPrimer:
 					try
 					{
-					    string bases = PrimerCandidateGenerator.ConvertSNPToBase(assay.Sequence.TemplateSequence.ReversePrimerSequence(endPosition, seqPrimerLength, ref pp));
+					    string bases = PrimerCandidateGenerator.ConvertSNPToBase(assay.Sequence.TemplateSequence.ReversePrimerSequence(endPosition, selectionLength, ref pp));
 					
 						if (bases.Length > 0 && assay.Sequence.Preferred.Length > 0)
 						{
@@ -771,9 +771,9 @@ namespace GUIAssayDesign
 		{
 			// Forwards the view's event through this window, so subscribers see the window as the
 			// sender.
-			if ( this.af != null )
+			if ( this.visibleRegionChanged != null )
 			{
-			    af(this, e);
+			    visibleRegionChanged(this, e);
             }
 		}
 
@@ -827,9 +827,9 @@ namespace GUIAssayDesign
             {
                 // Exceptions from subscribers are swallowed so that a click in the view never
                 // fails.
-                if (this.ag != null)
+                if (this.polymorphismSelected != null)
                 {
-                    this.ag(poly, args);
+                    this.polymorphismSelected(poly, args);
                 }
             }
             catch{}

@@ -386,9 +386,9 @@ namespace GUIAssayDesign
         {            
             // WriteSequenceInfoToAssay returns an empty string when the sequence has no errors.
             // Any other text means the sequence must be fixed before analysis can start.
-            string sourceSequence;
-            sourceSequence = WriteSequenceInfoToAssay();
-            if(sourceSequence==string.Empty)
+            string sequenceErrors;
+            sequenceErrors = WriteSequenceInfoToAssay();
+            if(sequenceErrors==string.Empty)
             { 
                 SingletonEventManager.Instance.MainWindowInstance.PrepareToRunAssay();
                 // Flushes pending edits from the sequence editor into the assay before the

@@ -105,21 +105,21 @@ namespace GUIAssayDesign
         {
             get
             {
-                int psePos;
+                int strandStart;
 
                 if (selectLowerChkBox.Checked)
                 {
                     // On the lower strand the stored start counts from the upper-strand start, so
                     // it is mirrored: a selection of 5 bases at 10 in a 100-base template gives
                     // 100 - 10 - 5 = 85.
-                    psePos = assay.Sequence.TemplateSequence.Length - mainSelectionStart - mainSelectionLength;
+                    strandStart = assay.Sequence.TemplateSequence.Length - mainSelectionStart - mainSelectionLength;
                 }
                 else
                 {
-                    psePos = mainSelectionStart;
+                    strandStart = mainSelectionStart;
                 }
 
-                return new Telvonix.SequenceFramework.Analysis.Region(psePos, mainSelectionLength);
+                return new Telvonix.SequenceFramework.Analysis.Region(strandStart, mainSelectionLength);
             }
         }
 
@@ -241,14 +241,14 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp = sequenceEditor.SequenceEdit.Template;
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            int preferredStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
                             // The end is mapped separately and the length taken as the difference,
                             // because display characters between start and end can make the
                             // lengths differ in the two notations.
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - preferredStart;
                             // The start is overwritten only after the end is mapped, since the end
                             // is computed from the old seqEd start.
-                            mainSelectionStart = embossStart;
+                            mainSelectionStart = preferredStart;
                         }
                         catch
                         {
@@ -297,9 +297,9 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp=new Template(box.Text);
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
-                            mainSelectionStart = embossStart;
+                            int preferredStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - preferredStart;
+                            mainSelectionStart = preferredStart;
                         }
                         catch
                         {
@@ -339,9 +339,9 @@ namespace GUIAssayDesign
                         try
                         {
                             Template tmp = seqEdOriginalCompSequence.SequenceEdit.Template;
-                            int embossStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
-                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - embossStart;
-                            mainSelectionStart = embossStart;
+                            int preferredStart = tmp.PositionMapper(mainSelectionStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
+                            mainSelectionLength = tmp.PositionMapper(mainSelectionStart + mainSelectionLength, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - preferredStart;
+                            mainSelectionStart = preferredStart;
                         }
                         catch
                         {
@@ -625,18 +625,18 @@ namespace GUIAssayDesign
                 temp.CopyPolymorphisms(assay.CpGOriginalSequence, false);
                 assay.CpGOriginalSequence.SetTemplate(seqEdOriginalSequence.SequenceEdit.Template);
 
-                string firstPri;
+                string convertedSequence;
 
                 if (selectUpperChkBox.Checked)
                 {
                     // The upper strand is transformed as is; the lower strand is reverse
                     // complemented first, and the stored strand choice follows the one used.
-                    firstPri = CSequence.CpGTransform(assay.CpGOriginalSequence.IUPACRepresentation);
+                    convertedSequence = CSequence.CpGTransform(assay.CpGOriginalSequence.IUPACRepresentation);
                     assay.CpGCurrentSequence = CAssay.CpGSequence.ConvertedUpper;
                 }
                 else
                 {
-                    firstPri = CSequence.CpGTransform(Sequence.GetReverseComplementarySequence(assay.CpGOriginalSequence.IUPACRepresentation));
+                    convertedSequence = CSequence.CpGTransform(Sequence.GetReverseComplementarySequence(assay.CpGOriginalSequence.IUPACRepresentation));
                     assay.CpGCurrentSequence = CAssay.CpGSequence.ConvertedLower;
                 }
 
@@ -644,7 +644,7 @@ namespace GUIAssayDesign
                 isSettingSelection++;
                 try
                 {
-                    assay.Sequence.SetSequence(firstPri);
+                    assay.Sequence.SetSequence(convertedSequence);
                     // The flag tells the copy to mirror polymorphism positions when the lower
                     // strand was transformed.
                     assay.Sequence.CopyPolymorphisms(assay.CpGOriginalSequence, assay.CpGCurrentSequence == CAssay.CpGSequence.ConvertedLower);
@@ -774,8 +774,8 @@ namespace GUIAssayDesign
             UpdateOriginalTextEditSelection();
             seqEdOriginalSequence.SequenceEdit.Focus();
 
-            if (ah != null)
-                ah(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Original));
+            if (currentEditorChanged != null)
+                currentEditorChanged(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Original));
 
             seqEdOriginalSequence.Select();
         }
@@ -790,8 +790,8 @@ namespace GUIAssayDesign
             UpdateTextEditSelection();
             sequenceEditor.Select();
 
-            if (ah != null)
-                ah(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Converted));
+            if (currentEditorChanged != null)
+                currentEditorChanged(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Converted));
         }
 
         private void ActivateGraphicalViewTab()
@@ -804,8 +804,8 @@ namespace GUIAssayDesign
             UpdatePrimerViewSelection();
             primerView.Select();
 
-            if (ah != null)
-                ah(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Converted));
+            if (currentEditorChanged != null)
+                currentEditorChanged(this, new CurrentEditorChangedEventArgs(SequenceEditorType.Converted));
 
         }
 

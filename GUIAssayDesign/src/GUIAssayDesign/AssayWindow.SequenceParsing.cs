@@ -506,13 +506,13 @@ namespace GUIAssayDesign {
             try {
                 if (representationSequence != null) {
                     int start = sequenceEditor.SequenceEdit.SelectionStart;
-                    int end = sequenceEditor.SequenceEdit.SelectionLength;
+                    int length = sequenceEditor.SequenceEdit.SelectionLength;
 
                     if (prevMode == Mode.Parse) {
                         int prevStart = start;
-                        int len = end;
+                        int len = length;
                         start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
-                        end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
+                        length = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
                     }
 
                     sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
@@ -520,8 +520,8 @@ namespace GUIAssayDesign {
                     // A mapped selection that runs past the text falls back to a caret at its
                     // start, or to a caret at the end of the text when the start itself is out of
                     // range.
-                    if (start + end <= sequenceEditor.SequenceEdit.Text.Length && start >= 0 && end >= 0) {
-                        sequenceEditor.SequenceEdit.Select(start, end);
+                    if (start + length <= sequenceEditor.SequenceEdit.Text.Length && start >= 0 && length >= 0) {
+                        sequenceEditor.SequenceEdit.Select(start, length);
                     } else if (start < sequenceEditor.SequenceEdit.Text.Length && start >= 0) {
                         sequenceEditor.SequenceEdit.Select(start, 0);
                     } else {
@@ -531,22 +531,22 @@ namespace GUIAssayDesign {
 
                 if (representationOriginalSequence != null) {
                     int start = seqEdOriginalSequence.SequenceEdit.SelectionStart;
-                    int end = seqEdOriginalSequence.SequenceEdit.SelectionLength;
+                    int length = seqEdOriginalSequence.SequenceEdit.SelectionLength;
 
                     if (prevMode == Mode.Parse) {
                         int prevStart = start;
-                        int len = end;
+                        int len = length;
                         if (seqEdOriginalSequence.SequenceEdit.Template != null) {
                             start = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped);
-                            end = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
+                            length = seqEdOriginalSequence.SequenceEdit.Template.PositionMapper(prevStart + len, SequenceOutputNotation.PreferredAllele, SequenceOutputNotation.AsTyped) - start;
                         }
                     }
 
                     seqEdOriginalSequence.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
                     seqEdOriginalCompSequence.SequenceEdit.Notation = SequenceOutputNotation.AsTyped;
 
-                    if (start + end <= seqEdOriginalSequence.SequenceEdit.Text.Length && start >= 0 && end >= 0) {
-                        seqEdOriginalSequence.SequenceEdit.Select(start, end);
+                    if (start + length <= seqEdOriginalSequence.SequenceEdit.Text.Length && start >= 0 && length >= 0) {
+                        seqEdOriginalSequence.SequenceEdit.Select(start, length);
                     } else if (start < seqEdOriginalSequence.SequenceEdit.Text.Length && start >= 0) {
                         seqEdOriginalSequence.SequenceEdit.Select(start, 0);
                     } else {
@@ -564,22 +564,22 @@ namespace GUIAssayDesign {
                 if (parsedSequence != null) {
                     try {
                         int start = sequenceEditor.SequenceEdit.SelectionStart;
-                        int end = sequenceEditor.SequenceEdit.SelectionLength;
+                        int length = sequenceEditor.SequenceEdit.SelectionLength;
 
                         // This is the reverse of the edit-mode mapping: positions go from
                         // AsTyped to PreferredAllele notation, because the editor shows PreferredAllele text
                         // while in parse mode.
                         if (prevMode == Mode.Edit) {
                             int prevStart = start;
-                            int len = end;
+                            int len = length;
                             start = assay.Sequence.TemplateSequence.PositionMapper(prevStart, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele);
-                            end = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - start;
+                            length = assay.Sequence.TemplateSequence.PositionMapper(prevStart + len, SequenceOutputNotation.AsTyped, SequenceOutputNotation.PreferredAllele) - start;
                         }
 
                         sequenceEditor.SequenceEdit.Notation = SequenceOutputNotation.PreferredAllele;
 
-                        if (start + end <= sequenceEditor.SequenceEdit.Text.Length) {
-                            sequenceEditor.SequenceEdit.Select(start, end);
+                        if (start + length <= sequenceEditor.SequenceEdit.Text.Length) {
+                            sequenceEditor.SequenceEdit.Select(start, length);
                         } else if (start < sequenceEditor.SequenceEdit.Text.Length) {
                             sequenceEditor.SequenceEdit.Select(start, 0);
                         } else {

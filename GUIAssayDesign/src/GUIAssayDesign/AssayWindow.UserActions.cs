@@ -297,25 +297,25 @@ namespace GUIAssayDesign
 
                     if (pos >= polyStart && pos <= polyEnd)
                     {
-                        int t0;
+                        int displayPosition;
 
                         //construct tooltip
                         this.ttPoly = new System.Windows.Forms.ToolTip(this.components);
                         this.ttPoly.InitialDelay = EMSIZE;
 
                         //num base of poly wrt. template
-                        t0 = sequenceEditor.SequenceEdit.MapPosition(p.Position, SequenceOutputNotation.PreferredAllele) + 1;
+                        displayPosition = sequenceEditor.SequenceEdit.MapPosition(p.Position, SequenceOutputNotation.PreferredAllele) + 1;
 
                         // num base  wrt offset
-                        t0 += int.Parse(AssayObject.AlignOffset);
+                        displayPosition += int.Parse(AssayObject.AlignOffset);
 
                         if (p.Polymorphism.Type == SubsequenceType.Unknown)
                         {
-                            tip = String.Format("{0}: NNN..NN\nPosition: {1}\nLength: {2}", p.Name, t0, p.Polymorphism.Length);
+                            tip = String.Format("{0}: NNN..NN\nPosition: {1}\nLength: {2}", p.Name, displayPosition, p.Polymorphism.Length);
                         }
                         else
                         {
-                            tip = String.Format("{0}: {1}\nPosition: {2}", p.Name, p.Representation, t0);
+                            tip = String.Format("{0}: {1}\nPosition: {2}", p.Name, p.Representation, displayPosition);
                         }
 
                         ttPoly.SetToolTip(this.sequenceEditor.SequenceEdit, tip);

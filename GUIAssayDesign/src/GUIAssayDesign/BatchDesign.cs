@@ -266,7 +266,7 @@ namespace GUIAssayDesign
             }
             try
             {
-                RunBatch2();
+                RunBatchAssays();
             }
             catch (ThreadAbortException)
             {
@@ -283,7 +283,7 @@ namespace GUIAssayDesign
             }
         }
 
-        private void RunBatch2()
+        private void RunBatchAssays()
         {
             this.Invoke(new MethodInvoker(delegate() {
                 // Uses the fixed en-US long date pattern, so the log text does not depend on the
@@ -452,27 +452,27 @@ namespace GUIAssayDesign
                     tab = Tabulator.FWD_TAB;
                 }
 
-                String nameTab = "\t\t";
-                String forwardTab = "\t";
-                String readseqTab = "\t";
+                String forwardPrimerTab = "\t\t";
+                String reversePrimerTab = "\t";
+                String sequencingPrimerTab = "\t";
                 switch (tab)
                 {
                     case Tabulator.FWD_TAB:
-                        nameTab = "\t";
-                        forwardTab = "\t\t\t";
-                        readseqTab = "\t\t";
+                        forwardPrimerTab = "\t";
+                        reversePrimerTab = "\t\t\t";
+                        sequencingPrimerTab = "\t\t";
                         break;
                     case Tabulator.REV_TAB:
-                        nameTab = "\t\t\t";
-                        readseqTab = "\t\t";
+                        forwardPrimerTab = "\t\t\t";
+                        sequencingPrimerTab = "\t\t";
                         break;
                     case Tabulator.NO_TAB:
                     default:
                         break;
                 }
-                report += "    " + fwdDesignation + " primer:" + nameTab + assay.Results.FinalPrimerSet.PCRPrimers.ForwardPrimer.ToString() + "\r\n";
-                report += "    " + revDesignation + " primer:" + forwardTab + assay.Results.FinalPrimerSet.PCRPrimers.ReversePrimer.ToString() + "\r\n";
-                report += "    Sequencing primer:" + readseqTab + assay.Results.FinalPrimerSet.SequencingPrimer.ToString() + "\r\n";
+                report += "    " + fwdDesignation + " primer:" + forwardPrimerTab + assay.Results.FinalPrimerSet.PCRPrimers.ForwardPrimer.ToString() + "\r\n";
+                report += "    " + revDesignation + " primer:" + reversePrimerTab + assay.Results.FinalPrimerSet.PCRPrimers.ReversePrimer.ToString() + "\r\n";
+                report += "    Sequencing primer:" + sequencingPrimerTab + assay.Results.FinalPrimerSet.SequencingPrimer.ToString() + "\r\n";
 
                 if (assay.ApplicationType == AssayType.Genotyping || assay.ApplicationType == AssayType.SQA)
                     report += "    Sequence to analyze:\t" + assay.Results.FinalPrimerSet.SequencingPrimer.S2A.Representation + "\r\n";

@@ -66,11 +66,11 @@ namespace GUIAssayDesign
 
 		private static void TruncateIfToLarge()
 		{
-			FileInfo i = new FileInfo(Path);
-			if (i.Length > MaxFileLength)
+			FileInfo fileInfo = new FileInfo(Path);
+			if (fileInfo.Length > MaxFileLength)
 			{
 				string log;
-				using (Stream stream = i.OpenRead())
+				using (Stream stream = fileInfo.OpenRead())
 				{
 					// Over 100000 bytes, only the last 50000 bytes are kept. The cut is then moved
 					// forward to the first prefix so the file starts with a whole entry.
@@ -87,7 +87,7 @@ namespace GUIAssayDesign
 				if (pos != -1)
 					log = log.Substring(pos);
 
-				using (Stream stream = i.OpenWrite())
+				using (Stream stream = fileInfo.OpenWrite())
 				{
 					// OpenWrite does not truncate, so the length is set first to stop bytes of the
 					// old content remaining past the new end.

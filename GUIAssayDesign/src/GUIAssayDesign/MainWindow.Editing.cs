@@ -90,10 +90,10 @@ namespace GUIAssayDesign
 			Regex r = new Regex("(ID:)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled );
 			// The length of the first match, not a count of markers. An "ID:" marker is three
 			// characters, so this is 3 when a marker appears anywhere and 0 when none does.
-			int primerIdMarks=r.Match(strPaste).Length;
+			int idMarkerLength=r.Match(strPaste).Length;
 			// When markers are present the trailing word boundary is dropped, so a base run
 			// followed directly by other letters still matches.
-			if (primerIdMarks == 3)
+			if (idMarkerLength == 3)
 				r = new Regex(@".*\b(?<1>[ACGT]+)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled );
 				//Otherwise 
 			else
@@ -1062,19 +1062,19 @@ namespace GUIAssayDesign
 		private string Filter(string strIn)
 		{
 			string sRejects="";
-			int size;
+			int i;
 			string sOKbase="";
 			strIn.Trim();
-			for(size = 0; size < strIn.Length; size++)
+			for(i = 0; i < strIn.Length; i++)
 			{
 				// Only uppercase A, C, G and T are kept, so lowercase bases are rejected as well.
-				if(strIn.Substring(size, 1).Equals("A") || strIn.Substring(size, 1).Equals("C") || strIn.Substring(size, 1).Equals("G") || strIn.Substring(size, 1).Equals("T"))
+				if(strIn.Substring(i, 1).Equals("A") || strIn.Substring(i, 1).Equals("C") || strIn.Substring(i, 1).Equals("G") || strIn.Substring(i, 1).Equals("T"))
 				{
-					sOKbase+=strIn.Substring(size, 1);
+					sOKbase+=strIn.Substring(i, 1);
 				}
 				else	
 				{
-					sRejects = sRejects + strIn.Substring(size, 1) + ", ";
+					sRejects = sRejects + strIn.Substring(i, 1) + ", ";
 				}
 			}
 			
@@ -1102,14 +1102,14 @@ namespace GUIAssayDesign
 		/// </summary>
 		private string NumberFilter(string strIn)
 		{
-			int size;
+			int i;
 			string sOKnumbers="0123456789";
 			string sNumberString="";
-			for(size = 0; size < strIn.Length; size++)
+			for(i = 0; i < strIn.Length; i++)
 			{
-				if(sOKnumbers.IndexOf(strIn.Substring(size, 1)) >= 0)
+				if(sOKnumbers.IndexOf(strIn.Substring(i, 1)) >= 0)
 				{
-					sNumberString+=strIn.Substring(size, 1);				
+					sNumberString+=strIn.Substring(i, 1);				
 				}
 			}
 			// A leading minus sign survives even though minus signs are dropped elsewhere, so

@@ -498,7 +498,7 @@ namespace GUIAssayDesign
                 DialogResult dialogResult = saveFileDialog1.ShowDialog();
                 if (dialogResult == DialogResult.OK)
                 {
-                    Cursor sx = this.Cursor;
+                    Cursor previousCursor = this.Cursor;
                     this.Cursor = Cursors.WaitCursor;
                     try
                     {
@@ -510,7 +510,7 @@ namespace GUIAssayDesign
                     }
                     finally
                     {
-                        this.Cursor = sx;
+                        this.Cursor = previousCursor;
                     }
 
                     if (!assayUnique)
@@ -769,14 +769,14 @@ namespace GUIAssayDesign
 
         private void UpdateAssayMenu()
         {
-            // Despite its name this flag is true while the active assay is analyzing, so the Stop
+            // This flag is true while the active assay is analyzing, so the Stop
             // item is enabled and the Run and batch items are disabled during analysis.
-            bool isNotAnalyzing = activeAssay != null && activeAssay.Analyzing;
+            bool isAnalyzing = activeAssay != null && activeAssay.Analyzing;
 
             if (activeAssayWindow != null)
             {
-				mnStopAnalysis.Enabled = isNotAnalyzing;
-				mnRunComplete.Enabled = !isNotAnalyzing;
+				mnStopAnalysis.Enabled = isAnalyzing;
+				mnRunComplete.Enabled = !isAnalyzing;
                 mnViewReport.Enabled = activeAssayWindow.EnableReportButton;
                 mnViewRegions.Enabled = activeAssayWindow.ViewPCRRegionsEnabled;
                 mnView.Enabled = activeAssayWindow.PrimerViewOptionsMenuEnabled;
@@ -809,10 +809,10 @@ namespace GUIAssayDesign
 
 			// These items follow the analyzing state even when no assay window is active; with no
 			// active assay the flag is false and they stay enabled.
-			mnAlignPosition.Enabled = !isNotAnalyzing;
-            mnCloneAssay.Enabled = !isNotAnalyzing;
-            mnSetupBatch.Enabled = !isNotAnalyzing;
-            mnRunBatch.Enabled = !isNotAnalyzing;
+			mnAlignPosition.Enabled = !isAnalyzing;
+            mnCloneAssay.Enabled = !isAnalyzing;
+            mnSetupBatch.Enabled = !isAnalyzing;
+            mnRunBatch.Enabled = !isAnalyzing;
         }
 
         private void mnRunComplete_Click(object sender, System.EventArgs e)

@@ -802,7 +802,7 @@ namespace GUIAssayDesign
 			// is high. The primer text starts to the right of it.
 			int intSeparator = PRIMER_SET_HEIGHT;
 
-			float intY = rect.Top + 3;
+			float textY = rect.Top + 3;
 
 			if (ps != null)
 			{
@@ -821,23 +821,23 @@ namespace GUIAssayDesign
 					g.DrawImage(imgForwardPCRPrimer, intSeparator + 1, rect.Top + offset);
 				else if( ps.SequencingPrimer.Reverse && imgForwardPCRPrimerBiotin != null )
 					g.DrawImage(imgForwardPCRPrimerBiotin, intSeparator + 1, rect.Top + offset);
-				this.DrawPrimer(g, rect, ps.PCRPrimers.ForwardPrimer, intSeparator, intY);
-				intY += this.stringSize.Height;
+				this.DrawPrimer(g, rect, ps.PCRPrimers.ForwardPrimer, intSeparator, textY);
+				textY += this.stringSize.Height;
 				offset += intLineHeight;
 
 				if (ps.SequencingPrimer.Reverse && imgReversePCRPrimer != null)
 					g.DrawImage(imgReversePCRPrimer, intSeparator + 1, rect.Top + offset);
 				else if( !ps.SequencingPrimer.Reverse && imgReversePCRPrimerBiotin != null )
 					g.DrawImage(imgReversePCRPrimerBiotin, intSeparator + 1, rect.Top + offset);
-				this.DrawPrimer(g, rect, ps.PCRPrimers.ReversePrimer, intSeparator, intY);
-				intY += this.stringSize.Height;
+				this.DrawPrimer(g, rect, ps.PCRPrimers.ReversePrimer, intSeparator, textY);
+				textY += this.stringSize.Height;
 				offset += intLineHeight;
 
 				if (ps.SequencingPrimer.Reverse && imgRevSequencingPrimer != null)
 					g.DrawImage(imgRevSequencingPrimer, intSeparator + 1, rect.Top + offset);
 				else if (!ps.SequencingPrimer.Reverse && imgFwdSequencingPrimer != null)
 					g.DrawImage(imgFwdSequencingPrimer, intSeparator + 1, rect.Top + offset);
-				this.DrawPrimer(g, rect, ps.SequencingPrimer, intSeparator, intY);
+				this.DrawPrimer(g, rect, ps.SequencingPrimer, intSeparator, textY);
 
 				// The score and id are placed at fixed pixel offsets inside the left strip, not at
 				// offsets derived from the font.
@@ -857,15 +857,15 @@ namespace GUIAssayDesign
 		private void DrawPrimer(System.Drawing.Graphics g, System.Drawing.Rectangle fullPrimerRect, 
 			Primer primer, int intSeparator, float yTop)
 		{
-			string strMethod;
+			string shortName;
 
 			//Draw the method
 			if (primer.Name != null)
 			{
 				// The name is cut to four characters so it fits in the gap before the sequence
 				// starts at separator + 45.
-				strMethod = TrimAtLength(primer.Name, 4);
-				g.DrawString(strMethod, this.fntSequence, Brushes.Black, intSeparator + 14, yTop);
+				shortName = TrimAtLength(primer.Name, 4);
+				g.DrawString(shortName, this.fntSequence, Brushes.Black, intSeparator + 14, yTop);
 			}
 
 			//Draw the sequence

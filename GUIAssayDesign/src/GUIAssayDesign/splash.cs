@@ -76,7 +76,7 @@ namespace GUIAssayDesign
             this.splashPictureBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
             this.splashPictureBox.TabIndex = 3;
             this.splashPictureBox.TabStop = false;
-            this.splashPictureBox.Click += new System.EventHandler(this.pictureBox1_Click_1);
+            this.splashPictureBox.Click += new System.EventHandler(this.splashPictureBox_Click);
             // 
             // splash
             // 
@@ -104,7 +104,7 @@ namespace GUIAssayDesign
         /// Disposes Form.ActiveForm rather than this form. If no form of the application is active
         /// that is null, and the resulting exception is swallowed.
         /// </summary>
-        private void pictureBox1_Click_1(object sender, EventArgs e)
+        private void splashPictureBox_Click(object sender, EventArgs e)
         {
             try
             {
