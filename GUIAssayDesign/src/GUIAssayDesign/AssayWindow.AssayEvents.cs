@@ -424,9 +424,7 @@ namespace GUIAssayDesign
                 clear |= CAssay.WhatToClear.UnlockedPrimers;
             }
 
-            bool result = assay.ClearAnalysisResults(message, clear);
-
-            return result;
+            return assay.ClearAnalysisResults(message, clear);
 		}
 
 
@@ -656,9 +654,7 @@ namespace GUIAssayDesign
 		
 		void ShowEventErrorMessage(Exception ex)
 		{
-            string popupstring = ex.Message;
-
-			System.Windows.Forms.MessageBox.Show(this, popupstring, POPUPCAPTION, 
+			System.Windows.Forms.MessageBox.Show(this, ex.Message, POPUPCAPTION, 
 				System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 			
 		}
@@ -869,9 +865,8 @@ namespace GUIAssayDesign
 
 		private void OnTargetRegionChanged(CSequence sequence, EventArgs e)
 		{
-			Region targetRegion = sequence.TargetRegion;
 			this.sequenceEditor.SequenceEdit.TargetRegion = sequence.TargetRegion;
-			this.primerView.TargetRegion = targetRegion;
+			this.primerView.TargetRegion = sequence.TargetRegion;
 
 			UpdateWindowTitle();
 		}

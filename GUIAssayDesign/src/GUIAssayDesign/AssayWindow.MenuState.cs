@@ -1058,7 +1058,7 @@ namespace GUIAssayDesign
             }
             catch(PyroException pe)
             {
-                MessageBox.Show(this, "Could not set target region.\n" + ((Exception)pe).Message, POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, "Could not set target region.\n" + pe.Message, POPUPCAPTION, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
         #endregion

@@ -413,7 +413,7 @@ namespace GUIAssayDesign {
             // length change. An edit that overlaps the region marks the region invalid instead.
             // For example, inserting 3 bases before a target that starts at 50 moves the target to
             // 53.
-            foreach (TextEdit te in (ArrayList)sequenceEditor.SequenceEdit.EditedRegions) {
+            foreach (TextEdit te in sequenceEditor.SequenceEdit.EditedRegions) {
                 if (te.End <= assay.Sequence.TargetRegion.Start) {
                     targetDiffs += te.Diff;
                 } else if (te.End < assay.Sequence.TargetRegion.End || te.Start < assay.Sequence.TargetRegion.End) {

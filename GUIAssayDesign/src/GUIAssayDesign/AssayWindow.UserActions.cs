@@ -301,7 +301,7 @@ namespace GUIAssayDesign
 
                         //construct tooltip
                         this.ttPoly = new System.Windows.Forms.ToolTip(this.components);
-                        this.ttPoly.InitialDelay = EMSIZE;
+                        this.ttPoly.InitialDelay = 10;
 
                         //num base of poly wrt. template
                         displayPosition = sequenceEditor.SequenceEdit.MapPosition(p.Position, SequenceOutputNotation.PreferredAllele) + 1;
@@ -330,7 +330,7 @@ namespace GUIAssayDesign
                 {
                     //construct tooltip
                     this.ttPoly = new System.Windows.Forms.ToolTip(this.components);
-                    this.ttPoly.InitialDelay = EMSIZE;
+                    this.ttPoly.InitialDelay = 10;
                     ttPoly.SetToolTip(this.sequenceEditor.SequenceEdit, "Possible Bisulfite Treatment Control");
 
                 }

@@ -447,8 +447,8 @@ namespace GUIAssayDesign
 
 
 			// Set fonts.
-			this.seqEdOriginalSequence.Font = new Font( AssayWindow.BASEFONT, 10 );
-			this.seqEdOriginalCompSequence.Font = new Font( AssayWindow.BASEFONT, 10 );
+			this.seqEdOriginalSequence.Font = new Font( AssayWindow.BASEFONT, AssayWindow.EMSIZE );
+			this.seqEdOriginalCompSequence.Font = new Font( AssayWindow.BASEFONT, AssayWindow.EMSIZE );
 
 			// The back and fore colors of the complementary editor's inner text box are copied
 			// from its container, so it matches the surrounding panel instead of using the text
@@ -469,7 +469,7 @@ namespace GUIAssayDesign
 				, new PenaltyMaxLinLinMax() ); // The function does not matter. We only need the annealing temperature.
 
 			this.sequenceEditor.SequenceEdit.ContextMenu = cmAssayMenu;
-			this.sequenceEditor.Font = new Font( AssayWindow.BASEFONT, 10 );
+			this.sequenceEditor.Font = new Font( AssayWindow.BASEFONT, AssayWindow.EMSIZE );
 
 			// Automatic word selection is turned off on all three editors, so drag selections
 			// extend letter by letter across a sequence instead of snapping to word boundaries.

@@ -298,9 +298,9 @@ namespace GUIAssayDesign
                 // the bar by one.
                 prgAnalysis.Maximum = assaylist.Count;}));
 
-            AssayHandler designCompleteDelegate = (AssayHandler) InvokeProxy.
+            AssayHandler designCompleteDelegate = InvokeProxy.
                 Proxy(this, new AssayHandler(OnDesignComplete));
-            AssayHandler designFailedDelegate = (AssayHandler)InvokeProxy.
+            AssayHandler designFailedDelegate = InvokeProxy.
                 Proxy(this, new AssayHandler(OnDesignFailed));
             try
             {
@@ -395,7 +395,7 @@ namespace GUIAssayDesign
                 // A set scoring at least 40 has its window closed and keeps the index. Otherwise
                 // the window stays open and the index moves past this assay.
                 if (null != assay.ActivePrimerSet &&
-                    assay.ActivePrimerSet.Score >= 40.0)
+                    assay.ActivePrimerSet.Score >= Scoring.QLowMin)
                     _mainWindow.Invoke(new MethodInvoker(delegate() { _mainWindow.CloseAssayWindow(assay); }));
                 else
                 {

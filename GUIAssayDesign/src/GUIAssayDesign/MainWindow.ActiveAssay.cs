@@ -701,8 +701,7 @@ namespace GUIAssayDesign {
             ProjectWindow pw = SingletonEventManager.Instance.ActiveProjectWindow;
             if (pw == null)
                 return null;
-            CProject cp = pw.ProjectObject;
-            return cp.AssayList;
+            return pw.ProjectObject.AssayList;
         }
 
         public void UpdateReportChoice() {

@@ -429,8 +429,7 @@ namespace GUIAssayDesign
 
 		private bool UniqueProjectPath(string filePath)
 		{
-			bool bRet = true;			
-			return bRet;
+			return true;
 		}
 
 		public Form[] CurrentWindows
@@ -844,7 +843,7 @@ namespace GUIAssayDesign
 		{
 			//1 After the reader is positioned at start of assay - 
 			//create a new assay, create a new window
-			CAssay assay = freeAssays.AddNewAssay(assayType) as CAssay;
+			CAssay assay = freeAssays.AddNewAssay(assayType);
 			// The application type is set to the requested assay type before the window is built.
 			assay.ApplicationType = assayType;
 

@@ -143,7 +143,7 @@ namespace GUIAssayDesign
                     poly.Name = tbPolyName.Text.ToString();
                     // Each result's sequencing primer recalculates its sequence to analyze after
                     // the rename.
-                    foreach(Telvonix.SequenceFramework.Sequence.PrimerSet curPrimerSet in (ArrayList)activeAssay.Results.CombinationResults)
+                    foreach(Telvonix.SequenceFramework.Sequence.PrimerSet curPrimerSet in activeAssay.Results.CombinationResults)
                     {
                         curPrimerSet.SequencingPrimer.CalculateSequenceToAnalyze(false);
                     }
@@ -886,8 +886,7 @@ namespace GUIAssayDesign
         #region ActiveAssayWindow events
         /// <summary>
         /// Handlers are removed from the old window before the new one is stored and subscribed, so
-        /// no window keeps firing into this form and none gets duplicate handlers. The local
-        /// activeAssay here hides the field of the same name.
+        /// no window keeps firing into this form and none gets duplicate handlers.
         /// </summary>
         public void OnAssayWindowActivated(AssayWindow assayWindow, System.EventArgs e)
         {
@@ -895,7 +894,6 @@ namespace GUIAssayDesign
             {
                 if (activeAssayWindow != null)
                 {
-                    FrameworkAssayDesign.CAssay prevAssay = activeAssayWindow.AssayObject;
                     activeAssayWindow.VisibleRegionChanged -= new System.EventHandler(OnVisibleRegionChanged);
                     this.activeAssayWindow.PolymorphismSelected -= new Telvonix.Gui.Controls.PrimerViewControl.PolymorphismClickDelegate(this.OnPolymorphismSelected);
                     this.activeAssayWindow.PrimerViewGotFocus -= new System.EventHandler(this.OnPrimerViewGotFocus);
@@ -907,7 +905,6 @@ namespace GUIAssayDesign
 
                 if (assayWindow != null)
                 {
-                    FrameworkAssayDesign.CAssay activeAssay = assayWindow.AssayObject;
                     this.mnCloseAssay.Enabled = true;
                     this.mnSaveAssay.Enabled = true;
                     this.mnSaveAssayAs.Enabled = true;

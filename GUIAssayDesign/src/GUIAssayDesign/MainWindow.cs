@@ -91,82 +91,82 @@ namespace GUIAssayDesign
 			// not the plain method delegate. Any later removal from an event has to use this same
 			// field value; a freshly built or re-proxied delegate may not compare equal, and the
 			// old subscription would stay.
-			OnMeltingTempChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnMeltingTempChangedHandler);
+			OnMeltingTempChangedHandler = InvokeProxy.Proxy(this,OnMeltingTempChangedHandler);
 
 			OnFreeEnergyChangedHandler = new FrameworkAssayDesign.AssayHandler(OnFreeEnergyChanged);
-			OnFreeEnergyChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnFreeEnergyChangedHandler);
+			OnFreeEnergyChangedHandler = InvokeProxy.Proxy(this,OnFreeEnergyChangedHandler);
 
 			OnPCRRegionsChangedHandler = new FrameworkAssayDesign.AssayHandler(OnPCRRegionsChanged);
-			OnPCRRegionsChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnPCRRegionsChangedHandler);
+			OnPCRRegionsChangedHandler = InvokeProxy.Proxy(this,OnPCRRegionsChangedHandler);
 
 			OnDesignStartedHandler = new FrameworkAssayDesign.AssayHandler(OnDesignStarted);
-			OnDesignStartedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnDesignStartedHandler);
+			OnDesignStartedHandler = InvokeProxy.Proxy(this,OnDesignStartedHandler);
 
 			OnDesignCompleteHandler = new FrameworkAssayDesign.AssayHandler(OnDesignComplete);
-			OnDesignCompleteHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnDesignCompleteHandler);
+			OnDesignCompleteHandler = InvokeProxy.Proxy(this,OnDesignCompleteHandler);
 
 			OnDesignFailedHandler = new FrameworkAssayDesign.AssayHandler(OnDesignFailed);
-			OnDesignFailedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnDesignFailedHandler);
+			OnDesignFailedHandler = InvokeProxy.Proxy(this,OnDesignFailedHandler);
 
 			OnSequenceCombinationChangedHandler = new FrameworkAssayDesign.ResultHandler(OnSequenceCombinationChanged);
-			OnSequenceCombinationChangedHandler = (FrameworkAssayDesign.ResultHandler)InvokeProxy.Proxy(this,OnSequenceCombinationChangedHandler);
+			OnSequenceCombinationChangedHandler = InvokeProxy.Proxy(this,OnSequenceCombinationChangedHandler);
 
 			OnAlignOffsetChangedHandler = new FrameworkAssayDesign.AssayHandler(OnAlignOffsetChanged);
-			OnAlignOffsetChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnAlignOffsetChangedHandler);
+			OnAlignOffsetChangedHandler = InvokeProxy.Proxy(this,OnAlignOffsetChangedHandler);
 
 			OnActivePrimerSetChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActivePrimerSetChanged);
-			OnActivePrimerSetChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActivePrimerSetChangedHandler);
+			OnActivePrimerSetChangedHandler = InvokeProxy.Proxy(this,OnActivePrimerSetChangedHandler);
 
 			OnFinalPrimerSetChangedHandler = new FrameworkAssayDesign.ResultHandler(OnFinalPrimerSetChanged);
-			OnFinalPrimerSetChangedHandler = (FrameworkAssayDesign.ResultHandler)InvokeProxy.Proxy(this,OnFinalPrimerSetChangedHandler);
+			OnFinalPrimerSetChangedHandler = InvokeProxy.Proxy(this,OnFinalPrimerSetChangedHandler);
 
 			OnActiveFwdPCRPrimerChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveFwdPCRPrimerChanged);
-			OnActiveFwdPCRPrimerChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveFwdPCRPrimerChangedHandler);
+			OnActiveFwdPCRPrimerChangedHandler = InvokeProxy.Proxy(this,OnActiveFwdPCRPrimerChangedHandler);
 
 			OnActiveRevPCRPrimerChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveRevPCRPrimerChanged);
-			OnActiveRevPCRPrimerChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveRevPCRPrimerChangedHandler);
+			OnActiveRevPCRPrimerChangedHandler = InvokeProxy.Proxy(this,OnActiveRevPCRPrimerChangedHandler);
 
 			OnActiveSequencingPrimerChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveSequencingPrimerChanged);
-			OnActiveSequencingPrimerChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveSequencingPrimerChangedHandler);
+			OnActiveSequencingPrimerChangedHandler = InvokeProxy.Proxy(this,OnActiveSequencingPrimerChangedHandler);
 
 			OnActiveFwdPrimerLockedChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveFwdPrimerLockedChanged);
-			OnActiveFwdPrimerLockedChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveFwdPrimerLockedChangedHandler);
+			OnActiveFwdPrimerLockedChangedHandler = InvokeProxy.Proxy(this,OnActiveFwdPrimerLockedChangedHandler);
 
 			OnActiveRevPrimerLockedChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveRevPrimerLockedChanged);
-			OnActiveRevPrimerLockedChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveRevPrimerLockedChangedHandler);
+			OnActiveRevPrimerLockedChangedHandler = InvokeProxy.Proxy(this,OnActiveRevPrimerLockedChangedHandler);
 
 			OnActiveSeqPrimerLockedChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActiveSeqPrimerLockedChanged);
-			OnActiveSeqPrimerLockedChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActiveSeqPrimerLockedChangedHandler);
+			OnActiveSeqPrimerLockedChangedHandler = InvokeProxy.Proxy(this,OnActiveSeqPrimerLockedChangedHandler);
 
 			OnBiotinylatedPrimerChangedHandler = new FrameworkAssayDesign.AssayHandler(OnBiotinylatedPrimerChanged);
-			OnBiotinylatedPrimerChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnBiotinylatedPrimerChangedHandler);
+			OnBiotinylatedPrimerChangedHandler = InvokeProxy.Proxy(this,OnBiotinylatedPrimerChangedHandler);
 
 			OnSequenceChangedHandler = new FrameworkAssayDesign.SequenceHandler(OnSequenceChanged);
-			OnSequenceChangedHandler = (FrameworkAssayDesign.SequenceHandler)InvokeProxy.Proxy(this,OnSequenceChangedHandler);
+			OnSequenceChangedHandler = InvokeProxy.Proxy(this,OnSequenceChangedHandler);
 
 			OnCpGOriginalSequenceChangedHandler = new FrameworkAssayDesign.SequenceHandler(OnCpGOriginalSequenceChanged);
-			OnCpGOriginalSequenceChangedHandler = (FrameworkAssayDesign.SequenceHandler)InvokeProxy.Proxy(this,OnCpGOriginalSequenceChangedHandler);
+			OnCpGOriginalSequenceChangedHandler = InvokeProxy.Proxy(this,OnCpGOriginalSequenceChangedHandler);
 
 			OnPreferredAllelesChangedHandler = new FrameworkAssayDesign.SequenceHandler(OnPreferredAllelesChanged);
-			OnPreferredAllelesChangedHandler = (FrameworkAssayDesign.SequenceHandler)InvokeProxy.Proxy(this,OnPreferredAllelesChangedHandler);
+			OnPreferredAllelesChangedHandler = InvokeProxy.Proxy(this,OnPreferredAllelesChangedHandler);
 
 			OnTemplateLengthChangedHandler = new FrameworkAssayDesign.SequenceHandler(OnTemplateLengthChanged);
-			OnTemplateLengthChangedHandler = (FrameworkAssayDesign.SequenceHandler)InvokeProxy.Proxy(this,OnTemplateLengthChangedHandler);
+			OnTemplateLengthChangedHandler = InvokeProxy.Proxy(this,OnTemplateLengthChangedHandler);
 
 			OnActivePrimerSetNameChangedHandler = new FrameworkAssayDesign.AssayHandler(OnActivePrimerSetNameChanged);
-			OnActivePrimerSetNameChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this,OnActivePrimerSetNameChangedHandler);
+			OnActivePrimerSetNameChangedHandler = InvokeProxy.Proxy(this,OnActivePrimerSetNameChangedHandler);
 
 			activeAssay_AnalysisProgressResultsHandler = new AnalysisProgressResultsEventHandler(activeAssay_AnalysisProgressResults);
-			activeAssay_AnalysisProgressResultsHandler = (AnalysisProgressResultsEventHandler)InvokeProxy.Proxy(this, activeAssay_AnalysisProgressResultsHandler);
+			activeAssay_AnalysisProgressResultsHandler = InvokeProxy.Proxy(this, activeAssay_AnalysisProgressResultsHandler);
 
 			OnPCRPrimerPairChangedHandler = new FrameworkAssayDesign.AssayHandler(OnPCRPrimerPairChanged);
-			OnPCRPrimerPairChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this, OnPCRPrimerPairChangedHandler);
+			OnPCRPrimerPairChangedHandler = InvokeProxy.Proxy(this, OnPCRPrimerPairChangedHandler);
 
 			OnSequencingPrimerChangedHandler = new FrameworkAssayDesign.AssayHandler(OnSequencingPrimerChanged);
-			OnSequencingPrimerChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this, OnSequencingPrimerChangedHandler);
+			OnSequencingPrimerChangedHandler = InvokeProxy.Proxy(this, OnSequencingPrimerChangedHandler);
 
 			OnPrimerSetChangedHandler = new FrameworkAssayDesign.AssayHandler(OnPrimerSetChanged);
-			OnPrimerSetChangedHandler = (FrameworkAssayDesign.AssayHandler)InvokeProxy.Proxy(this, OnPrimerSetChangedHandler);
+			OnPrimerSetChangedHandler = InvokeProxy.Proxy(this, OnPrimerSetChangedHandler);
 
 			splashScreen = new splash();
 			splashScreen.Show();

@@ -28,9 +28,6 @@ namespace GUIAssayDesign
 
             this.project = project;
             SingletonEventManager.Instance.Register(this);
-
-            //get the assays from the project
-            CAssayCollection assays = project.AssayList;
         }
 
         protected override void Dispose( bool disposing )

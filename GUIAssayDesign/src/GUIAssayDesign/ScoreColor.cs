@@ -21,15 +21,15 @@ namespace GUIAssayDesign
 
             // The bands are 88 and up, 60 to 87, and 40 to 59. Anything lower, including negative
             // scores, gets the discard colour.
-            if (score >= 88)
+            if (score >= Telvonix.SequenceFramework.Analysis.Scoring.QHighMin)
             {
                 return HighQualityColor;
             }
-            if (score >= 60)
+            if (score >= Telvonix.SequenceFramework.Analysis.Scoring.QMediumMin)
             {
                 return MediumQualityColor;
             }
-            if (score >= 40)
+            if (score >= Telvonix.SequenceFramework.Analysis.Scoring.QLowMin)
             {
                 return LowQualityColor;
             }
