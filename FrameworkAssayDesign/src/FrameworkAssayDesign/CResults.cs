@@ -293,13 +293,12 @@ namespace FrameworkAssayDesign
 				{
 					FinalPrimerSet = (PrimerSet)primerSetRes[0];
 				}
+				primerSetRes.Filter (this.positionFilter);
 			}
 			else
 			{
 				this.FinalSequencingPrimer = null;
 			}
-			if (primerSetRes != null)
-				primerSetRes.Filter (this.positionFilter);
 			if (this.CombinationResultsChanged != null)
 				this.CombinationResultsChanged (this, EventArgs.Empty);
 			this.NewAnalysis = true;
