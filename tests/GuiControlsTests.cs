@@ -39,6 +39,19 @@ namespace Tests
 				if (down) OnMouseDown(args); else OnMouseUp(args);
 			}
 
+			public int Painted;
+
+			protected override void OnPaint(PaintEventArgs args)
+			{
+				Painted++;
+				base.OnPaint(args);
+			}
+
+			public void Key(Keys keys)
+			{
+				OnKeyUp(new KeyEventArgs(keys));
+			}
+
 			public string Hover(PointF p)
 			{
 				OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, (int)p.X, (int)p.Y, 0));
@@ -131,6 +144,38 @@ namespace Tests
 
 				view.Mouse(MouseButtons.Right, true, middle);
 				Assert.Same(primer, reported);
+
+				// A right press after a left press elsewhere is hit-tested where it lands.
+				PointF elsewhere = new PointF(location.X + size.Width + 40, location.Y + size.Height / 2);
+				view.Mouse(MouseButtons.Left, true, elsewhere);
+				view.Mouse(MouseButtons.Left, false, elsewhere);
+				reported = null;
+				view.Mouse(MouseButtons.Right, true, middle);
+				Assert.Same(primer, reported);
+			}
+		}
+
+		[Fact]
+		public void PrimerViewKeysMoveTheShownSelectionAndEscapeClearsIt()
+		{
+			Template template = new Template(Typed);
+			string sequence = template.ToString();
+			using (Form form = new Form())
+			{
+				View view = ShowView(form, template);
+				view.Select(10, 1);
+				foreach (Keys key in new Keys[] { Keys.Right, Keys.Right | Keys.Shift, Keys.Left })
+				{
+					view.Painted = 0;
+					view.Key(key);
+					Assert.True(view.Painted > 0, key + " did not repaint");
+				}
+				Assert.Equal(sequence.Substring(10, 1), view.SelectedText);
+
+				// Escape leaves no selection for Shift+Right to extend.
+				view.Key(Keys.Escape);
+				view.Key(Keys.Right | Keys.Shift);
+				Assert.Equal("", view.SelectedText);
 			}
 		}
 

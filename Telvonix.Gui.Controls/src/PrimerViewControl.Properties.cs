@@ -229,9 +229,10 @@ namespace Telvonix.Gui.Controls
         {
             get
             {
-                // A negative end means there is no selection (Escape and SetTemplate both set it
-                // below zero), so an empty string is returned.
-                if (selectionEnd < 0) return "";
+                // A negative end or start means there is no selection (Escape and SetTemplate
+                // set both below zero, and Shift+Right or a Shift-click then moves only the end),
+                // so an empty string is returned.
+                if (selectionEnd < 0 || selectionStart < 0) return "";
                 string seq;
                 if (selectionEnd < selectionStart)
                 {
@@ -704,6 +705,7 @@ namespace Telvonix.Gui.Controls
                 selectionStart = Math.Max(selectionStart - 1, -1);
                 if (selectionStart == -1) selectionEnd = -1;
                 else selectionEnd = selectionStart + 1;
+                this.Refresh();
             }
             else if (args.KeyData == Keys.Right)
             {
@@ -712,12 +714,14 @@ namespace Telvonix.Gui.Controls
                 selectionStart = Math.Min(selectionStart + 1, this.TemplateSequence.Length);
                 if (selectionStart < this.TemplateSequence.Length) selectionEnd = selectionStart + 1;
                 else selectionEnd = -1;
+                this.Refresh();
             }
             else if (args.KeyData == (Keys.Right | Keys.Shift))
             {
                 // The end is capped at the template length, so repeated presses stop at the last
                 // base.
                 selectionEnd = Math.Min(this.TemplateSequence.Length, selectionEnd + 1);
+                this.Refresh();
             }
 
             base.OnKeyUp(args);
@@ -882,6 +886,8 @@ namespace Telvonix.Gui.Controls
                     // Right-clicks are ignored entirely when no handler is attached. Without one,
                     // even focus does not change.
                     if (this.RightMouseButtonUp == null) return;
+                    // The press is hit-tested where it lands, not where the last left press was.
+                    mouseDownLocation = new PointF(args.X, args.Y - this.AutoScrollPosition.Y);
 
                     if (ForwardPCRPrimerRegion != null
                         && mouseDownLocation.X >= FORWARD_PCR_AREA_LOCATION.X
