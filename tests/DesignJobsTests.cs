@@ -235,6 +235,13 @@ namespace Tests
 			window.mnClearPCRRegions_Click(null, EventArgs.Empty);
 			Assert.True(seq.TargetRegion.IsEmpty && seq.ForwardPCRPrimerRegion.IsEmpty && seq.ReversePCRPrimerRegion.IsEmpty);
 			Assert.True(view.TargetRegion.IsEmpty && box.ForwardPCRPrimerRegion.IsEmpty && box.ReversePCRPrimerRegion.IsEmpty);
+
+			// While the edited text fails to parse, no region is set on the old template.
+			box.Select(box.TextLength, 0);
+			TypeKeys(box, "/");
+			box.Select(10, 40);
+			window.mnSetForwardPCRRegion_Click(null, EventArgs.Empty);
+			Assert.True(seq.ForwardPCRPrimerRegion.IsEmpty);
 			Close(window);
 		}
 

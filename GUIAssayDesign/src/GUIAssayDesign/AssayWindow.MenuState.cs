@@ -1048,7 +1048,7 @@ namespace GUIAssayDesign
                 {
                     // Parsing again first keeps the sequence and text tabs in step before the
                     // regions are set.
-                    SetParseMode(false); // to make sure the two tabs are synchronised
+                    if (!SetParseMode(false)) return; // to make sure the two tabs are synchronised
                     SetRegions(SequenceRegion.Target);
                     // Results on the active primers are cleared because they were computed for the
                     // old target, then the set is analyzed again.

@@ -56,7 +56,7 @@ namespace GUIAssayDesign {
                 if (ClearAnalysisResults("Unlocked primers and assay results will be lost if region is changed  \nDo you want to proceed?", false, true)) {
                     // The editor must be in parse mode before regions are set, since regions refer
                     // to positions in the parsed template.
-                    SetParseMode(false);
+                    if (!SetParseMode(false)) return;
                     SetRegions(SequenceRegion.ForwardPCRRegion);
                     primerView.PrimerRegionState = PrimerRegionState.ForcedVisible;
                     // Setting a PCR region also turns on PCR region display.
@@ -80,7 +80,7 @@ namespace GUIAssayDesign {
         public void mnSetReversePCRRegion_Click(Object sender, System.EventArgs e) {
             try {
                 if (ClearAnalysisResults("Assay results will be lost if region is changed  \nDo you want to proceed?", false, false)) {
-                    SetParseMode(false);
+                    if (!SetParseMode(false)) return;
                     SetRegions(SequenceRegion.ReversePCRRegion);
                     primerView.PrimerRegionState = PrimerRegionState.ForcedVisible;
                     assay.PCRRegionsChecked = true;
